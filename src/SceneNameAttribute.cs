@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no data; it only marks a field.
+/// </summary>
+public class SceneNameAttribute : PropertyAttribute
+{
+}

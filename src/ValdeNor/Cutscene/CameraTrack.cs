@@ -1,0 +1,38 @@
+using UnityEngine;
+
+namespace ValdeNor.Cutscene
+{
+    /// <summary>
+    /// Resolves the camera of its parent CameraGroup once and hands it to child actions as the
+    /// entity.
+    /// </summary>
+    public class CameraTrack : CynoTra.TimelineTrack
+    {
+        private Camera cameraCache;
+
+        protected override void OnInitialize()
+        {
+            // Looked up only while no camera is cached. A track whose parent is not a CameraGroup
+            // stays uninitialized.
+            if (!cameraCache)
+            {
+                CameraGroup group = parent as CameraGroup;
+                if (group)
+                {
+                    cameraCache = group.GetCamera().Body;
+                }
+            }
+            base.OnInitialize();
+        }
+
+        public override bool IsInitialized
+        {
+            // Unity's implicit bool makes a destroyed camera read as not initialized.
+            get { return cameraCache; }
+        }
+        public override Object Entity
+        {
+            get { return cameraCache; }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ValdeNor.Cutscene
+{
+    // エフェクトトラック
+    public sealed class EffectTrack : CynoTra.TimelineTrack
+    {
+    }
+}

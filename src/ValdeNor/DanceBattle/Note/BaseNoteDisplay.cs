@@ -1,0 +1,12 @@
+using UnityEngine;
+using ValdeNor.DanceBattle.Audio;
+
+namespace ValdeNor.DanceBattle.Note
+{
+    /// <summary>
+    /// Abstract base for note display components.
+    /// </summary>
+    public abstract class BaseNoteDisplay : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace ValdeNor.DanceBattle
+{
+	/// <summary>
+	/// Idle is 0, so a fresh TapObjectState starts Idle.
+	/// </summary>
+	public enum TapObjectState
+	{
+		Idle,
+		EnableEvaluate,
+		DisableEvaluate
+	}
+}

@@ -1,0 +1,11 @@
+namespace ValdeNor.Story {
+	/// <summary>
+	/// There are no explicit values, so the declaration order sets Read=0 through LockEvent=3.
+	/// </summary>
+	public enum ConfirmStoryType {
+		Read,
+		Close,
+		LockCard,
+		LockEvent,
+	}
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+using VELBEVEX.Network;
+using ValdeNor.Card;
+using System;
+using CommonEnums;
+
+namespace ValdeNor.Tutorial
+{
+	/// <summary>
+	/// A single card button in the reward grid, holding its reward data and large sprite for the
+	/// selection callback.
+	/// </summary>
+	public class TutorialRewardItem : MonoBehaviour
+	{
+		[SerializeField] private Image cardImage;
+		[SerializeField] private Button button;
+		[SerializeField] private Text  dancerName;
+
+		private TutorialCompRewardList.ResponseBody.BasicData.RewardData reward;
+		private int rewardID;
+		private Sprite cardSpriteL;
+
+		private void OnSelected(Action<int, Sprite, string, string> selected)
+		{
+			if ( selected == null ) return;
+			var characterName = CommonEnums.CommonEnums.GetCharacterFullName((CharacterID)reward.CharacterId);
+			// The character's full name is stripped from the card name so the name is not shown
+			// twice, and it is passed separately as the dancer name.
+			selected(rewardID, cardSpriteL, reward.CardName.Replace(characterName, string.Empty), CommonEnums.CommonEnums.GetCharacterFullName((CharacterID)reward.CharacterId));
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace com.adjust.sdk {
+    /// <summary>
+    /// Tags start at 1, so a zero byte matches no tag.
+    /// </summary>
+    public enum JSONBinaryTag {
+        Array = 1,
+        Class = 2,
+        Value = 3,
+        IntValue = 4,
+        DoubleValue = 5,
+        BoolValue = 6,
+        FloatValue = 7
+    }
+}
