@@ -1,0 +1,13 @@
+// Stand-in for UniRx's BoolReactiveProperty (UniRx is not on NuGet): the non-generic ReactiveProperty
+// of bool that Unity's inspector could show.
+using System;
+
+namespace UniRx
+{
+    [Serializable]
+    public class BoolReactiveProperty : ReactiveProperty<bool>
+    {
+        public BoolReactiveProperty() { }
+        public BoolReactiveProperty(bool initialValue) : base(initialValue) { }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.CustomYieldInstruction (the Unity engine is not available here).
+using System.Collections;
+
+namespace UnityEngine
+{
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return keepWaiting; }
+        public virtual void Reset() { }
+    }
+}
