@@ -21,7 +21,7 @@ namespace Player
             { "DanceBattle", "ValdeNor.DanceBattle.DanceBattleMain" },
         };
 
-        private const float IdleSeconds = 2f;
+        private const float IdleSeconds = 6f;
         private const float MaxWaitSeconds = 120f;
         private readonly TextWriter output;
 
@@ -57,7 +57,7 @@ namespace Player
             }
         }
 
-        private string Snapshot() { return string.Join(",", Scenes()) + "|" + string.Join(",", Buttons()); }
+        private string Snapshot() { return EngineHost.PendingWork + "|" + string.Join(",", Scenes()) + "|" + string.Join(",", Buttons()) + "|" + string.Join(",", Texts()); }
 
         public static IEnumerable<GameObject> AllObjects()
         {
@@ -89,7 +89,7 @@ namespace Player
         public static IEnumerable<string> Buttons()
         {
             return AllObjects().Where(go => go.activeInHierarchy)
-                .Select(go => go.GetComponent<Button>())
+                .Select(go => go.GetComponents<Button>().FirstOrDefault())
                 .Where(b => b != null && b.enabled && b.IsInteractable())
                 .Select(b => PathOf(b.gameObject));
         }
@@ -97,7 +97,7 @@ namespace Player
         public static IEnumerable<string> Texts()
         {
             return AllObjects().Where(go => go.activeInHierarchy)
-                .Select(go => go.GetComponent<Text>())
+                .Select(go => go.GetComponents<Text>().FirstOrDefault())
                 .Where(t => t != null && t.enabled && !string.IsNullOrEmpty(t.text))
                 .Select(t => PathOf(t.gameObject) + ": " + t.text);
         }
@@ -143,7 +143,7 @@ namespace Player
 
         private void Type(GameObject target, string text)
         {
-            var field = target.GetComponent<InputField>();
+            var field = target.GetComponents<InputField>().FirstOrDefault();
             if (field == null) { output.WriteLine("not an input field: " + PathOf(target)); return; }
             field.text = text;
             field.onEndEdit.Invoke(text);

@@ -33,21 +33,29 @@ public class Scenario3d : MonoBehaviour
     PostProcessingBehaviour postprocess;
     BloomModel.Settings bloomDefaultSettings;
     ColorGradingModel.Settings colorGradingDefaultSettings;
-    Dictionary<Scenario.CharaId, Actor> actors = new Dictionary<Scenario.CharaId, Actor>();
-    Dictionary<Scenario.CharaId, Transform> lookAtTargets = new Dictionary<Scenario.CharaId, Transform>();
-    Dictionary<Scenario.CharaId, Transform> lookedAtTargets = new Dictionary<Scenario.CharaId, Transform>();
-    Dictionary<Scenario.CharaId, Scenario.CharaState> charaStates = new Dictionary<Scenario.CharaId, Scenario.CharaState>();
+    Dictionary<ValdeNor.Scenario.CharaId, Actor> actors = new Dictionary<ValdeNor.Scenario.CharaId, Actor>();
+    Dictionary<ValdeNor.Scenario.CharaId, Transform> lookAtTargets = new Dictionary<ValdeNor.Scenario.CharaId, Transform>();
+    Dictionary<ValdeNor.Scenario.CharaId, Transform> lookedAtTargets = new Dictionary<ValdeNor.Scenario.CharaId, Transform>();
+    Dictionary<ValdeNor.Scenario.CharaId, ValdeNor.Scenario.CharaState> charaStates = new Dictionary<ValdeNor.Scenario.CharaId, ValdeNor.Scenario.CharaState>();
 
-    public Scenario.CharaState GetCharaState(Scenario.CharaId charaId)
+    public ValdeNor.Scenario.CharaState GetCharaState(ValdeNor.Scenario.CharaId charaId)
     {
         // Throws if SetChara was never called for this id. A copy is returned so callers cannot
         // change the stored state.
-        Scenario.CharaState src = charaStates[charaId];
-        return new Scenario.CharaState(src);
+        ValdeNor.Scenario.CharaState src = charaStates[charaId];
+        return new ValdeNor.Scenario.CharaState(src);
     }
 
     /// <summary> シナリオ3dが使用する AnimationClip 群を取得/指定 </summary>
     public List<AnimationClip> AnimationClips { get; set; }
+
+    /// <summary>
+    /// キャラのアニメーションデータを読み込んで渡す
+    /// </summary>
+    public IDisposable OnLoadScenarioActorAnimation(ValdeNor.Scenario.CharaId charaId, Action<ValdeNor.Scenario.ScenarioActorAnimationData> onLoaded)
+    {
+        return ValdeNor.Scenario.ScenarioActorAnimationData.LoadAsObservable().Subscribe(onLoaded);
+    }
 
     /// <summary> 
     /// カメラの初期化
@@ -109,14 +117,14 @@ public class Scenario3d : MonoBehaviour
     /// <param name="dontHide">すでに表示本操作に隠す操作を行わない</param>
     /// <param name="overWritePose">ポーズを上書きするか</param>
     /// <param name="rotationY">向きを指定する</param>
-    public IObservable<Unit> SetChara(Scenario.CharaId charaId, Vector3 position, int costumeId = 1, string poseName = null, bool dontHide = false, bool overWritePose = true,  float? rotationY = null)
+    public IObservable<Unit> SetChara(ValdeNor.Scenario.CharaId charaId, Vector3 position, int costumeId = 1, string poseName = null, bool dontHide = false, bool overWritePose = true,  float? rotationY = null)
     {
         // A ReplaySubject lets a caller that subscribes after the actor was built, or after the
         // synchronous path already completed, still receive the value and completion.
         var ret = new ReplaySubject<Unit>();
         if (!charaStates.ContainsKey(charaId))
         {
-            charaStates.Add(charaId, new Scenario.CharaState());
+            charaStates.Add(charaId, new ValdeNor.Scenario.CharaState());
         }
         var state = charaStates[charaId];
         state.position = position;
@@ -285,20 +293,20 @@ public class Scenario3d : MonoBehaviour
         actor.HeadLook.gameObject.transform.parent.localPosition = pos;
     }
 
-    public Actor GetActor(Scenario.CharaId charaId)
+    public Actor GetActor(ValdeNor.Scenario.CharaId charaId)
     {
         return actors.ContainsKey(charaId) ? actors[charaId] : null;
     }
 
-    public IObservable<Unit> CameraZoom(Scenario.CameraTarget cameraTarget, Scenario.CameraTarget cameraTarget2, float duration, float scale, Ease ease, out Vector3 dir)
+    public IObservable<Unit> CameraZoom(ValdeNor.Scenario.CameraTarget cameraTarget, ValdeNor.Scenario.CameraTarget cameraTarget2, float duration, float scale, Ease ease, out Vector3 dir)
     {
-        var charaId = (Scenario.CharaId)cameraTarget;
+        var charaId = (ValdeNor.Scenario.CharaId)cameraTarget;
         // Throws if the character has no actor, or if the neck node is missing, because Find then
         // returns null.
         var pos = actors[charaId].Skeleton.gameObject.transform.Find(lookedAtTargetNodeName).position;
-        if (cameraTarget2 != Scenario.CameraTarget.Screen)
+        if (cameraTarget2 != ValdeNor.Scenario.CameraTarget.None)
         {
-            var charaId2 = (Scenario.CharaId)cameraTarget2;
+            var charaId2 = (ValdeNor.Scenario.CharaId)cameraTarget2;
             pos = (pos + actors[charaId2].Skeleton.gameObject.transform.Find(lookedAtTargetNodeName).position) * 0.5f;
         }
         // A scale of 1 aims one unit straight ahead of the camera's current position instead of at
@@ -326,9 +334,9 @@ public class Scenario3d : MonoBehaviour
         }
     }
 
-    public IObservable<Unit> CameraZoom(Scenario.CameraTarget cameraTarget, Vector3 position, float duration, float scale, Ease ease, out Vector3 dir)
+    public IObservable<Unit> CameraZoom(ValdeNor.Scenario.CameraTarget cameraTarget, Vector3 position, float duration, float scale, Ease ease, out Vector3 dir)
     {
-        var charaId = (Scenario.CharaId)cameraTarget;
+        var charaId = (ValdeNor.Scenario.CharaId)cameraTarget;
         var pos = actors[charaId].Skeleton.gameObject.transform.Find(lookedAtTargetNodeName).position;
         // The neck supplies only the height; x and z come from the given position.
         pos = new Vector3(position.x, pos.y, position.z);
@@ -365,7 +373,7 @@ public class Scenario3d : MonoBehaviour
         }
     }
 
-    public void ShowChara(Scenario.CharaId charaId)
+    public void ShowChara(ValdeNor.Scenario.CharaId charaId)
     {
         var actor = actors[charaId];
 
@@ -397,7 +405,7 @@ public class Scenario3d : MonoBehaviour
         actor.HeadLook.gameObject.GetComponent<HeadLookController>().effect = 1f;
     }
 
-    public void HideChara(Scenario.CharaId charaId)
+    public void HideChara(ValdeNor.Scenario.CharaId charaId)
     {
         var actor = actors[charaId];
         // Head look is turned off before hiding so the head does not track a target from 1000
@@ -406,7 +414,7 @@ public class Scenario3d : MonoBehaviour
         HideActor(actor);
     }
 
-    void BlendPose(Scenario.CharaId charaId, string clip, float weight)
+    void BlendPose(ValdeNor.Scenario.CharaId charaId, string clip, float weight)
     {
         var ani = actors[charaId].Pose.Animation;
         foreach (var animationClip in AnimationClips)
@@ -432,7 +440,7 @@ public class Scenario3d : MonoBehaviour
         }
     }
 
-    public IObservable<Unit> PoseChara(Scenario.CharaId charaId, string clip, float duration, float delay, Ease ease = Ease.InOutCubic, bool killTweenWhenDispose = false)
+    public IObservable<Unit> PoseChara(ValdeNor.Scenario.CharaId charaId, string clip, float duration, float delay, Ease ease = Ease.InOutCubic, bool killTweenWhenDispose = false)
     {
         // A zero delay with a zero duration applies the pose immediately and synchronously. This
         // path does not update charaStates, so callers such as SetChara record the pose
@@ -471,7 +479,7 @@ public class Scenario3d : MonoBehaviour
             });
     }
 
-    public IObservable<Unit> ChangeFace(Scenario.CharaId charaId, int faceId, float duration, float delay)
+    public IObservable<Unit> ChangeFace(ValdeNor.Scenario.CharaId charaId, int faceId, float duration, float delay)
     {
         // The state is recorded immediately, before the delay, so GetCharaState already reports
         // the target face during the wait.
@@ -490,13 +498,13 @@ public class Scenario3d : MonoBehaviour
         }).AsUnitObservable();
     }
 
-    public void ChangeMouth(Scenario.CharaId charaId, int faceId, float duration)
+    public void ChangeMouth(ValdeNor.Scenario.CharaId charaId, int faceId, float duration)
     {
         var go = actors[charaId];
         go.Facial.SetPresetMouth(faceId, duration);
     }
 
-    public IObservable<Unit> RotateChara(Scenario.CharaId charaId, float rotationY, float duration, float delay, bool killTweenWhenDispose = false)
+    public IObservable<Unit> RotateChara(ValdeNor.Scenario.CharaId charaId, float rotationY, float duration, float delay, bool killTweenWhenDispose = false)
     {
         charaStates[charaId].rotateY = rotationY;
         var wait = Mathf.Approximately(delay, 0f) ? Observable.Return(0L) : Observable.Timer(TimeSpan.FromSeconds(delay));
@@ -513,13 +521,13 @@ public class Scenario3d : MonoBehaviour
         });
     }
 
-    bool IsTargetChara(Scenario.LookAtTarget target)
+    bool IsTargetChara(ValdeNor.Scenario.LookAtTarget target)
     {
         // enum Scenario.LookAtTarget で定義した値の範囲を調べる
         return 0 < (int)target && (int)target < 100;
     }
 
-    public IObservable<Unit> LookAt(Scenario.CharaId charaId, Scenario.LookAtTarget target, float responsiveness, float delay, bool eyeOnly, bool updateState = true)
+    public IObservable<Unit> LookAt(ValdeNor.Scenario.CharaId charaId, ValdeNor.Scenario.LookAtTarget target, float responsiveness, float delay, bool eyeOnly, bool updateState = true)
     {
         if (updateState)
         {
@@ -529,24 +537,24 @@ public class Scenario3d : MonoBehaviour
         var wait = Mathf.Approximately(delay, 0f) ? Observable.Return(0L) : Observable.Timer(TimeSpan.FromSeconds(delay));
         return wait.Do(_ =>
         {
-            if (target != Scenario.LookAtTarget.None)
+            if (target != ValdeNor.Scenario.LookAtTarget.None)
             {
                 Transform lookAt;
                 switch (target)
                 {
-                    case Scenario.LookAtTarget.Screen: lookAt = camera3d.transform; break;
-                    case Scenario.LookAtTarget.Up: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Up); break;
-                    case Scenario.LookAtTarget.Down: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Down); break;
-                    case Scenario.LookAtTarget.Left: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Left); break;
-                    case Scenario.LookAtTarget.Right: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Right); break;
-                    case Scenario.LookAtTarget.UpLeft: lookAt = lookAtTargets[charaId].GetChild((int)Direction.UpLeft); break;
-                    case Scenario.LookAtTarget.UpRight: lookAt = lookAtTargets[charaId].GetChild((int)Direction.UpRight); break;
-                    case Scenario.LookAtTarget.DownLeft: lookAt = lookAtTargets[charaId].GetChild((int)Direction.DownLeft); break;
-                    case Scenario.LookAtTarget.DownRight: lookAt = lookAtTargets[charaId].GetChild((int)Direction.DownRight); break;
-                    case Scenario.LookAtTarget.Front: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Front); break;
+                    case ValdeNor.Scenario.LookAtTarget.Camera: lookAt = camera3d.transform; break;
+                    case ValdeNor.Scenario.LookAtTarget.Up: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Up); break;
+                    case ValdeNor.Scenario.LookAtTarget.Down: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Down); break;
+                    case ValdeNor.Scenario.LookAtTarget.Left: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Left); break;
+                    case ValdeNor.Scenario.LookAtTarget.Right: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Right); break;
+                    case ValdeNor.Scenario.LookAtTarget.UpLeft: lookAt = lookAtTargets[charaId].GetChild((int)Direction.UpLeft); break;
+                    case ValdeNor.Scenario.LookAtTarget.UpRight: lookAt = lookAtTargets[charaId].GetChild((int)Direction.UpRight); break;
+                    case ValdeNor.Scenario.LookAtTarget.DownLeft: lookAt = lookAtTargets[charaId].GetChild((int)Direction.DownLeft); break;
+                    case ValdeNor.Scenario.LookAtTarget.DownRight: lookAt = lookAtTargets[charaId].GetChild((int)Direction.DownRight); break;
+                    case ValdeNor.Scenario.LookAtTarget.Front: lookAt = lookAtTargets[charaId].GetChild((int)Direction.Front); break;
                     // Any other value is cast to a CharaId and needs an entry in lookedAtTargets;
                     // otherwise the lookup throws.
-                    default: lookAt = lookedAtTargets[(Scenario.CharaId)target].gameObject.transform; break;
+                    default: lookAt = lookedAtTargets[(ValdeNor.Scenario.CharaId)target].gameObject.transform; break;
                 }
 
                 // 視線先設定

@@ -344,7 +344,7 @@ namespace SceneManage
         /// <param name="sceneData"></param>
         /// <param name="addScenes"></param>
         /// <returns></returns>
-        private UniRx.IObservable<Scene.Scenes> LoadSceneAsObservable(Scene.Scenes sceneEnum, LoadSceneMode loadSceneMode, bool isRemoveCurrentChild, Scene.SceneData sceneData = null, Scene.Scenes[] addScenes = null, bool fromAssetBundle = false)
+        private IObservable<Scene.Scenes> LoadSceneAsObservable(Scene.Scenes sceneEnum, LoadSceneMode loadSceneMode, bool isRemoveCurrentChild, Scene.SceneData sceneData = null, Scene.Scenes[] addScenes = null, bool fromAssetBundle = false)
         {
             // These shared fields are set before subscribing, so a second load would overwrite
             // them. The isBusy checks keep that from happening.

@@ -64,7 +64,7 @@ namespace ValdeNor
 			/// <returns></returns>
 			public static string Card(CardResourceType type, int cardID, bool isChanged)
 			{
-				if (type == CardResourceType.Small)
+				if (type == CardResourceType.Default)
 				{
 					// Small cards are one asset inside a card folder bundle, so the path is bundle
 					// plus asset name, e.g. CardData/Default/Card_12/Card_12.
@@ -83,7 +83,7 @@ namespace ValdeNor
 			/// <returns></returns>
 			public static string CardBundleName(CardResourceType type, int cardID, bool isChanged)
 			{
-				if (type == CardResourceType.Small)
+				if (type == CardResourceType.Default)
 				{
 					return cardDataPath + GetChangedPath(isChanged) + string.Format(cardFolderName, cardID);
 				}
@@ -99,7 +99,7 @@ namespace ValdeNor
 			/// <returns></returns>
 			public static string CardName(CardResourceType type, int cardID, bool isChanged)
 			{
-				if (type == CardResourceType.Small)
+				if (type == CardResourceType.Default)
 				{
 					return string.Format(cardDataFormat, cardID);
 				}

@@ -180,7 +180,7 @@ namespace ValdeNor
             /// <summary>
             /// 必要データの取得
             /// </summary>
-            private UniRx.IObservable<Unit> InitEventData()
+            private IObservable<Unit> InitEventData()
             {
                 // A ReplaySubject keeps the single completion signal for a subscriber that
                 // attaches after the icons have loaded.
@@ -219,7 +219,7 @@ namespace ValdeNor
             /// <summary>
             /// アセットバンドルロード
             /// </summary>
-            private UniRx.IObservable<Unit> AssetBundleLoad()
+            private IObservable<Unit> AssetBundleLoad()
             {
                 var subject = new Subject<Unit>();
 
@@ -328,7 +328,7 @@ namespace ValdeNor
             /// </summary>
             private void OnClickRankingRewardButton(Unit _)
             {
-                PopupAnimatorCustom animatorCustom = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventRankingRewardPopupPrefab);
+                PopupAnimatorCustom animatorCustom = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventRankingRewardPopupPrefab);
                 EventRankingRewardPopup rankingRewardPopup = (EventRankingRewardPopup)animatorCustom.Popup;
                 rankingRewardPopup.Open(false)
                     .Subscribe(x =>
@@ -516,7 +516,7 @@ namespace ValdeNor
             /// </summary>
             private void ShowPointRewardPopup()
             {
-                PopupAnimatorCustom animatorCustom = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventConfirmationPopupPrefab);
+                PopupAnimatorCustom animatorCustom = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventConfirmationPopupPrefab);
                 EventConfirmationPopup confirmationPopup = (EventConfirmationPopup)animatorCustom.Popup;
                 confirmationPopup.Initialize(eventId, eventData.EventType, 1)
                     .ContinueWith(_ =>
@@ -552,7 +552,7 @@ namespace ValdeNor
                     }, () =>
                     {
                         // The pop-up object is destroyed when its open stream completes.
-                        PopupAnimatorCustom animatorCustom = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventRankingRewardPopupPrefab);
+                        PopupAnimatorCustom animatorCustom = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventRankingRewardPopupPrefab);
                         EventRankingRewardPopup rankingPopup = (EventRankingRewardPopup)animatorCustom.Popup;
                         rankingPopup.Initialize(rankingRewardData)
                             .ContinueWith(_ =>
@@ -576,7 +576,7 @@ namespace ValdeNor
             /// </summary>
             private void ShowRankingPopup()
             {
-                PopupAnimatorCustom animatorCustom = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventRankingPopupPrefab);
+                PopupAnimatorCustom animatorCustom = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventRankingPopupPrefab);
                 EventRankingPopup rankingPopup = (EventRankingPopup)animatorCustom.Popup;
                 rankingPopup.Open(false)
                     .Subscribe(x =>
@@ -594,7 +594,7 @@ namespace ValdeNor
             /// </summary>
             private void ShowEventRulePopup()
             {
-                PopupAnimatorCustom animatorCustom = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventRulePopupPrefab);
+                PopupAnimatorCustom animatorCustom = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventRulePopupPrefab);
                 EventRulePopup rulePopup = (EventRulePopup)animatorCustom.Popup;
                 rulePopup.Initialize(ruleSprites)
                     .ContinueWith(_ =>
@@ -622,7 +622,7 @@ namespace ValdeNor
                 // still running. Closing the reward pop-up opens the rules.
                 if (eventData.EventStatus == 2 && isReward)
                 {
-                    Require.DontDestroy<PopupManager>.Instance.OpenRewardPopup(eventSceneData.Reward, string.Empty, () =>
+                    Game.Require.DontDestroy<PopupManager>.Instance.OpenRewardPopup(eventSceneData.Reward, string.Empty, () =>
                     {
                         ShowEventRulePopup();
                     });

@@ -222,7 +222,7 @@ namespace ValdeNor
 						{
 							onNext();
 						});
-					}, delegate
+					}, delegate (Exception e)
 					{
 						onNext();
 					}).AddTo(go);

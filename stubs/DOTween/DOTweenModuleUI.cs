@@ -14,6 +14,13 @@ namespace DG.Tweening
                 () => target.alpha, x => target.alpha = x, endValue, duration, new FloatPlugin(false), target);
         }
 
+        /// <summary>Tweens the alpha of an Image's or Text's color.</summary>
+        public static TweenerCore<float, float, FloatOptions> DOFade(this UnityEngine.UI.Graphic target, float endValue, float duration)
+        {
+            return DOTween.Make<float, float, FloatOptions>(
+                () => target.color.a, x => { var c = target.color; c.a = x; target.color = c; }, endValue, duration, new FloatPlugin(false), target);
+        }
+
         public static TweenerCore<Vector2, Vector2, VectorOptions> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
         {
             var t = DOTween.Make<Vector2, Vector2, VectorOptions>(

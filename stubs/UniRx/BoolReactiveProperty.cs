@@ -1,5 +1,4 @@
-// Stand-in for UniRx's BoolReactiveProperty (UniRx is not on NuGet): the non-generic ReactiveProperty
-// of bool that Unity's inspector could show.
+// Stand-in for UniRx's BoolReactiveProperty (UniRx is not on NuGet): the ReactiveProperty<bool> that Unity's inspector could show.
 using System;
 
 namespace UniRx

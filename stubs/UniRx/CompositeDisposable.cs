@@ -1,6 +1,4 @@
-// Stand-in for UniRx's CompositeDisposable (UniRx is not on NuGet): hands on to System.Reactive's
-// CompositeDisposable (a collection of disposables disposed together; one added later is disposed
-// at once).
+// Stand-in for UniRx's CompositeDisposable (UniRx is not on NuGet): disposables disposed together, forwarded to System.Reactive's.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
-// Part of the UniRx stand-in (UniRx is not on NuGet): wraps System.Reactive's connectable stream as
-// UniRx's IConnectableObservable<T>, so the game never sees a System.Reactive type.
+// Part of the UniRx stand-in (UniRx is not on NuGet): System.Reactive's connectable stream as UniRx's IConnectableObservable<T>.
 using System;
 
 namespace UniRx

@@ -1,5 +1,4 @@
-// Stand-in for UniRx's Disposable (UniRx is not on NuGet): hands on to System.Reactive's
-// Disposable.
+// Stand-in for UniRx's Disposable (UniRx is not on NuGet): forwards to System.Reactive's Disposable.
 using System;
 
 namespace UniRx

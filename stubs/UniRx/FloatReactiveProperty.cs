@@ -1,5 +1,4 @@
-// Stand-in for UniRx's FloatReactiveProperty (UniRx is not on NuGet): the non-generic ReactiveProperty
-// of float that Unity's inspector could show.
+// Stand-in for UniRx's FloatReactiveProperty (UniRx is not on NuGet): the ReactiveProperty<float> that Unity's inspector could show.
 using System;
 
 namespace UniRx

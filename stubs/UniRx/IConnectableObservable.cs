@@ -1,5 +1,4 @@
-// Stand-in for UniRx's IConnectableObservable<T> (UniRx is not on NuGet): a shared stream that
-// starts when Connect is called.
+// Stand-in for UniRx's IConnectableObservable<T> (UniRx is not on NuGet): a shared stream that starts when Connect is called.
 using System;
 
 namespace UniRx

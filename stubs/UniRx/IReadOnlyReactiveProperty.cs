@@ -1,5 +1,4 @@
-// Stand-in for UniRx's IReadOnlyReactiveProperty<T> (UniRx is not on NuGet): a value that can be
-// read and observed, each subscriber first getting the current value.
+// Stand-in for UniRx's IReadOnlyReactiveProperty<T> (UniRx is not on NuGet): a value to read and observe, sent first on subscribe.
 using System;
 
 namespace UniRx

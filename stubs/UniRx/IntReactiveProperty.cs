@@ -1,5 +1,4 @@
-// Stand-in for UniRx's IntReactiveProperty (UniRx is not on NuGet): the non-generic ReactiveProperty
-// of int that Unity's inspector could show.
+// Stand-in for UniRx's IntReactiveProperty (UniRx is not on NuGet): the ReactiveProperty<int> that Unity's inspector could show.
 using System;
 
 namespace UniRx

@@ -1,5 +1,4 @@
-// Stand-in for UniRx's ReactiveProperty<T> (UniRx is not on NuGet): a value whose changes are a
-// stream; setting an equal value sends nothing, and each subscriber first gets the current value.
+// Stand-in for UniRx's ReactiveProperty<T> (UniRx is not on NuGet): a value whose changes are a stream, the current one sent on subscribe.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -22,6 +21,7 @@ namespace UniRx
 
         public ReactiveProperty(T initialValue) { value = initialValue; }
 
+        /// <summary>Setting a value equal to the current one (EqualityComparer&lt;T&gt;.Default) sends nothing.</summary>
         public T Value
         {
             get { return value; }

@@ -1,5 +1,4 @@
-// Stand-in for UniRx's ReplaySubject<T> (UniRx is not on NuGet): hands on to System.Reactive's
-// ReplaySubject, so a late subscriber gets every value (and the end) already sent.
+// Stand-in for UniRx's ReplaySubject<T> (UniRx is not on NuGet): forwards to System.Reactive's, replaying all to a late subscriber.
 using System;
 
 namespace UniRx

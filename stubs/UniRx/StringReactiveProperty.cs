@@ -1,5 +1,4 @@
-// Stand-in for UniRx's StringReactiveProperty (UniRx is not on NuGet): the non-generic ReactiveProperty
-// of string that Unity's inspector could show.
+// Stand-in for UniRx's StringReactiveProperty (UniRx is not on NuGet): the ReactiveProperty<string> that Unity's inspector could show.
 using System;
 
 namespace UniRx

@@ -132,7 +132,7 @@ namespace CRI.Adx2
     private List<CriAtomCueSheet> cueSheetList = new List<CriAtomCueSheet>();
 
     //音源リクエスト
-    public void Request(string sheetName, Action<ErrorStatus> endEvent, bool isBind = false)
+    public void Request(string sheetName, Action<ErrorStatus> endEvent = null, bool isBind = false)
     {
       // The save data is a process-wide cached instance, so Load is cheap after the first call and
       // every caller sees the same entries.

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 namespace CRI.Adx2
 {
 
+	[RequireComponent(typeof(CriAtom))]
 	public class SoundManager : Game.Require.DontDestroy<SoundManager>
 	{
 #region カテゴリ変数

@@ -311,6 +311,7 @@ namespace CRI.Adx2
     SE_DANCE_KILLER_COMBO = 87,
     SYS_WORKS_SELECT = 88,
     SYS_HIKARI_EFF = 89,
+    SE_001 = 90,
   };
 
   /// <summary>

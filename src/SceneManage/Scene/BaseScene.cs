@@ -1,5 +1,4 @@
 using CRI.Adx2;
-using cs;
 
 namespace SceneManage.Scene
 {

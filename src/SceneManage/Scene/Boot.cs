@@ -7,7 +7,6 @@ using ValdeNor.SaveData;
 using UnityEngine;
 using UnityEngine.UI;
 using VELBEVEX;
-using LH.Scene;
 
 namespace SceneManage.Scene
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UniRx;
 using UniRx.Triggers;
-using VELBEVEX.RX;
 
 namespace VELBEVEX.AssetBundle
 {
@@ -61,7 +60,7 @@ namespace VELBEVEX.AssetBundle
 			}
 
 			var url = AssetBundleUtil.PlatformBaseUrl.UrlCombine(AssetBundleUtil.PlatformFolderForAssetBundles + AssetBundleConfig.FilenameExtension);
-			this.LoadManifest(url, (AssetBundle bundle) => {
+			this.LoadManifest(url, (UnityEngine.AssetBundle bundle) => {
 				if(bundle != null) {
 					this.assetBundleManifest = bundle.LoadAsset<AssetBundleManifest>(ManifestBundleName);
 					
@@ -161,6 +160,23 @@ namespace VELBEVEX.AssetBundle
 			return e != null ? e.TotalProgress : 0f;
 		}
 
+		/// <summary>
+		/// The queue entry of the bundle (by its hashed name when IsAppendHashName), queued now if
+		/// it is not there yet, so that its progress can be watched before it loads.
+		/// </summary>
+		public virtual CachedAssetBundleData GetCachedAssetBundleData(string assetBundleName) {
+			if(AssetBundleConfig.IsAppendHashName) {
+				try {
+					assetBundleName = hashDict[assetBundleName];
+				}
+				catch {
+				}
+			}
+			var lowerName = assetBundleName.ToLower();
+			var cached = this.cachedAssetList.FirstOrDefault(l => l.AssetBundleName == lowerName && !l.IsEnd);
+			return cached ?? this.Request(assetBundleName, (UnityEngine.AssetBundle ab) => { }, (AssetBundleException ex) => { });
+		}
+
 		public virtual bool IsAlreadyDownloaded(string assetBundleName, bool isDependencies = false) {
 			// Both the manifest and the global AssetLoader must be ready, otherwise nothing counts
 			// as downloaded.
@@ -255,7 +271,7 @@ namespace VELBEVEX.AssetBundle
 		private void LoadBundle(CachedAssetBundleData asset) {
 			this.SetLoadingAssetFlag(asset);
 			this.LoadBundle(asset,
-				(AssetBundle bundle) => {
+				(UnityEngine.AssetBundle bundle) => {
 					// A bundle released during download is unloaded at once rather than stored.
 					if(!this.loadingAsset.IsReleased) {
 						this.loadingAsset.LoadCompleted(bundle);
@@ -322,7 +338,7 @@ namespace VELBEVEX.AssetBundle
 				});
 		}
 
-		protected CachedAssetBundleData Request(string assetBundleName, Action<AssetBundle> completedEvent, Action<AssetBundleException> errorEvent, RetryHandlingDelegate retryHandlingEvent = null) {
+		protected CachedAssetBundleData Request(string assetBundleName, Action<UnityEngine.AssetBundle> completedEvent, Action<AssetBundleException> errorEvent, RetryHandlingDelegate retryHandlingEvent = null) {
 			var lowerName = assetBundleName.ToLower();
 			// An entry that has not ended is reused and gets the extra callbacks, so concurrent
 			// requests share one download.
@@ -341,7 +357,7 @@ namespace VELBEVEX.AssetBundle
                     }
 					// Recursion queues every dependency before the main entry is added, which puts
 					// them earlier in the list.
-					var dependenciesCached = this.Request(dependency, (AssetBundle ab) => { }, errorEvent, retryHandlingEvent);
+					var dependenciesCached = this.Request(dependency, (UnityEngine.AssetBundle ab) => { }, errorEvent, retryHandlingEvent);
 					dependenciesArray.Add(dependenciesCached);
 				}
 				
@@ -365,7 +381,7 @@ namespace VELBEVEX.AssetBundle
 				}
 			}
 
-			this.Request(assetBundleName, (AssetBundle ab) => {
+			this.Request(assetBundleName, (UnityEngine.AssetBundle ab) => {
 				// The asset must be loaded explicitly; the bundle alone is not enough here.
 				var req = ab.LoadAssetAsync<T>(assetName);		// LoadAssetしないとLoadSceneになる
 				req
@@ -409,7 +425,7 @@ namespace VELBEVEX.AssetBundle
 					return;
 				}
 			}
-			this.Request(assetBundleName, (AssetBundle ab) => {
+			this.Request(assetBundleName, (UnityEngine.AssetBundle ab) => {
 				// Scene loads take their content from the loaded bundle, so no asset is read from
 				// it directly.
 				var operation = SceneManager.LoadSceneAsync(sceneName, sceneMode);	// シーンをロードすれば結果的にBundle読み込む
@@ -454,7 +470,7 @@ namespace VELBEVEX.AssetBundle
         }
 
 
-		protected CachedAssetBundleData LoadAssetRequest(string assetBundleName, Action<AssetBundle> completedEvent, Action<AssetBundleException> errorEvent, RetryHandlingDelegate retryHandlingEvent = null) {
+		protected CachedAssetBundleData LoadAssetRequest(string assetBundleName, Action<UnityEngine.AssetBundle> completedEvent, Action<AssetBundleException> errorEvent, RetryHandlingDelegate retryHandlingEvent = null) {
 			var lowerName = assetBundleName.ToLower();
 			// No dependencies are attached, so only this bundle itself is fetched.
 			var cached = new CachedAssetBundleData(lowerName, null, completedEvent, errorEvent, retryHandlingEvent);
@@ -463,7 +479,7 @@ namespace VELBEVEX.AssetBundle
 			return cached;
 		}
 
-		protected abstract void LoadManifest(string url, Action<AssetBundle> completedEvent, Action<AssetBundleException> errorEvent);
-		protected abstract void LoadBundle(CachedAssetBundleData cachedAssetData, Action<AssetBundle> completedEvent, Action<AssetBundleException> errorEvent);
+		protected abstract void LoadManifest(string url, Action<UnityEngine.AssetBundle> completedEvent, Action<AssetBundleException> errorEvent);
+		protected abstract void LoadBundle(CachedAssetBundleData cachedAssetData, Action<UnityEngine.AssetBundle> completedEvent, Action<AssetBundleException> errorEvent);
 	}
 }

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UniRx;
 using UniRx.Triggers;
-using VELBEVEX.RX;
 
 namespace VELBEVEX.AssetBundle
 {
@@ -81,11 +80,11 @@ namespace VELBEVEX.AssetBundle
 			Destroy(this.gameObject);
 		}
 		
-		protected override void LoadManifest(string url, Action<AssetBundle> completedEvent, Action<AssetBundleException> errorEvent) {
+		protected override void LoadManifest(string url, Action<UnityEngine.AssetBundle> completedEvent, Action<AssetBundleException> errorEvent) {
 			// nothing to do
 		}
 
-		protected override void LoadBundle(CachedAssetBundleData cachedAssetData, Action<AssetBundle> completedEvent, Action<AssetBundleException> errorEvent) {
+		protected override void LoadBundle(CachedAssetBundleData cachedAssetData, Action<UnityEngine.AssetBundle> completedEvent, Action<AssetBundleException> errorEvent) {
 			// nothing to do
 		}
 

@@ -55,7 +55,7 @@ namespace VELBEVEX.Network
             this.ErrorLevel = (ErrorLevel)(errorId / 100000);
             // Level 0 counts as Critical, but ErrorCode is then still taken from the Critical
             // base.
-            if (this.ErrorLevel == ErrorLevel.Unknown)
+            if (this.ErrorLevel == ErrorLevel.None)
             {
                 this.ClientErrorType = ClientErrorType.Unknown;
                 this.ErrorLevel = ErrorLevel.Critical;

@@ -3,7 +3,7 @@ using VELBEVEX.Network;
 using VELBEVEX.Network.Common;
 using ValdeNor.LocalizeText;
 using ValdeNor.Menu;
-using ValdeNor.SceneManage.Scene;
+using SceneManage.Scene;
 using ValdeNor.UI;
 using ValdeNor.User;
 using UniRx;
@@ -65,6 +65,30 @@ namespace ValdeNor.ActionValueRecovery
 		private Type currenttype = Type.Init;
 
 		private string addPreMessage = string.Empty;
+
+		/// <summary>
+		/// Sets the recovery item and the current stamina. With an item to use, the confirmation
+		/// body is built and follows the stamina while it stays below max; without one, the popup
+		/// offers the shop.
+		/// </summary>
+		public void Init(ItemData item, int currentActionValue, bool isEnough, Sprite itemIcon)
+		{
+			itemName = item.ItemName;
+			itemCount = item.ItemCount;
+			recoveryItemIcon = itemIcon;
+			this.currentActionValue.Value = currentActionValue;
+			okButton.OnClickAsObservable().Subscribe(OnOkButtonClick).AddTo(this);
+			noButton.OnClickAsObservable().Subscribe(OnNoButtonClick).AddTo(this);
+			if (isEnough)
+			{
+				this.ObserveEveryValueChanged(GetCurrentActionValue).Subscribe(SetCurrentActionValue).AddTo(this);
+				this.currentActionValue.Where(IsBelowMaxActionValue).Subscribe(OnActionValueReady).AddTo(this);
+			}
+			else
+			{
+				UIBodyForTransitShop();
+			}
+		}
 
 		private void Recovery()
 		{

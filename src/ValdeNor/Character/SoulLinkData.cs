@@ -1,5 +1,4 @@
 using UnityEngine;
-using LH.Utility;
 using VELBEVEX.Network.Common;
 using ValdeNor.Team;
 
@@ -11,7 +10,7 @@ namespace ValdeNor.Character
     /// </summary>
     public class SoulLinkData
     {
-        public SoulLinkData(CharacterData.SoulLinkData data)
+        public SoulLinkData(VELBEVEX.Network.Common.CharacterData.SoulLinkData data)
         {
             CharacterID = (CommonEnums.CharacterID)data.CharacterId;
             Level = data.SoulLink;
@@ -33,7 +32,7 @@ namespace ValdeNor.Character
         public int CurrentExp { get; private set; }
         public int NeedExp { get; private set; }
 
-        public void Set(CharacterData.SoulLinkData data)
+        public void Set(VELBEVEX.Network.Common.CharacterData.SoulLinkData data)
         {
             CharacterID = (CommonEnums.CharacterID)data.CharacterId;
             Level = data.SoulLink;

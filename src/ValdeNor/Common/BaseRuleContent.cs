@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using ValdeNor.Note.Common;
 
 namespace ValdeNor.Common
 {
@@ -39,6 +38,43 @@ namespace ValdeNor.Common
 				{
 						// Shows an empty title until a subclass sets titleInfo.
 						title.text = titleInfo;
+				}
+
+				/// <summary>
+				/// Slides the page in from the side it comes from (isLeft: it moves leftward) while
+				/// fading it in.
+				/// </summary>
+				public override void FadeIn(bool isLeft)
+				{
+						Fade(isLeft ? fadeLength : -fadeLength, 0f, 0f, 1f, true);
+				}
+
+				/// <summary>
+				/// Slides the page out to the side it moves to while fading it out, then hides it.
+				/// </summary>
+				public override void FadeOut(bool isLeft)
+				{
+						Fade(0f, isLeft ? -fadeLength : fadeLength, 1f, 0f, false);
+				}
+
+				private void Fade(float fromX, float toX, float fromAlpha, float toAlpha, bool isActive)
+				{
+						if (rectTransform == null)
+						{
+								rectTransform = transform as RectTransform;
+						}
+						// A page turned again before its tween ends starts over from the new state.
+						if (sequence != null)
+						{
+								sequence.Kill();
+						}
+						gameObject.SetActive(true);
+						rectTransform.anchoredPosition = new Vector2(fromX, rectTransform.anchoredPosition.y);
+						canvasGroup.alpha = fromAlpha;
+						sequence = DOTween.Sequence()
+								.Append(rectTransform.DOAnchorPosX(toX, duration))
+								.Join(canvasGroup.DOFade(toAlpha, duration))
+								.OnComplete(() => gameObject.SetActive(isActive));
 				}
 
 				protected virtual void OnDestroy()

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UniRx;
-using PRN;
 using VELBEVEX.Excel;
 
 namespace ValdeNor.Common

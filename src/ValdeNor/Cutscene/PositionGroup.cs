@@ -9,7 +9,7 @@ namespace ValdeNor.Cutscene
 	/// 位置类型
 	/// </summary>
 	[System.Serializable]
-	public enum PositionType
+	public enum PositionValueType
 	{
 		Undefined,//未定义
 		Int,

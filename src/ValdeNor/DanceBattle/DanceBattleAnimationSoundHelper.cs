@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using ValdeNor.Common;
-using ValdeNor.Common.Audio;
 using ValdeNor.Common.Sound;
 using ValdeNor.Character;
 using CommonEnums;

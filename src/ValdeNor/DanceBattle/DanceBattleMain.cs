@@ -1,8 +1,5 @@
-using LH.JsonSerializeData;
-using LH.SharpUtility;
 using ValdeNor.Cutscene;
 using ValdeNor.DanceBattle.KillerTrick;
-using ValdeNor.DanceBattle.Machine;
 using ValdeNor.DanceBattle.Note;
 using ValdeNor.DanceBattle.Score;
 using ValdeNor.Menu;
@@ -22,15 +19,13 @@ using Require = Game.Require;
 using SceneManage;
 using VELBEVEX.AssetBundle;
 using ValdeNor.Common;
-using ValdeNor.DanceBattle.KillerTrick.UI.Candidate;
 using ValdeNor.Team;
 using ValdeNor.LocalizeText;
 using ValdeNor.Story;
 using ValdeNor.User;
 using ValdeNor.UI;
-using ValdeNor.UI.AutoModeConfig;
+using static ValdeNor.UI.AutoModeConfig;
 using ValdeNor.Tutorial;
-using Game.ContentPlay.SpecialComboEffect;
 using System.Text.RegularExpressions;
 
 namespace ValdeNor.DanceBattle
@@ -429,7 +424,7 @@ namespace ValdeNor.DanceBattle
                 status => {
                     // musicInfo stays null if the cue sheets fail to load. Later sound calls then
                     // receive null.
-                    if (status == SoundLoader.ErrorStatus.NONE)
+                    if (status == SoundLoader.ErrorStatus.None)
                     {
                         // 楽曲情報の割り当て
                         musicInfo = SoundManager.Prepare(stageData.SelectedMusicID);
@@ -1055,7 +1050,7 @@ namespace ValdeNor.DanceBattle
                     description = LocalizeTextManager.GetText(TextType.DanceBattle.StoryDescription);
                 }
 
-                dialog.OpenYesNo(title, description, "はい", "いいえ", display_arrow: true, useBackKey: true)
+                dialog.OpenYesNo(title, description, "はい", "いいえ")
                     .Subscribe(val => selectVal = val)
                     .AddTo(gameObject);
             }
@@ -1063,7 +1058,7 @@ namespace ValdeNor.DanceBattle
             {
                 string title = LocalizeTextManager.GetText(TextType.DanceBattle.PauseTutorialTitle);
                 string description = LocalizeTextManager.GetText(TextType.DanceBattle.TutorialDescription);
-                dialog.OpenYes(title, description, "はい", display_arrow: true)
+                dialog.OpenYes(title, description, "はい")
                     .Subscribe()
                     .AddTo(gameObject);
             }

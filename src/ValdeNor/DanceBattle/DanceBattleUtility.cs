@@ -1,7 +1,6 @@
 using ValdeNor.Character;
 using ValdeNor.Common;
 using ValdeNor.Team;
-using ValdeNor.Teller;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using DanceBattleUtility;
 using LinqExtension;
 using VELBEVEX.AssetBundle;
 using VELBEVEX.Network.Common;

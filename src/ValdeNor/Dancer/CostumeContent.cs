@@ -2,7 +2,6 @@ using VELBEVEX.AssetBundle;
 using ValdeNor.Character;
 using ValdeNor.Menu;
 using UniRx;
-using UniRx.Async;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -41,6 +40,12 @@ namespace ValdeNor.Dancer
             unopened.SetActive(!IsOpenCostume);
             dressingWearing.SetActive(false);
             selectWearing.SetActive(false);
+        }
+
+        /// <summary>着るボタンのクリック</summary>
+        public System.IObservable<Unit> wearButtonClick()
+        {
+            return wearButton.OnClickAsObservable();
         }
 
         /// <summary>

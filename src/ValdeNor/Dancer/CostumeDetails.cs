@@ -25,6 +25,12 @@ namespace ValdeNor.Dancer
         [SerializeField]
         private GameObject changeCostumeMark = null;
 
+        /// <summary>スキルツリーボタンのクリック</summary>
+        public System.IObservable<Unit> SkillTreeButtonClick()
+        {
+            return skillTreeButton.OnClickAsObservable();
+        }
+
         public void SetDetails(CostumeContent content, Menu.DressingRoomType roomType)
         {
             // Name and description are always filled in, even for locked costumes; the description

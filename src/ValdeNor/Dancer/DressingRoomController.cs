@@ -146,7 +146,7 @@ namespace ValdeNor.Dancer
         /// スキルツリーボタンイベント
         /// </summary>
         /// <returns></returns>
-        public IObservable<Unit> SkillTreeButtonClick()
+        public System.IObservable<Unit> SkillTreeButtonClick()
         {
             return costumeDetails.SkillTreeButtonClick();
         }
@@ -246,7 +246,7 @@ namespace ValdeNor.Dancer
                 ).AddTo(this);
         }
 
-        public IObservable<Scenario.ScenarioActorAnimationData> LoadActorAnimation()
+        public System.IObservable<Scenario.ScenarioActorAnimationData> LoadActorAnimation()
         {
             // animData must be loaded before CreateActor completes, since the build callback adds
             // its clips.
@@ -257,7 +257,7 @@ namespace ValdeNor.Dancer
         /// Actor作成
         /// </summary>
         /// <returns></returns>
-        IObservable<Unit> CreateActor()
+        System.IObservable<Unit> CreateActor()
         {
             if (actor != null)
             {

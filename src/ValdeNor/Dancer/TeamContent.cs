@@ -21,6 +21,27 @@ namespace ValdeNor.Dancer
         private Animator anim = null;
         
         /// <summary>
+        /// チームのメンバーをセットする. The buttons keep only this call's listener, since the
+        /// carousel sets the same item again for another team.
+        /// </summary>
+        /// <param name="teamID">チームID</param>
+        /// <param name="characterIDArray">メンバーのキャラクターID</param>
+        /// <param name="charaNames">メンバーの名前</param>
+        /// <param name="tapAction">キャラクターか名前をタップしたときのイベント</param>
+        public void SetDancerTeam(TeamID teamID, CharacterID[] characterIDArray, string[] charaNames, System.Action<CharacterID> tapAction)
+        {
+            for (int i = 0; i < characterName.Length; i++)
+            {
+                var characterID = characterIDArray[i];
+                characterName[i].text = charaNames[i];
+                characterButton[i].onClick.RemoveAllListeners();
+                characterButton[i].onClick.AddListener(() => tapAction(characterID));
+                characterNameButton[i].onClick.RemoveAllListeners();
+                characterNameButton[i].onClick.AddListener(() => tapAction(characterID));
+            }
+        }
+        
+        /// <summary>
         /// アニメーションを開始させる
         /// </summary>
         public void PlayAnim()

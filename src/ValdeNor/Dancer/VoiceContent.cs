@@ -30,6 +30,12 @@ namespace ValdeNor.Dancer
             SetVoiceContentImages(VoiceContentType.NotActive);
         }
 
+        /// <summary>再生ボタンのクリック</summary>
+        public System.IObservable<Unit> OnVoiceClickAsObservable()
+        {
+            return playButton.OnClickAsObservable();
+        }
+
         /// <summary>
         /// Each image stands for one VoiceContentType, with the enum's int value used as the array
         /// index.

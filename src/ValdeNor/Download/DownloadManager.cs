@@ -89,6 +89,17 @@ namespace ValdeNor.Download
         #endregion
 
         #region 初期化
+        ///  生成後の初期化: ダウンロード前にアセットバンドルのマニフェストを読み込んでおく
+        ///  (ダウンロード済みの判定とハッシュ取得にマニフェストが要る)
+        public override void Init()
+        {
+            base.Init();
+            if (AssetBundleConfig.LoadType != LoadType.ResourcesLoad)
+            {
+                AssetLoader.Initialize(() => { }, ex => UnityEngine.Debug.LogWarning("AssetBundleManifest: " + ex.Message));
+            }
+        }
+
         ///  ダウンロード初期化
         private void InitDownload()
         {
@@ -485,7 +496,7 @@ namespace ValdeNor.Download
         }
 
         ///  アセットバンドルのダウンロード (並列用)
-        private IEnumerator DownloadAsset(UniRx.IObserver<ErrorType> observer, string assetName, Action<float> onProgress)
+        private IEnumerator DownloadAsset(IObserver<ErrorType> observer, string assetName, Action<float> onProgress)
         {
             var errType = ErrorType.None;
 

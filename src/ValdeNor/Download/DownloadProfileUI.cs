@@ -30,6 +30,10 @@ namespace ValdeNor.Download
         private void Awake()
         {
             this.loadingImage.gameObject.SetActive(false);
+            this.leftButton.onClick.AddListener(() => ChangeLoadingImage(-1));
+            this.rightButton.onClick.AddListener(() => ChangeLoadingImage(1));
+            // FlickTrigger gives 1 for a flick to the left, which is a left swipe (negative move) here
+            this.flickTrigger.FlickAction = move => ChangeLoadingImage(-move);
         }
 
         /// <summary>

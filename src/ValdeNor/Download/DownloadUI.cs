@@ -125,7 +125,15 @@ namespace ValdeNor.Download
             this.nextButton.gameObject.SetActive(true);
         }
 
-        public IObservable<HomeNewsList> ShowNews()
+        /// <summary>
+        /// Clicks of the next button; ClearNextButtnOnClickEvent drops the earlier subscribers.
+        /// </summary>
+        public System.IObservable<Unit> NextButtonOnClick()
+        {
+            return this.nextButton.OnClickAsObservable();
+        }
+
+        public System.IObservable<HomeNewsList> ShowNews()
         {
             HomeNewsList HomeNewsList = new HomeNewsList();
             // The popup is made only when the caller subscribes and a response arrives. Each

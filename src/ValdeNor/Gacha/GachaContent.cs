@@ -441,7 +441,7 @@ namespace ValdeNor.Gacha
             var request = new GachaRate(gachaID);
             request.OnRequestAsObservable<GachaRate>().Subscribe(nwData =>
             {
-                var popupAnimator = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(gachaRatePopupPrefab);
+                var popupAnimator = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(gachaRatePopupPrefab);
                 var popup = popupAnimator.Popup as GachaRatePopup;
 
                 popup
@@ -464,7 +464,7 @@ namespace ValdeNor.Gacha
         /// </summary>
         private void OnTapCardInfo(Unit _)
         {
-            var popupAnimator = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(gachaCardDetailsPopupPrefab);
+            var popupAnimator = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(gachaCardDetailsPopupPrefab);
             var popup = popupAnimator.Popup as GachaCardDetailsPopup;
 
             popup
@@ -478,6 +478,44 @@ namespace ValdeNor.Gacha
                 Destroy(popupAnimator.gameObject);
             }
             ).AddTo(this);
+        }
+
+        /// <summary>
+        /// Slides in from the side the change comes from (left when isLeft) while fading in; taps
+        /// are blocked until it ends. A running fade on this content is cut short.
+        /// </summary>
+        public void FadeIn(bool isLeft)
+        {
+            if (rectTransform == null)
+                rectTransform = GetComponent<RectTransform>();
+            if (sequence != null)
+                sequence.Kill();
+
+            gameObject.SetActive(true);
+            tapPreventionObj.SetActive(true);
+            rectTransform.anchoredPosition = new Vector2(isLeft ? -fadeLength : fadeLength, rectTransform.anchoredPosition.y);
+            canvasGroup.alpha = 0f;
+            sequence = DOTween.Sequence()
+                .Append(rectTransform.DOAnchorPosX(0f, duration))
+                .Join(canvasGroup.DOFade(1f, duration))
+                .OnComplete(CallTapPreventionObject);
+        }
+
+        /// <summary>
+        /// Slides out toward the other side (right when isLeft) while fading out, then hides.
+        /// </summary>
+        public void FadeOut(bool isLeft)
+        {
+            if (rectTransform == null)
+                rectTransform = GetComponent<RectTransform>();
+            if (sequence != null)
+                sequence.Kill();
+
+            tapPreventionObj.SetActive(true);
+            sequence = DOTween.Sequence()
+                .Append(rectTransform.DOAnchorPosX(isLeft ? fadeLength : -fadeLength, duration))
+                .Join(canvasGroup.DOFade(0f, duration))
+                .OnComplete(CallCloseGachaHistoryController);
         }
 
         private void CallTapPreventionObject()

@@ -28,15 +28,15 @@ namespace ValdeNor.Gacha
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < data.CardList.Length; i++)
             {
-                if (data.CardList[i].CardType == (int)GachaCardType.NewCard)
+                if (data.CardList[i].CardType == (int)Card.CardType.New)
                 {
                     sb.Append(string.Format(LocalizeTextManager.GetText(TextType.GachaHistory.NewCard), data.CardList[i].Rarity, data.CardList[i].CardName));
                 }
-                else if (data.CardList[i].CardType == (int)GachaCardType.UpdateCard)
+                else if (data.CardList[i].CardType == (int)Card.CardType.Limit)
                 {
                     sb.Append(string.Format(LocalizeTextManager.GetText(TextType.GachaHistory.LimitUpCard), data.CardList[i].Rarity, data.CardList[i].CardName, data.CardList[i].LimitBreakCount));
                 }
-                else if (data.CardList[i].CardType == (int)GachaCardType.LimitOverCard)
+                else if (data.CardList[i].CardType == (int)Card.CardType.LimitOver)
                 {
                     sb.Append(string.Format(LocalizeTextManager.GetText(TextType.GachaHistory.LimitOverCard), data.CardList[i].Rarity, data.CardList[i].CardName));
                 }

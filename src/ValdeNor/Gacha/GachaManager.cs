@@ -4,7 +4,6 @@
 * @date   2019/1/22
 */
 
-using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using Game.Require;
 using VELBEVEX;
@@ -71,7 +70,7 @@ namespace ValdeNor.Gacha
 		/// ガチャの状態が変更された時に呼ばれるオブザーバブル型
 		/// </summary>
 		/// <returns>ガチャの状態が変更された時のオブザーバブル型</returns>
-		public UniRx.IObservable<GachaStateType> GachaStateAsObservable()
+		public IObservable<GachaStateType> GachaStateAsObservable()
 		{
 			return this.gachaStateObservaber.AsObservable();
 		}
@@ -105,7 +104,7 @@ namespace ValdeNor.Gacha
 				(
 					type =>
 					{
-						if (type == UI.GachaConfirmType.OK)
+						if (type == UI.GachaConfirmType.PlayGacha)
 						{
 							var request = new VELBEVEX.Network.GachaPlay(this.gachaInfoData.GachaID, (int)this.gachaInfoData.GachaCountType, (int)this.gachaInfoData.CostType);
 							request.OnRequestAsObservable<VELBEVEX.Network.GachaPlay>()
@@ -128,7 +127,7 @@ namespace ValdeNor.Gacha
 						}
 						else if (type == UI.GachaConfirmType.PurchaseStar)
 						{
-							DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.Shop);
+							DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.Shop, null);
 						}
 					},
 					() =>
@@ -216,7 +215,7 @@ namespace ValdeNor.Gacha
 				(
 					type =>
 					{
-						if (type == UI.GachaConfirmType.OK)
+						if (type == UI.GachaConfirmType.PlayGacha)
 						{
 							var request = new VELBEVEX.Network.TutorialGacha();
 							request.OnRequestAsObservable<VELBEVEX.Network.TutorialGacha>()
@@ -274,7 +273,7 @@ namespace ValdeNor.Gacha
 			DontDestroy<SceneManage.SceneLoader>.Instance.ChangeScene(
 				SceneManage.Scene.Scenes.Menu,
 				null,
-				SceneManage.Scene.Scenes.GachaResult);
+				new[] { SceneManage.Scene.Scenes.GachaResult });
 		}
 
 		/// <summary>
@@ -336,15 +335,15 @@ namespace ValdeNor.Gacha
 			{
 				// 天井状態 空き時間経過表示演出
 				case GachaStateType.Top:
-					DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.Gacha);
+					DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.Gacha, null);
 					break;
 				// 演出
 				case GachaStateType.Production:
-					DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.GachaProduction);
+					DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.GachaProduction, null);
 					break;
 				// 結果
 				case GachaStateType.Result:
-					DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.GachaResult);
+					DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.GachaResult, null);
 					break;
 			}
 		}

@@ -9,6 +9,10 @@ namespace ValdeNor.Gacha
 		Limit,
 		Birthday,
 		PaidOnly,
-		Point
+		Point,
+		/// <summary>超ガチャ: shares the Limit prefab but has no duration</summary>
+		SuperFesCharacter,
+		/// <summary>常設 (the first tab, named GachaTypeDefault)</summary>
+		Default = Permanent
 	}
 }

@@ -2,7 +2,6 @@ using CommonEnums;
 using VELBEVEX.Network;
 using ValdeNor.Card;
 using ValdeNor.Dialog;
-using ValdeNor.Localize;
 using SceneManage.Scene;
 using UniRx;
 using UnityEngine;

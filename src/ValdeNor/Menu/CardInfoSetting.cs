@@ -1,4 +1,3 @@
-using HCA_NetWork;
 using VELBEVEX.Network;
 using ValdeNor.Card;
 using UnityEngine;

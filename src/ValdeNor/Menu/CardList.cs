@@ -1,4 +1,3 @@
-using Cysharp.Threading.Tasks;
 using CommonEnums;
 using ValdeNor.Card;
 using ValdeNor.Team;
@@ -11,16 +10,8 @@ using UnityEngine.UI;
 using UniRx;
 using SceneManage.Scene;
 using UnityEngine.EventSystems;
-using ValdeNor.Menu.Background;
 using VELBEVEX.Network;
-using ValdeNor.Play;
-using ValdeNor.StoryDirector;
 using CRI.Adx2;
-using Game.Battle;
-using ValdeNor.Battle;
-using ValdeNor.MessageWindow;
-using ValdeNor.Content.Event;
-using ValdeNor.Enums;
 using ValdeNor.LocalizeText;
 using ValdeNor.SaveData;
 

@@ -2,7 +2,6 @@ using CommonEnums;
 using UniRx;
 using UnityEngine;
 using SceneManage.Scene;
-using VELBEVEX.EventHandler;
 
 namespace ValdeNor.Menu
 {

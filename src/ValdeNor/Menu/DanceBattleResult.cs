@@ -7,6 +7,7 @@ using ValdeNor;
 using ValdeNor.Card;
 using ValdeNor.Character;
 using ValdeNor.DanceBattle;
+using Note = ValdeNor.DanceBattle.Note;
 using ValdeNor.LocalizeText;
 using ValdeNor.Menu;
 using ValdeNor.Scenario;
@@ -234,8 +235,8 @@ namespace ValdeNor.Menu
                         actionId = "adv100003";
                         faceId = 4;
                     }
-                    scenario3d.PoseChara((CharaId)characterId, actionId).Subscribe();
-                    scenario3d.ChangeFace((CharaId)characterId, faceId).Subscribe();
+                    scenario3d.PoseChara((CharaId)characterId, actionId, 0, 0).Subscribe();
+                    scenario3d.ChangeFace((CharaId)characterId, faceId, 0, 0).Subscribe();
 
                 });
         }

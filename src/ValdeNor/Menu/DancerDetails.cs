@@ -213,14 +213,14 @@ namespace ValdeNor.Menu
         {
             scenario3d.PoseChara((Scenario.CharaId)characterID, "adv100001", 0.5f, 0f, DG.Tweening.Ease.InOutCubic).Subscribe();
             scenario3d.ChangeFace((Scenario.CharaId)characterID, 1, 0.5f, 0f).Subscribe();
-            scenario3d.LookAt((Scenario.CharaId)characterID, LookAtTarget.Front, 10f, 0f).Subscribe();
+            scenario3d.LookAt((Scenario.CharaId)characterID, LookAtTarget.Front, 10f, 0f, false).Subscribe();
         }
 
         /// <summary>
         /// Init completes only after the actor animations load and the character is placed, so
         /// initEndEvent waits on both.
         /// </summary>
-        protected override void Init(Action initEndEvent)
+        public override void Init(Action initEndEvent)
         {
             profileToggle.actionOnToggle += isOn =>
             {

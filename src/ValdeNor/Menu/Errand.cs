@@ -251,9 +251,9 @@ namespace ValdeNor.Menu
             LoadCueSheet(new[] { "VOICE_PART", "VOICE_DANCE" }, status =>
             {
                 //事前に読んだ分のシートが全部ロード完了しているならフラグをtrueに
-                if (status == CRI.Adx2.SoundLoader.ErrorStatus.Success)
+                if (status == CRI.Adx2.SoundLoader.ErrorStatus.None)
                 {
-                    // The flag is set only on Success. On any other status it stays false and
+                    // The flag is set only on None. On any other status it stays false and
                     // PlayCharaVoice skips every voice without raising an error.
                     isCueLoaded = true;
                 }
@@ -549,7 +549,7 @@ namespace ValdeNor.Menu
             yield return new WaitForSeconds(2.5f);
 
             //画面切り替え
-            ChangeChildScene(Scene.Scenes.Home);
+            ChangeChildScene(SceneManage.Scene.Scenes.Home);
         }
 
         /// <summary>

@@ -96,6 +96,14 @@ namespace ValdeNor.Menu
             SetKariData();
         }
 
+        /// <summary>
+        /// 交換ボタンの登録
+        /// </summary>
+        private void SetUIs()
+        {
+            exchangeButton.OnClickAsObservable().Subscribe(OnClickExchangeButton).AddTo(this);
+        }
+
         private void SetEventExchangeData(Action initEndEvent = null)
         {
         }

@@ -8,7 +8,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using ValdeNor.Item;
-using ValdeNor.User.RecoveryStamina;
 
 using ValdeNor.UI;
 
@@ -51,7 +50,7 @@ namespace ValdeNor.Menu
         /// </summary>
         void SetEventMissionData()
         {
-            if (SceneData is not null && SceneData is EventSceneData eventSceneData)
+            if (SceneData != null && SceneData is EventSceneData eventSceneData)
             {
                 eventId = eventSceneData.EventId;
             }

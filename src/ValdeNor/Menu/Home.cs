@@ -9,9 +9,6 @@ using VELBEVEX;
 using VELBEVEX.AssetBundle;
 using VELBEVEX.Network;
 using VELBEVEX.Network.CommonNews;
-using LH.UI.Accordion;
-using ValdeNor.Encode;
-using ValdeNor.Error;
 using ValdeNor.Item;
 using ValdeNor.LocalizeText;
 using ValdeNor.Scenario;
@@ -22,7 +19,6 @@ using ValdeNor.Card;
 using ValdeNor.Tutorial;
 using SceneManage.Scene;
 using UniRx;
-using UniRx.Async;
 using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -556,7 +552,7 @@ namespace ValdeNor.Menu
                 var fileName = string.Format(scenarioVoiceDataFormat, charaID.GetHashCode(), voiceID);
                 nameCharacterText.text = charaID.ToString();
                 
-                // IsScenarioPlayback is cleared only on a Success result. Any other result leaves
+                // IsScenarioPlayback is cleared only on a Finsished result. Any other result leaves
                 // it true.
                 IsScenarioPlayback = true;
                 scenarioPlayer.Initialize (fileName, voiceCueSheetNames: new[]{ "VOICE_MENU" }).ContinueWith(_ =>
@@ -566,7 +562,7 @@ namespace ValdeNor.Menu
                 {
                     switch (result.ResultType)
                     {
-                        case ScenarioPlayerResult.Type.Success:
+                        case ScenarioPlayerResult.Type.Finsished:
                             IsScenarioPlayback = false;
                             break;
                     }
@@ -802,9 +798,7 @@ namespace ValdeNor.Menu
 
         private void SetEventStatus()
         {
-            //イベントステータス設定
-            eventId = 0;
-
+            //イベントステータス設定（eventIdはRequestHomeIndexで取得済み）
             eventButton.gameObject.SetActive(eventId != 0);
 
             //eventが開催中 AND bundle及びAssetDataのロードが成功したらSpriteをセット

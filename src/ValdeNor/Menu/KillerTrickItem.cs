@@ -1,5 +1,4 @@
 using ValdeNor.Character;
-using ValdeNor.Live;
 using System;
 using UniRx;
 using UnityEngine;

@@ -1,6 +1,6 @@
 namespace ValdeNor.Menu
 {
-    using Common;
+    using ValdeNor.Common;
     using VELBEVEX;
     using VELBEVEX.AssetBundle;
     using VELBEVEX.Excel;

@@ -511,7 +511,8 @@ namespace ValdeNor.Menu
                                                         , new UserCardList(data.SelectDancerList)
                                                         , new RivalTeamData(data.RivalTeamInfo)
                                                         , teamSelectData.AutoPlay
-                                                        , new AutoPlayInfo(data.AutoPlayInfo));
+                                                        , new AutoPlayInfo(data.AutoPlayInfo)
+                                                        , SceneManage.Scene.Scenes.MusicSelect);
                 }
 
                 vsAnim.Set(TeamManager.Instance.CurrentTeam.DancerDataList.ToArray(), data.RivalTeamInfo.DancerList, worksList[selectItemIndex].FieldId, worksList[selectItemIndex].LocationName, worksList[selectItemIndex].MusicName, () =>
@@ -603,7 +604,7 @@ namespace ValdeNor.Menu
             {
                 if (!isChange)
                 {
-                    ChangeScene(SceneManage.Scene.Scenes.DanceBattle, worksData: worksData);
+                    ChangeScene(SceneManage.Scene.Scenes.DanceBattle, sceneData: worksData);
                     isChange = true;
                 }
             });
@@ -615,7 +616,7 @@ namespace ValdeNor.Menu
                  {
                      if (!isChange)
                      {
-                         ChangeScene(SceneManage.Scene.Scenes.DanceBattle, worksData: worksData);
+                         ChangeScene(SceneManage.Scene.Scenes.DanceBattle, sceneData: worksData);
                          isChange = true;
                      }
                  }).AddTo(this);
@@ -760,7 +761,7 @@ namespace ValdeNor.Menu
                             // created so WorksSelectData can be built.
                             if (teamSelectData == null)
                             {
-                                teamSelectData = new TeamSelectData(null);
+                                teamSelectData = new TeamSelectData(null, false, SceneManage.Scene.Scenes.MusicSelect);
                             }
 
                             transitData = new WorksSelectData(teamSelectData
@@ -776,7 +777,8 @@ namespace ValdeNor.Menu
                                                                 , new UserCardList(data.SelectDancerList)
                                                                 , new RivalTeamData(data.RivalTeamInfo)
                                                                 , teamSelectData.AutoPlay
-                                                                , new AutoPlayInfo(data.AutoPlayInfo));
+                                                                , new AutoPlayInfo(data.AutoPlayInfo)
+                                                                , SceneManage.Scene.Scenes.MusicSelect);
                             
                             // Here the rival dancers come from the built transit data, not the raw
                             // response.

@@ -30,7 +30,7 @@ namespace ValdeNor.Menu
             {
                 // Only the four listed events are handled; any other value of sideMenuEvent makes
                 // the entry do nothing.
-                if (sideMenuEvent == PopupSideMenuEvent.Renaming)
+                if (sideMenuEvent == PopupSideMenuEvent.Rename)
                 {
                     Rename();
                 }

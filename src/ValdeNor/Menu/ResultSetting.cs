@@ -1,5 +1,6 @@
 using CRI.Adx2;
 using ValdeNor.DanceBattle;
+using Note = ValdeNor.DanceBattle.Note;
 using ValdeNor.Item;
 using ValdeNor.SoulLink;
 using ValdeNor.UI;

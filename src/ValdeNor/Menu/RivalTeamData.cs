@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using VELBEVEX.Network.Common;
-using VELBEVEX.Network.DancePlay.ResponseBody.BasicData;
+using static VELBEVEX.Network.DancePlay.ResponseBody.BasicData;
 
 namespace ValdeNor.Menu
 {

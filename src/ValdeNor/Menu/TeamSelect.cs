@@ -9,11 +9,12 @@ using ValdeNor.UI;
 using DG.Tweening;
 using ValdeNor.Team;
 using ValdeNor.Card;
-using ValdeNor.GameSystem;
 using UniRx;
 
 using VELBEVEX.Network;
 using VELBEVEX.Network.Common;
+using ItemData = ValdeNor.Item.ItemData;
+using CardData = ValdeNor.Card.CardData;
 
 using SceneManage.Scene;
 using CRI.Adx2;
@@ -297,9 +298,9 @@ namespace ValdeNor.Menu
         /// 初期化
         /// </summary>
         /// <param name="initEndEvent"></param>
-        public new void Init(Action initEndEvent)
+        public override void Init(Action initEndEvent)
         {
-            TeamSelectData prevData = currentPrevSceneData as TeamSelectData;
+            TeamSelectData prevData = SceneData as TeamSelectData;
             NetworkManager nMan = NetworkManager.Instance;
 
             if (nMan.DanceItemInfo == null)

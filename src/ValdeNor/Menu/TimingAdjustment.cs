@@ -235,6 +235,16 @@ namespace ValdeNor.Menu
         }
 
         /// <summary>
+        /// ノートレーン設定を読み込んで渡す
+        /// </summary>
+        private void RequireLoadedAsset(string assetPath, Action<NoteLaneSettingList> loaded)
+        {
+            AssetLoader.LoadAsObservable<NoteLaneSettingList>(assetPath)
+                .Subscribe(loaded)
+                .AddTo(this.gameObject);
+        }
+
+        /// <summary>
         /// 曲を再生
         /// </summary>
         private void Play()

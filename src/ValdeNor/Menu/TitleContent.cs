@@ -65,6 +65,14 @@ namespace ValdeNor.Menu
         }
 
         /// <summary>
+        /// タイトルボタン押下の通知
+        /// </summary>
+        public System.IObservable<Unit> TitleButtonOnClick()
+        {
+            return titleButton.OnClickAsObservable();
+        }
+
+        /// <summary>
         /// タイトル画像の表示
         /// </summary>
         private void LoadTitleImage()

@@ -1,7 +1,6 @@
 using VELBEVEX.Network;
 using UnityEngine;
 using UniRx;
-using ValdeNor.Event;
 using SceneManage;
 using Game.Require;
 using Scenes = SceneManage.Scene.Scenes;
@@ -38,7 +37,7 @@ namespace ValdeNor.Menu
                             {
                                 // Uses ChangeScene, not ChangeChildScenes, unlike the other
                                 // targets.
-                                DontDestroy<SceneLoader>.Instance.ChangeScene(Scenes.Title, null);
+                                DontDestroy<SceneLoader>.Instance.ChangeScene(Scenes.Title, null, null);
                                 
                             }
                         })
@@ -47,7 +46,7 @@ namespace ValdeNor.Menu
                 else if (sceneType != Scenes.None)
                 {
                     DontDestroy<SceneLoader>.Instance
-                            .ChangeChildScenes(sceneType);
+                            .ChangeChildScenes(sceneType, null, true);
                 }
             };
 

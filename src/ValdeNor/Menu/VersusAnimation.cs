@@ -2,7 +2,6 @@ using CRI.Adx2;
 using VELBEVEX;
 using VELBEVEX.Network.Common;
 using ValdeNor.Card;
-using RSG;
 using System;
 using UniRx;
 using UniRx.Triggers;
@@ -32,7 +31,7 @@ namespace ValdeNor.Menu
         private string playerVoice = string.Empty;
         private string rivalVoice = string.Empty;
 
-        public void Set (ValdeNor.Team.DancerData[] playerTeamData, RivalTeamData.DancerData[] rivalTeamData, int locationID, string locationName, string worksName, Action finished)
+        public void Set (ValdeNor.Team.DancerData[] playerTeamData, VELBEVEX.Network.Common.RivalTeamData.DancerData[] rivalTeamData, int locationID, string locationName, string worksName, Action finished)
         {
             // The state hash is computed here, so Active must run only after Set; until then it
             // stays -1 and matches no state.

@@ -1,7 +1,6 @@
 using ValdeNor.UI;
 using ValdeNor.Manager;
-using ValdeNor.Network;
-using VELBEVEX.Network.DancePlay.ResponseBody.BasicData;
+using static VELBEVEX.Network.DancePlay.ResponseBody.BasicData;
 using UnityEngine;
 
 namespace ValdeNor.Menu

@@ -1,9 +1,7 @@
-using RSG;
 using VELBEVEX;
 using VELBEVEX.AssetBundle;
 using ValdeNor.Item;
 using ValdeNor.Manager;
-using ValdeNor.Utility;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

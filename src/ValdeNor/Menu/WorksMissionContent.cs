@@ -1,6 +1,5 @@
-using RSG;
 using VELBEVEX;
-using VELBEVEX.Network.CommonMission;
+using static VELBEVEX.Network.CommonMission;
 using ValdeNor.Item;
 using UnityEngine;
 using UnityEngine.UI;

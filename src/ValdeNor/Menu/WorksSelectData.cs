@@ -1,4 +1,4 @@
-using VELBEVEX.Network.DancePlay.ResponseBody.BasicData;
+using static VELBEVEX.Network.DancePlay.ResponseBody.BasicData;
 using ValdeNor.DanceBattle;
 using ValdeNor.Team;
 using VELBEVEX.Network.Common;

@@ -1,6 +1,6 @@
 using Game.Require;
 using VELBEVEX.Network;
-using VELBEVEX.Network.CommonMission;
+using static VELBEVEX.Network.CommonMission;
 using ValdeNor.LocalizeText;
 using ValdeNor.Menu;
 using ValdeNor.UI;

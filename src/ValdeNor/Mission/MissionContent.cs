@@ -1,4 +1,4 @@
-using VELBEVEX.Network.CommonMission;
+using static VELBEVEX.Network.CommonMission;
 using ValdeNor.Item;
 using ValdeNor.LocalizeText;
 using System;

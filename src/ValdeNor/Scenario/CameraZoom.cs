@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UniRx;
 using DG.Tweening;
@@ -13,13 +14,13 @@ namespace ValdeNor.Scenario
         /// カメラを寄せて行って表示するキャラクター
         /// </summary>
         [SerializeField]
-        public CameraTarget charaId = CameraTarget.YUME;
+        public CameraTarget charaId = CameraTarget.None;
 
         /// <summary>
         /// カメラを寄せて行って表示するキャラクター
         /// </summary>
         [SerializeField]
-        public CameraTarget charaId2 = CameraTarget.YUME;
+        public CameraTarget charaId2 = CameraTarget.None;
 
         /// <summary>
         /// カメラの移動時間

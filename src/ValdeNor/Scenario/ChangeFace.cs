@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UniRx;
 using DG.Tweening;
@@ -13,7 +14,7 @@ namespace ValdeNor.Scenario
         /// 表示するキャラクター
         /// </summary>
         [SerializeField]
-        public CharaId charaId = CharaId.YUME;
+        public CharaId charaId = CharaId.None;
 
         /// <summary>
         /// 開始までの遅延時間
@@ -58,7 +59,7 @@ namespace ValdeNor.Scenario
         /// <returns>同じキー同士であれば同じコマンド</returns>
         public override string MakeKey()
         {
-            // One key per command ID and character, e.g. "<commandId>-YUME". Face changes for
+            // One key per command ID and character, e.g. "<commandId>-ソラ". Face changes for
             // different characters get different keys.
             return this.commandId.ToString() + "-" + this.charaId.ToString();
         }

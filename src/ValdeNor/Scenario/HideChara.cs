@@ -14,7 +14,7 @@ namespace ValdeNor.Scenario
         /// 非表示にするキャラクター
         /// </summary>
         [SerializeField]
-        public CharaId charaId = CharaId.YUME;
+        public CharaId charaId = CharaId.None;
 
         public CharaId CharaId
         {
@@ -27,7 +27,7 @@ namespace ValdeNor.Scenario
         /// </summary>
         /// <param name="player">コマンドを実行する対象となるシナリオプレイヤー</param>
         /// <returns>コマンドの実行が終了する実行ストリーム</returns>
-        public override IObservable<Unit> Execute(ScenarioPlayer player)
+        public override System.IObservable<Unit> Execute(ScenarioPlayer player)
         {
             // The hide is synchronous; the stream completes at once.
             player.HideChara(charaId);
@@ -40,7 +40,7 @@ namespace ValdeNor.Scenario
         /// <returns>同じキー同士であれば同じコマンド</returns>
         public override string MakeKey()
         {
-            // Key per command ID and character, e.g. "<commandId>-YUME". Hiding different
+            // Key per command ID and character, e.g. "<commandId>-ソラ". Hiding different
             // characters gives different keys.
             return this.commandId.ToString() + "-" + this.charaId.ToString();
         }

@@ -15,7 +15,7 @@ namespace ValdeNor.Scenario
         /// </summary>
         /// <param name="player">コマンドを実行する対象となるシナリオプレイヤー</param>
         /// <returns>コマンドの実行が終了する実行ストリーム</returns>
-        public override IObservable<Unit> Execute(ScenarioPlayer player)
+        public override System.IObservable<Unit> Execute(ScenarioPlayer player)
         {
             // Hides synchronously and completes immediately.
             player.HideWindow();

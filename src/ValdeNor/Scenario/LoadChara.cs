@@ -14,7 +14,7 @@ namespace ValdeNor.Scenario
         /// 読み込むキャラクター
         /// </summary>
         [SerializeField]
-        public CharaId charaId = CharaId.YUME;
+        public CharaId charaId = CharaId.None;
 
         public CharaId CharaId
         {
@@ -27,7 +27,7 @@ namespace ValdeNor.Scenario
         /// </summary>
         /// <param name="player">コマンドを実行する対象となるシナリオプレイヤー</param>
         /// <returns>コマンドの実行が終了する実行ストリーム</returns>
-        public override IObservable<Unit> Execute(ScenarioPlayer player)
+        public override System.IObservable<Unit> Execute(ScenarioPlayer player)
         {
             // Starts the load and completes at once. Later commands do not wait for the character
             // to finish loading.

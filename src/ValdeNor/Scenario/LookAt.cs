@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UniRx;
 using DG.Tweening;
@@ -14,13 +15,13 @@ namespace ValdeNor.Scenario
         /// 視線を向かせるキャラクター
         /// </summary>
         [SerializeField]
-        public CharaId charaId = CharaId.YUME;
+        public CharaId charaId = CharaId.None;
 
         /// <summary>
         /// 視線を向ける対象
         /// </summary>
         [SerializeField]
-        public LookAtTarget target = LookAtTarget.Center;
+        public LookAtTarget target = LookAtTarget.Front;
 
         /// <summary>
         /// 開始までの遅延時間

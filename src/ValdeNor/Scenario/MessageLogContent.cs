@@ -22,5 +22,22 @@ namespace ValdeNor.Scenario
         {
 
         }
+
+        /// <summary>
+        /// ログ1件を表示する。再生ボタンは showVoice でボイスのある行だけ
+        /// </summary>
+        public void Set(MessageLogData log, bool showVoice)
+        {
+            charaNameText.text = log.CharaName;
+            messageText.text = log.Message;
+            bool hasVoice = showVoice && !string.IsNullOrEmpty(log.VoiceLabel);
+            cvButton.gameObject.SetActive(hasVoice);
+            if (hasVoice)
+            {
+                cvButton.OnClickAsObservable()
+                    .Subscribe(_ => SoundManager.PlayVoice(log.VoiceLabel))
+                    .AddTo(this);
+            }
+        }
     }
 }

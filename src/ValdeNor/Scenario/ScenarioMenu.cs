@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Game.Manager;
 using Game.Require;
 using Game.TapEventTrigger;
 using UnityEngine;

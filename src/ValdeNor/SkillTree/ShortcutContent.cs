@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using UniRx;
 
 namespace ValdeNor.SkillTree
 {
@@ -40,6 +41,14 @@ namespace ValdeNor.SkillTree
                 }
             }
             countText.text = string.Format("{0}/{1}", openCount, panelIDList.Count);
+        }
+
+        /// <summary>
+        /// ショートカットのクリック
+        /// </summary>
+        public System.IObservable<Unit> OnClick()
+        {
+            return nodeButton.OnClickAsObservable();
         }
 
         /// <summary>

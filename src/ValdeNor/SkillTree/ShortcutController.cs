@@ -101,13 +101,15 @@ namespace ValdeNor.SkillTree
 		/// </summary>
 		private bool IsShortcutType(RewardType rewardType)
 		{
-			return rewardType switch
+			switch (rewardType)
 			{
-				RewardType.Active => false, 
-				RewardType.Stylish => false, 
-				RewardType.Elegant => false, 
-				_ => true, 
-			};
+				case RewardType.Active:
+				case RewardType.Stylish:
+				case RewardType.Elegant:
+					return false;
+				default:
+					return true;
+			}
 		}
 
 		public void Open()

@@ -16,6 +16,7 @@ using ValdeNor.User;
 using CommonEnums;
 using CRI.Adx2;
 using ValdeNor.LocalizeText;
+using VELBEVEX.Network;
 
 namespace ValdeNor.SkillTree
 {

@@ -83,6 +83,12 @@ namespace ValdeNor.SkillTree
             PlaySpeciaPanelEffect();
         }
 
+        /// <summary>パネルのクリック</summary>
+        public System.IObservable<Unit> OnClick()
+        {
+            return nodeButton.OnClickAsObservable();
+        }
+
         public float GetAnchoredPositionX()
         {
             return rect.anchoredPosition.x;
@@ -165,7 +171,7 @@ namespace ValdeNor.SkillTree
             }
         }
 
-        public IObservable<Unit> PlayOpenEffectAsObservable()
+        public System.IObservable<Unit> PlayOpenEffectAsObservable()
         {
             // A new Subject each time, so each caller gets its own one-shot completion.
             effectResult = new Subject<Unit>();

@@ -232,7 +232,7 @@ namespace ValdeNor.SkillTree
                     // stock and passes here, with isChange marking the row as exchanged.
                     if (stardustDict[item.ItemID] <= item.ItemCount)
                     {
-                        if (item.ItemEffectType != (int)ItemEffectType.ChangeRainbow)
+                        if (item.ItemEffectType != (int)ItemEffectType.StardustMulti)
                         {
                             if (changeRainbowItemIDList.Contains(item.ItemID))
                             {
@@ -303,7 +303,7 @@ namespace ValdeNor.SkillTree
                 else if (item != null)
                 {
                     // スターチェンジ可能
-                    if (item.ItemEffectType != (int)ItemEffectType.ChangeRainbow && item.ItemCount < this.stardustDict[itemId])
+                    if (item.ItemEffectType != (int)ItemEffectType.StardustMulti && item.ItemCount < this.stardustDict[itemId])
                     {
                         // Null when no rainbow item shares this ItemEffectValue, and the next
                         // lines then use it without a check.
@@ -468,7 +468,7 @@ namespace ValdeNor.SkillTree
         {
             foreach (var item in itemList)
             {
-                if (item.ItemEffectType == (int)ItemEffectType.ChangeRainbow && itemData.ItemEffectValue == item.ItemEffectValue)
+                if (item.ItemEffectType == (int)ItemEffectType.StardustMulti && itemData.ItemEffectValue == item.ItemEffectValue)
                 {
                     return item;
                 }
@@ -519,17 +519,17 @@ namespace ValdeNor.SkillTree
             if (isUseStar &&UserMaster.UserData.StarSum < info.starValue)
             {
                 // スター不足時は不足確認メッセージ。
-                var popupAnimator = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(notEnoughConfirmationPopupPrefab);
+                var popupAnimator = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(notEnoughConfirmationPopupPrefab);
                 var popup = (UI.NotEnoughConfirmationPopup)popupAnimator.Popup;
 
-                popup.Init(info.starValue)
+                popup.Init(info.starValue, false)
                     .Open()
                     .Subscribe(
                         __ =>
                         {
                             SelectPanelsLineAction?.Invoke(false);
                             Close();
-                            Require.DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.Shop);
+                            Game.Require.DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.Shop, null);
                             result.OnCompleted();
                         } ,
                         () =>
@@ -542,7 +542,7 @@ namespace ValdeNor.SkillTree
             else
             {
                 // 解放アイテム確認メッセージ表示。
-                var popupAnimator = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(openItemConfirmationPopupPrefab);
+                var popupAnimator = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(openItemConfirmationPopupPrefab);
                 var popup = (UI.OpenItemConfirmationPopup)popupAnimator.Popup;
 
                 // The current need rows are passed to the confirmation popup, so it shows the same
@@ -550,7 +550,7 @@ namespace ValdeNor.SkillTree
                 popup.Initialize(starDustSetting.ItemContents,info.starValue, isUseStar, isUseRainbow)
                     .Open()
                     .Subscribe(
-                        _ =>
+                        __ =>
                         {
                             SelectPanelsLineAction?.Invoke(false);
                             Close();

@@ -128,6 +128,27 @@ namespace ValdeNor.SkillTree
             }
         }
         
+        /// <summary>
+        /// 指定パネルまでスクロール. The panel is brought to the middle of the view, clamped to
+        /// the content's ends; an unknown panel ID leaves the view where it is.
+        /// </summary>
+        /// <param name="panelID">パネルID</param>
+        public void SetTargetMoveContent(int panelID)
+        {
+            var node = System.Array.Find(skillTreeNodes, n => n.SkillTreeData.PanelID == panelID);
+            if (node == null) return;
+
+            float viewWidth = ((RectTransform)scrollRect.transform).rect.width;
+            float scrollWidth = contentRect.sizeDelta.x - viewWidth;
+            if (scrollWidth <= 0) return;
+
+            float target = Mathf.Clamp01((node.GetAnchoredPositionX() - viewWidth * 0.5f) / scrollWidth);
+            if (sequence != null) sequence.Kill();
+            sequence = DOTween.Sequence()
+                .Append(DOTween.To(() => scrollRect.horizontalNormalizedPosition, x => scrollRect.horizontalNormalizedPosition = x, target, duration))
+                .OnComplete(OnComplete);
+        }
+
         public void UpDateOpenType(int index, OpenType type)
         {
             skillTreeNodes[index].UpdateOpenType(type);

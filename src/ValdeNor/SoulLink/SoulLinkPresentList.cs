@@ -1,5 +1,4 @@
 using DG.Tweening;
-using ValdeNor.GameMain;
 using ValdeNor.Item;
 using ValdeNor.Menu;
 using ValdeNor.UI;

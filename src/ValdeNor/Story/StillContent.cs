@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using UniRx;
 
 namespace ValdeNor.Story
 {
@@ -25,6 +26,14 @@ namespace ValdeNor.Story
 		{
 			// Keeps the placeholder image invisible until a sprite finishes loading.
 			stillImage.color = Color.clear;
+		}
+
+		/// <summary>
+		/// 一枚絵ボタン押下の通知
+		/// </summary>
+		public System.IObservable<Unit> StillButtonOnClick()
+		{
+			return stillButton.OnClickAsObservable();
 		}
 
 		/// <summary>

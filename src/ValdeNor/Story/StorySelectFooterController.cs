@@ -109,9 +109,9 @@ namespace ValdeNor.Story
         private void InitToggles()
         {
             sortType = StoryManager.Instance.CardSortType;
-            // Maps the stored sort type to a toggle slot: None uses slot 0, any other value uses
+            // Maps the stored sort type to a toggle slot: All uses slot 0, any other value uses
             // its enum value minus 2 as the slot.
-            int cardSortTypeIndex = sortType == CardStorySortType.None ? 0 : (int)sortType - 2;
+            int cardSortTypeIndex = sortType == CardStorySortType.All ? 0 : (int)sortType - 2;
             // Turning the toggle on here runs the Start subscription, but sortType already equals
             // the tab, so no sort callback fires.
             cardToggles[cardSortTypeIndex].SetIsOn();

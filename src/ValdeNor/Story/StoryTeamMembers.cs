@@ -1,3 +1,4 @@
+using System;
 using Game.FlickTrigger;
 using UniRx;
 using UnityEngine;

@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using ValdeNor.Scenario;
-using ValdeNor.Scenario.Windows;
-using ValdeNor.Collection;
 using ValdeNor.LocalizeText;
 using ValdeNor.UI;
 using ValdeNor.User;
@@ -506,13 +504,13 @@ namespace ValdeNor.Story
         /// <param name="item"></param>
         /// <param name="selectID"></param>
         /// <returns></returns>
-        public IObservable<ConfirmStoryType> ConfirmStory(StoryItem item, int selectID)
+        public System.IObservable<ConfirmStoryType> ConfirmStory(StoryItem item, int selectID)
         {
             int userRank = UserMaster.UserData.Rank;
             bool isLock = item.OpenType == OpenType.Lock;
-            // Unlocked items confirm as Close, so the caller has to treat Close from an unlocked
-            // item as a normal dismissal and decide from the item state itself.
-            ConfirmStoryType confirmStoryType = isLock ? ConfirmStoryType.Lock : ConfirmStoryType.Close;
+            // Unlocked items confirm as Read; a locked item confirms as Lock unless a case below
+            // offers a way to unlock it (LockCard, LockEvent).
+            ConfirmStoryType confirmStoryType = isLock ? ConfirmStoryType.Lock : ConfirmStoryType.Read;
 
             // 戻り値のSubject
             Subject<ConfirmStoryType> result = new Subject<ConfirmStoryType>();

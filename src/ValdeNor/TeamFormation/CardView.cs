@@ -2,6 +2,7 @@ using ValdeNor.Card;
 using ValdeNor.SoulLink;
 using ValdeNor.Team;
 using System;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -15,6 +16,12 @@ namespace ValdeNor.TeamFormation
         private Text cardNameText;
         [SerializeField]
         private CardSetting cardSettingL;
+
+        /// <summary>イラスト変更ボタンのクリック</summary>
+        public IObservable<Unit> IllustButtonOnClick()
+        {
+            return changeIllustButton.OnClickAsObservable();
+        }
 
         public void SetCardView(DancerData data, Action<CardData> onClickCard)
         {

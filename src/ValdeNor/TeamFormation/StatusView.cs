@@ -28,6 +28,12 @@ namespace ValdeNor.TeamFormation
         [SerializeField] private Button changeCostumeButton;
         [SerializeField] private Text costumeNameText;
 
+        /// <summary>衣装変更ボタンのクリック</summary>
+        public IObservable<Unit> CostumeButtonOnClick()
+        {
+            return changeCostumeButton.OnClickAsObservable();
+        }
+
         public void SetStatusView(DancerData data, Action<CardData> onClickCard, Action<KillerTrick> onClickKillerTrick)
         {
             // キャラクター情報をカードマスターデータから取得

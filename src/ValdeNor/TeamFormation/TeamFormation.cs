@@ -8,7 +8,6 @@ using VELBEVEX.AssetBundle;
 using VELBEVEX.Network;
 using ValdeNor.Card;
 using ValdeNor.Character;
-using ValdeNor.Data;
 using ValdeNor.Menu;
 using ValdeNor.SoulLink;
 using ValdeNor.Team;
@@ -18,7 +17,6 @@ using SceneManage.Scene;
 using System;
 using System.Collections.Generic;
 using UniRx;
-using Unity.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -187,7 +185,7 @@ namespace ValdeNor.TeamFormation {
 		}
 
 		private void OnClickRecommend() {
-			PopupAnimatorCustom recommendPopup = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(recommendPopupPrefab);
+			PopupAnimatorCustom recommendPopup = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(recommendPopupPrefab);
 			RecommendPopup recommendController = recommendPopup.Popup as RecommendPopup;
 			recommendController.Open()
 				.Subscribe(recommendData => {
@@ -223,7 +221,7 @@ namespace ValdeNor.TeamFormation {
 							// The favourite ID is taken from the response, not from the local
 							// current ID.
 							TeamManager.Instance.SetFavoriteTeamID(nwData.ResponseData.TeamId);
-							PopupDialog dialog = Require.DontDestroy<PopupManager>.Instance.CreateDefaultDialog();
+							PopupDialog dialog = Game.Require.DontDestroy<PopupManager>.Instance.CreateDefaultDialog();
 
 							dialog.OpenYesNo(
 									LocalizeText.LocalizeTextManager.GetText(LocalizeText.TextType.UnitMake.FavoriteTeamTitle),
@@ -247,7 +245,7 @@ namespace ValdeNor.TeamFormation {
 		}
 
 		private void OnClickTeamName() {
-			PopupAnimatorCustom teamNamePopup = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(teamNamePopupPrefab);
+			PopupAnimatorCustom teamNamePopup = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(teamNamePopupPrefab);
 
 			TeamNamePopup popupController = teamNamePopup.Popup as TeamNamePopup;
 			popupController.Initialize().Open().Subscribe(x => {
@@ -268,7 +266,7 @@ namespace ValdeNor.TeamFormation {
 							// reopens the name popup so the player can retry; other errors are
 							// left to the network layer.
 							if (nex.ErrorLevel == ErrorLevel.Others && nex.ErrorCode == 1102) {
-								PopupDialog popup = Require.DontDestroy<PopupManager>.Instance.CreateDefaultDialog();
+								PopupDialog popup = Game.Require.DontDestroy<PopupManager>.Instance.CreateDefaultDialog();
 								popup.Open(string.Empty, nex.Message, LocalizeText.LocalizeTextManager.GetText(LocalizeText.TextType.Common.Close), true)
 									.Subscribe(_ => {
 										OnClickTeamName();
@@ -294,14 +292,14 @@ namespace ValdeNor.TeamFormation {
 			switch (controller.SelectDancerOnClick) {
 				case SelectDancerOnClick.Card:
 					CharacterManager.Instance.CardListCharaID = controller.CharaID;
-					CardListData data = new CardListData(CardListType.CardSelect, Scenes.CardList, Scenes.CardList);
+					CardListData data = new CardListData(CardListType.CardSelect, Scenes.CardList, new[] { Scenes.CardList });
 					ChangeChildScene(Scenes.CardList, data);
 					break;
 
 				case SelectDancerOnClick.KillerTrick:
 					DancerData dancer = TeamManager.Instance.CurrentTeam.DancerDataList[currentDancer];
 
-					PopupAnimatorCustom killerTrickPopup = Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(killerTrickListPopupPrefab);
+					PopupAnimatorCustom killerTrickPopup = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(killerTrickListPopupPrefab);
 					KillerTrickListPopup popupController = killerTrickPopup.Popup as KillerTrickListPopup;
 					popupController.Initialize(dancer.GetCharacterData()).Open().Subscribe(killerTrickID => {
 						// Choosing the move the dancer already has sends no request.
@@ -324,12 +322,12 @@ namespace ValdeNor.TeamFormation {
 					break;
 
 				case SelectDancerOnClick.Costume:
-					DressingRoomSceneData dressingRoomData = new DressingRoomSceneData(controller.CharaID, DressingRoomType.ChangeCostume, Scenes.DressingRoom, Scenes.DressingRoom);
+					DressingRoomSceneData dressingRoomData = new DressingRoomSceneData(controller.CharaID, DressingRoomType.ChangeCostume, Scenes.DressingRoom, new[] { Scenes.DressingRoom });
 					ChangeChildScene(Scenes.DressingRoom, dressingRoomData);
 					break;
 
 				case SelectDancerOnClick.Illust:
-					PopupDialog changeIllustDialog = Require.DontDestroy<PopupManager>.Instance.CreateDefaultDialog();
+					PopupDialog changeIllustDialog = Game.Require.DontDestroy<PopupManager>.Instance.CreateDefaultDialog();
 					changeIllustDialog.OpenYesNo(string.Empty, LocalizeText.LocalizeTextManager.GetText(LocalizeText.TextType.UnitMake.IllustChange), LocalizeText.LocalizeTextManager.GetText(LocalizeText.TextType.Common.OK), LocalizeText.LocalizeTextManager.GetText(LocalizeText.TextType.Common.Cancel), true)
 						.Subscribe(val => {
 							// 1 is the value OpenYesNo emits for the confirming button; any other
@@ -461,7 +459,7 @@ namespace ValdeNor.TeamFormation {
 				callBack(costumeSpriteDict[key]);
 				return;
 			}
-			AssetLoader.LoadAsObservable<Sprite>(AssetPath.CostumeIconL(charaID, costumeID), retryAction: (ex, retry, critical, ignore) => {
+			AssetLoader.LoadAsObservable<Sprite>(AssetPath.CostumeIconL(charaID, costumeID), retryHandlingEvent: (ex, retry, critical, ignore) => {
                     // Load errors are ignored instead of retried; the caller then gets null.
                     ignore();
                 })

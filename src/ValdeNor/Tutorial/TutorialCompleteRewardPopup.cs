@@ -12,7 +12,6 @@ using ValdeNor.Card;
 using ValdeNor.UI;
 using ValdeNor.User;
 using Game.Require;
-using Utils;
 using CommonEnums;
 
 namespace ValdeNor.Tutorial
@@ -21,7 +20,7 @@ namespace ValdeNor.Tutorial
 	/// Popup for picking one free card after the tutorial; it emits the server's reward through
 	/// result after closing.
 	/// </summary>
-	public class TutorialCompleteRewardPopup : PopupBaseCustom<RewardData>
+	public class TutorialCompleteRewardPopup : PopupBaseCustom<VELBEVEX.Network.Common.RewardData>
 	{
 		[SerializeField] private Text title;
 		[SerializeField] private Text description;
@@ -68,6 +67,26 @@ namespace ValdeNor.Tutorial
 		public bool IsReady => colums.Count(colum => colum.IsReady) == maxColum;
 
 		/*******************************
+		 * public Methods
+		 ******************************/
+		/// <summary>
+		/// Hands the rewards to the columns, rowNums cards each; a column without a full set stays
+		/// hidden and is not waited for.
+		/// </summary>
+		public void Init(TutorialCompRewardList.ResponseBody.BasicData.RewardData[] rewards)
+		{
+			maxColum = 0;
+			for ( var i = 0; i < colums.Length; i++ )
+			{
+				var columRewards = rewards.Skip(i * rowNums).Take(rowNums).ToArray();
+				colums[i].gameObject.SetActive(columRewards.Length == rowNums);
+				if ( columRewards.Length < rowNums ) continue;
+				colums[i].Init(columRewards, Selected);
+				maxColum++;
+			}
+		}
+
+		/*******************************
 		 * private Methods
 		 ******************************/
 		private bool isBusy = false;
@@ -100,7 +119,7 @@ namespace ValdeNor.Tutorial
 				gradeLabel.text = LocalizeTextManager.GetText(TextType.FirstCardSelect.Grade);
 				heightLabel.text = LocalizeTextManager.GetText(TextType.FirstCardSelect.Height);
 				birthdayLabel.text = LocalizeTextManager.GetText(TextType.FirstCardSelect.Birthday);
-				teamName.text = CommonEnums.CommonEnums.GetTeamName((TeamID)table.TeamID);
+				teamName.text = CommonEnums.CommonEnums.GetTeamName((CommonEnums.TeamID)table.TeamID);
 				grade.text = table.School;
 				height.text = table.Height;
 				birthday.text = table.Birthday;

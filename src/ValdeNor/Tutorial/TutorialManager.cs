@@ -32,6 +32,24 @@ namespace ValdeNor.Tutorial
 {
 	public partial class TutorialManager : DontDestroy<TutorialManager>
 	{
+		/// <summary>
+		/// Progress values written from outside the step script. FinishCompleteReward is reached
+		/// once the clear-reward card is taken; a start at this value resumes at "CardResult".
+		/// </summary>
+		public enum Type
+		{
+			FinishCompleteReward = 11,
+		}
+
+		/// <summary>
+		/// Progress values others wait for. GACHA_CONTENT is the last battle checkpoint
+		/// (_CheckPoint(9)), after which the battle hands over to the gacha.
+		/// </summary>
+		public enum TutorialProgress
+		{
+			GACHA_CONTENT = 9,
+		}
+
 		private readonly List<DanceTutorialStep> danceTutorialData = new List<DanceTutorialStep>();
 		private readonly Dictionary<string, int> labelDic = new Dictionary<string, int>();
 		private readonly Dictionary<string, TutorialUI> tutorialUIs = new Dictionary<string, TutorialUI>();
@@ -482,7 +500,7 @@ namespace ValdeNor.Tutorial
 		public void _Gacha()
 		{
 			DontDestroy<SceneManage.SceneLoader>.Instance.ChangeScene(SceneManage.Scene.Scenes.Menu, null,
-				SceneManage.Scene.Scenes.Gacha
+				new[] { SceneManage.Scene.Scenes.Gacha }
 			);
 		}
 
@@ -495,7 +513,7 @@ namespace ValdeNor.Tutorial
 				.AsUnitObservable();
 		}
 
-		void OnSceneLoaded(Scene nextScene, LoadSceneMode mode)
+		void OnSceneLoaded(UnityEngine.SceneManagement.Scene nextScene, LoadSceneMode mode)
 		{
 			if (nextScene.name == "DanceBattle")
 			{
@@ -730,6 +748,77 @@ namespace ValdeNor.Tutorial
 				});
 		}
 
+		/// <summary>
+		/// Shows the line stored under step.id in the tutorial scenario (name, text, voice) with
+		/// the character's portrait. Without button labels it ends on a tap of the caption; with
+		/// them it ends on OK or Cancel, and a chosen time of 0 or more first moves the dance
+		/// clock there and continues from the matching jump label.
+		/// </summary>
+		IObservable<Unit> CharacterMessageCore(CharaMessage step)
+		{
+			var result = new Subject<Unit>();
+			var param = scenarioData != null ? scenarioData.Find(step.id) : null;
+			var charaName = (param != null) && !param.GetArg(0).IsNullOrEmpty() ? param.GetArg(0) : ((CharaId)step.charaId).ToString();
+
+			view.ShowMessageArea();
+			view.ShowName(charaName);
+			view.ShowMessage(param != null ? param.GetArg(1) : string.Empty);
+			view.ShowChara(step.charaId, step.faceId).Subscribe().AddTo(this.gameObject);
+
+			if ((param != null) && !param.GetArg(2).IsNullOrEmpty())
+			{
+				SoundManager.PlayVoice(param.GetArg(2));
+			}
+
+			isMessagePlaying = true;
+			var captionPanel = view.captionPanel;
+			if (step.okLabel.IsNullOrEmpty() && step.cancelLabel.IsNullOrEmpty())
+			{
+				view.HideButtons();
+				SafeDispose(ref messageDisposer);
+				messageDisposer = captionPanel.button.OnClickAsObservable()
+					.First()
+					.Subscribe(_ => EndMessage(result, -1, null));
+			}
+			else
+			{
+				view.ShowButtons(step.okLabel, step.cancelLabel);
+				SafeDispose(ref okButtonDisposer);
+				SafeDispose(ref cancelButtonDiposer);
+				okButtonDisposer = captionPanel.okButton.OnClickAsObservable()
+					.First()
+					.Subscribe(_ => EndMessage(result, step.okTime, step.okJumpLabel));
+				cancelButtonDiposer = captionPanel.cancelButton.OnClickAsObservable()
+					.First()
+					.Subscribe(_ => EndMessage(result, step.cancelTime, step.cancelJumpLabel));
+			}
+
+			return result.AsObservable();
+		}
+
+		/// <summary>
+		/// Ends the current line. A jump moves the dance first, which cancels the running chain,
+		/// so the completion then reaches only a chain started by Next.
+		/// </summary>
+		void EndMessage(Subject<Unit> result, float time, string jumpLabel)
+		{
+			SafeDispose(ref messageDisposer);
+			SafeDispose(ref okButtonDisposer);
+			SafeDispose(ref cancelButtonDiposer);
+			isMessagePlaying = false;
+			view.HideButtons();
+
+			if ((time >= 0) && !jumpLabel.IsNullOrEmpty() && labelDic.ContainsKey(jumpLabel))
+			{
+				view.HideMessageArea();
+				view.HideMask();
+				SetTime(time, labelDic[jumpLabel]);
+			}
+
+			result.OnNext(Unit.Default);
+			result.OnCompleted();
+		}
+
 		public void SetTime(float time, int index)
 		{
 			var danceMain = DanceBattleUtility.DanceBattle;
@@ -944,7 +1033,7 @@ namespace ValdeNor.Tutorial
 			var ret = new Subject<Unit>();
 
 			// The download-started flag is saved before the download begins.
-			var tutorialSaveData = JsonSaveData<TutorialSaveData>.Load();
+			var tutorialSaveData = VELBEVEX.JsonSaveData<TutorialSaveData>.Load();
 			tutorialSaveData.IsDownloadStarted = true;
 			tutorialSaveData.Save();
 
@@ -968,7 +1057,7 @@ namespace ValdeNor.Tutorial
 			{
 				if (!SceneManage.Scene.SceneUtility.Exists(SceneManage.Scene.Scenes.Title))
 				{
-					DontDestroy<SceneManage.SceneLoader>.Instance.ChangeScene(SceneManage.Scene.Scenes.Title);
+					DontDestroy<SceneManage.SceneLoader>.Instance.ChangeScene(SceneManage.Scene.Scenes.Title, null, null);
 				}
 			});
 			return ret.AsObservable();
@@ -991,7 +1080,7 @@ namespace ValdeNor.Tutorial
 							}
 						}
 
-						DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.Home);
+						DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.Home, null);
 						view.HideMask();
 					},
 					ex =>

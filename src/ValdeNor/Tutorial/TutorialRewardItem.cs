@@ -21,6 +21,19 @@ namespace ValdeNor.Tutorial
 		private int rewardID;
 		private Sprite cardSpriteL;
 
+		/// <summary>
+		/// Shows one reward card; a tap reports its character ID, large sprite and names.
+		/// </summary>
+		public void Init(TutorialCompRewardList.ResponseBody.BasicData.RewardData reward, Sprite spriteS, Sprite spriteL, Action<int, Sprite, string, string> selected)
+		{
+			this.reward = reward;
+			rewardID = reward.CharacterId;
+			cardSpriteL = spriteL;
+			cardImage.sprite = spriteS;
+			dancerName.text = CommonEnums.CommonEnums.GetCharacterFullName((CharacterID)reward.CharacterId);
+			button.onClick.AddListener(() => OnSelected(selected));
+		}
+
 		private void OnSelected(Action<int, Sprite, string, string> selected)
 		{
 			if ( selected == null ) return;

@@ -1,8 +1,8 @@
 using Game.Require;
 using VELBEVEX;
 using VELBEVEX.Network.Common;
-using VELBEVEX.Network.TutorialGacha;
-using VELBEVEX.Network.UserInfo;
+using static VELBEVEX.Network.TutorialGacha;
+using static VELBEVEX.Network.UserInfo;
 using UnityEngine;
 using VELBEVEX.Network;
 

@@ -12,10 +12,8 @@ using System.Linq;
 using VELBEVEX.AssetBundle;
 using VELBEVEX.Excel;
 using VELBEVEX.Network;
-using VELBEVEX.Network.TutorialGacha;
-using Modules;
+using static VELBEVEX.Network.TutorialGacha;
 using ValdeNor.Common;
-using Cysharp.Threading.Tasks;
 
 namespace ValdeNor.Tutorial
 {

@@ -3,10 +3,7 @@ using UnityEngine.UI;
 
 namespace ValdeNor.UI
 {
-	using Model;
-	using Util;
 	using DG.Tweening;
-	using UI.AssetLoad;
 
 	/// <summary>
 	/// キャプションメッセージパネル

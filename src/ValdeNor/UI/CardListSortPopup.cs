@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UniRx;
 using VELBEVEX;
 using System;
-using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using CRI.Adx2;
 using ValdeNor.SaveData;

@@ -77,8 +77,8 @@ namespace ValdeNor.UI
             popAnim.Close().Subscribe(__ =>
             {
                 //コールバックでコルーチンに通知
-                OnCompletedActionHandler.OnNext(1);
-                OnCompletedActionHandler.OnCompleted();
+                bgp.OnNext(1);
+                bgp.OnCompleted();
             }).AddTo(this);
         }
     }

@@ -130,6 +130,19 @@ namespace ValdeNor.UI
 		}
 
 		/// <summary>
+		/// ポップアップの閉じるボタン、タブの切り替え、表示内容の設定を登録する
+		/// </summary>
+		private void SetUIs()
+		{
+			this.closeButton.OnClickAsObservable().Subscribe(OnClickCloseButton).AddTo(this);
+			// The tab turning on fires after the one turning off, so it decides popupState.
+			this.pointRewardCheckToggle.onValueChanged.AddListener(OnValuePointRewardCheck);
+			this.rankingRewardCheckToggle.onValueChanged.AddListener(OnValueRankingRewardCheckToggle);
+			this.rankingConfirmationToggle.onValueChanged.AddListener(OnValueRankingConfirmationToggle);
+			this.ObserveEveryValueChanged(GetPopupState).Subscribe(PopupSetting).AddTo(this);
+		}
+
+		/// <summary>
 		/// ポイント報酬チェック
 		/// </summary>
 		/// <param name="isOn">オンオフ</param>

@@ -124,14 +124,14 @@ namespace ValdeNor.UI
                     rewardData = new RewardData(nwData.ResponseData.MissionReward); 
 
                     // A MissionId of 0 is treated as having no follow-up mission, as is null.
-                    if (nwData.ResponseData.NextMission is not null && nwData.ResponseData.NextMission.MissionId != 0)
+                    if (nwData.ResponseData.NextMission != null && nwData.ResponseData.NextMission.MissionId != 0)
                     {
                         _missionDatas[0] = nwData.ResponseData.NextMission;
                     }
                 }, () => 
                 {
                     // ミッション発生のためのデータが残留しているなら、そのディメンションを作成
-                    if(_missionDatas[0] is not null && _missionDatas[0].MissionId != 0)
+                    if(_missionDatas[0] != null && _missionDatas[0].MissionId != 0)
                     {
                         eventMission.CreateMissionCell(_missionDatas);
                     }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using VELBEVEX.Network.EventPointRewardList.ResponseBody;
+using static VELBEVEX.Network.EventPointRewardList.ResponseBody;
 using UniRx;
 using System.Collections.Generic;
 using System;

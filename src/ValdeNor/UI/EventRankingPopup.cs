@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UniRx;
 using System;
 using System.Collections.Generic;
-using Common;
 
 namespace ValdeNor.UI
 {

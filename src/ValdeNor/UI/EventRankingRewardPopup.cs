@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using VELBEVEX.Network.EventRankingRewardList;
-using VELBEVEX.Network.EventRankingRewardList.ResponseBody;
+using static VELBEVEX.Network.EventRankingRewardList;
+using static VELBEVEX.Network.EventRankingRewardList.ResponseBody;
 using UniRx;
 using System.Collections.Generic;
 using System;

@@ -1,4 +1,4 @@
-using VELBEVEX.Network.GachaRate.ResponseBody;
+using static VELBEVEX.Network.GachaRate.ResponseBody;
 using UnityEngine;
 using UnityEngine.UI;
 

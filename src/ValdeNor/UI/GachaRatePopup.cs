@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using VELBEVEX.Network.GachaRate;
-using VELBEVEX.Network.GachaRate.ResponseBody;
+using static VELBEVEX.Network.GachaRate;
+using static VELBEVEX.Network.GachaRate.ResponseBody;
 using ValdeNor.Gacha;
 using ValdeNor.LocalizeText;
 using UniRx;

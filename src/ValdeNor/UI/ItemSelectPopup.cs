@@ -159,10 +159,10 @@ namespace ValdeNor.UI
             // subscribers can tell the two apart.
             Close().Subscribe(__ =>
             {
-                if (resultSubject != null)
+                if (bgp != null)
                 {
-                    resultSubject.OnNext(1);
-                    resultSubject.OnCompleted();
+                    bgp.OnNext(1);
+                    bgp.OnCompleted();
                 }
             }).AddTo(this);
         }
@@ -174,9 +174,9 @@ namespace ValdeNor.UI
             Cancel();
             popAnim.Close().Subscribe(__ =>
             {
-                if (resultSubject != null)
+                if (bgp != null)
                 {
-                    resultSubject.OnCompleted();
+                    bgp.OnCompleted();
                 }
             }).AddTo(this);
         }

@@ -1,10 +1,8 @@
 using CRI.Adx2;
-using CriWare;
 using Cysharp.Text;
 using DG.Tweening;
 using ValdeNor.Character;
 using ValdeNor.Menu;
-using ValdeNor.Telegram;
 using System.Collections.Generic;
 using UniRx;
 using UnityEngine;

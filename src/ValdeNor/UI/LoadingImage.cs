@@ -11,6 +11,21 @@ namespace ValdeNor.UI
         [SerializeField] private Image loadingImage;
         private RectTransform rectTransform;
         private Sequence sequence;
+        /// <summary>画像の表示位置 (スライドの基準)</summary>
+        private Vector2 basePosition;
+
+        private RectTransform RectTransform
+        {
+            get
+            {
+                if (rectTransform == null)
+                {
+                    rectTransform = loadingImage.rectTransform;
+                    basePosition = rectTransform.anchoredPosition;
+                }
+                return rectTransform;
+            }
+        }
 
         private void Awake()
         {
@@ -60,6 +75,46 @@ namespace ValdeNor.UI
                     {
                         //ここでは特になにもしない
                     }).AddTo(this);
+        }
+
+        /// <summary>
+        /// Slides the image in to its place from fadeLength beside it (from the right after a left
+        /// swipe, else from the left) while it fades in; it stays transparent while no sprite has
+        /// arrived.
+        /// </summary>
+        public void FadeIn(bool isLeftSwipe, float fadeLength, float duration)
+        {
+            var rect = RectTransform;
+            if (sequence != null)
+            {
+                sequence.Kill();
+            }
+
+            loadingImage.gameObject.SetActive(true);
+            rect.anchoredPosition = basePosition + new Vector2(isLeftSwipe ? fadeLength : -fadeLength, 0f);
+            loadingImage.color = new Color(1f, 1f, 1f, 0f);
+            sequence = DOTween.Sequence()
+                .Append(rect.DOAnchorPos(basePosition, duration))
+                .Join(loadingImage.DOFade(loadingImage.sprite != null ? 1f : 0f, duration));
+        }
+
+        /// <summary>
+        /// Slides the image fadeLength away from its place (to the left on a left swipe, else to the
+        /// right) while it fades out, then hides it.
+        /// </summary>
+        public void FadeOut(bool isLeftSwipe, float fadeLength, float duration)
+        {
+            var rect = RectTransform;
+            if (sequence != null)
+            {
+                sequence.Kill();
+            }
+
+            rect.anchoredPosition = basePosition;
+            sequence = DOTween.Sequence()
+                .Append(rect.DOAnchorPos(basePosition + new Vector2(isLeftSwipe ? -fadeLength : fadeLength, 0f), duration))
+                .Join(loadingImage.DOFade(0f, duration))
+                .OnComplete(HideImage);
         }
 
         private void OnDestroy()

@@ -1,6 +1,5 @@
 namespace ValdeNor.UI
 {
-	using HomeOrganization;
 	using ValdeNor.Character;
 	using System;
 	using UnityEngine;

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
-using VELBEVEX.Network.HomeIndex.ResponseBody.BasicData;
+using static VELBEVEX.Network.HomeIndex.ResponseBody.BasicData;
 using Game.Require;
 using VELBEVEX.Network;
 using CRI.Adx2;

@@ -1,10 +1,8 @@
 using System;
-using LH.Response;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using AnimationState = ValdeNor.Sorceress.AnimationState;
 using TextType = ValdeNor.LocalizeText.TextType;
 
 namespace ValdeNor.UI

@@ -6,7 +6,6 @@ using ValdeNor.Menu;
 using ValdeNor.LocalizeText;
 using VELBEVEX.Network;
 using ValdeNor.Item;
-using ValdeNor.Extensions;
 
 namespace ValdeNor.UI
 {

@@ -16,22 +16,22 @@ namespace ValdeNor.UI
         UniRx.Subject<UniRx.Unit> onOpen = new UniRx.Subject<UniRx.Unit>();
         UniRx.Subject<UniRx.Unit> onClose = new UniRx.Subject<UniRx.Unit>();
 
-        public UniRx.IObservable<UniRx.Unit> OnOpen
+        public IObservable<UniRx.Unit> OnOpen
         {
             get { return this.onOpen.AsObservable(); }
         }
 
-        public UniRx.IObservable<UniRx.Unit> OnClose
+        public IObservable<UniRx.Unit> OnClose
         {
             get { return this.onClose.AsObservable(); }
         }
 
-        public UniRx.IObservable<UniRx.Unit> Open()
+        public IObservable<UniRx.Unit> Open()
         {
             return this.Animate(true);
         }
 
-        public UniRx.IObservable<UniRx.Unit> Close()
+        public IObservable<UniRx.Unit> Close()
         {
             // The sorting order is released when closing starts, not when it ends.
             Game.Require.DontDestroy<PopupManager>.Instance.RemoveOrderList(this.canvas.sortingOrder);
@@ -43,7 +43,7 @@ namespace ValdeNor.UI
             this.gameObject.SetActive(false);
         }
 
-        UniRx.IObservable<UniRx.Unit> Animate(bool isOpen)
+        IObservable<UniRx.Unit> Animate(bool isOpen)
         {
             // The object must be active or the Animator will not play.
             this.gameObject.SetActive(true);

@@ -1,5 +1,6 @@
 using System;
 using UniRx;
+using UniRx.Triggers;
 using Unit = UniRx.Unit;
 using UnityEngine;
 
@@ -12,7 +13,7 @@ namespace ValdeNor.UI
 		/// <summary>
 		/// 処理結果通知用の通知シーケンス
 		/// </summary>
-		protected Subject<int> pickerResult;
+		protected Subject<int> bgp;
 
 		protected Transform root;
 		protected bool destroyOnClose;
@@ -49,10 +50,32 @@ namespace ValdeNor.UI
 			popAnim.Open();
 			// Each Open makes a new subject, so a subscriber from an earlier Open receives nothing
 			// from a later one.
-			pickerResult = new Subject<int>();
+			bgp = new Subject<int>();
 
 
-			return pickerResult.AsObservable();
+			return OnStart();
+		}
+
+		/// <summary> 表示開始時の処理（UIの初期化） </summary>
+		/// <returns> 操作結果を通知 </returns>
+		public virtual IObservable<int> OnStart()
+		{
+			InitializeUI();
+			return bgp.AsObservable();
+		}
+
+		/// <summary> ボタンなどUIの初期化（派生クラスで実装） </summary>
+		protected virtual void InitializeUI() { }
+
+		/// <summary> 端末の戻るキーで閉じる入力イベントを登録（結果は送らずに完了） </summary>
+		protected void AddInputEvent()
+		{
+			this.UpdateAsObservable()
+				.Where(_ => Input.GetKeyUp(KeyCode.Escape) && !IsPlaying)
+				.First()
+				.SelectMany(_ => popAnim.Close())
+				.Subscribe(_ => { if (bgp != null) { bgp.OnCompleted(); } })
+				.AddTo(this);
 		}
 
 		/// <summary>

@@ -22,8 +22,16 @@ namespace ValdeNor.UI
 			// This hides PopupBase.Open rather than overriding it. A caller holding a PopupBase
 			// reference gets the int version and leaves result unset.
 			result = new Subject<T>();
+			OnCustomInitialize();
+			OnSetClickEvent();
 
 			return result.AsObservable();
 		}
+
+		/// <summary>表示開始時の初期化（派生クラスで実装）</summary>
+		protected virtual void OnCustomInitialize() { }
+
+		/// <summary>ボタンイベントの登録（派生クラスで実装）</summary>
+		protected virtual void OnSetClickEvent() { }
 	}
 }

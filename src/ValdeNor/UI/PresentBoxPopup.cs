@@ -18,6 +18,17 @@ namespace ValdeNor.UI {
 		/// <summary>ソートタイプ モノの個数</summary>
 		const int sortTypeTotal = 7;
 		#endregion
+		/// <summary>絞込みの種類（種類トグルの番号、0は「全て」）</summary>
+		public enum PresentType
+		{
+			All,
+			Star,
+			Card,
+			Training,
+			Chemical,
+			Item,
+			Etc
+		}
 		#region SerializeField & HideInInspector
 		/// <summary>戻るボタン</summary>
 		[SerializeField] Button backButton;
@@ -388,7 +399,7 @@ namespace ValdeNor.UI {
 			}
 			return string.Empty;
 		}
-		public UniRx.IObservable<Unit> Init()
+		public IObservable<Unit> Init()
 		{
 			Subject<Unit> subject = new Subject<Unit>();
 			// The returned observable emits once, and then completes, when the present icons for

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using System.Collections.Generic;
 using UniRx;
 using ValdeNor.UI.Common;
@@ -10,7 +9,6 @@ using ValdeNor.User;
 using ValdeNor.Item;
 using ValdeNor.Card;
 using ValdeNor.LocalizeText;
-using ValdeNor.SE;
 
 namespace ValdeNor.UI
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using System.Collections.Generic;
 using System;
 using System.Linq;
@@ -9,7 +8,6 @@ using DG.Tweening;
 using UniRx;
 using ValdeNor.UI.Common;
 using ValdeNor.Menu;
-using ValdeNor.Extensions;
 
 namespace ValdeNor.UI
 {

@@ -6,7 +6,6 @@ using ValdeNor.LocalizeText;
 using ValdeNor.User;
 using VELBEVEX.Network;
 using ValdeNor.Item;
-using ValdeNor.Extensions;
 
 namespace ValdeNor.UI
 {

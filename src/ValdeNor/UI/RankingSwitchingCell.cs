@@ -1,4 +1,3 @@
-using ValdeNor.Scene.Battle;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
 using ValdeNor.Card;
-using ValdeNor.Const;
-using ValdeNor.Energy;
 using ValdeNor.Item;
 using System;
 using System.Collections.Generic;
@@ -155,13 +153,13 @@ namespace ValdeNor.UI
             // waiting sequence can resume.
             popAnim.Close().Subscribe(_ => {
                 // nullチェック
-                if (sequenceEndEvent != null)
+                if (bgp != null)
                 {
                     // 戻り値を送る。動かないとき、Wait()で処理が止まるため。
-                    sequenceEndEvent.OnNext(1);
+                    bgp.OnNext(1);
                     // Completing the subject lets any Wait() on it return; sending a value alone
                     // would leave the waiter blocked.
-                    sequenceEndEvent.OnCompleted();
+                    bgp.OnCompleted();
                 }
             }).AddTo(this);
         }

@@ -1,6 +1,5 @@
 using ValdeNor.Card;
 using ValdeNor.Character;
-using ValdeNor.Const;
 using ValdeNor.Item;
 using System;
 using System.Collections.Generic;
@@ -263,14 +262,6 @@ namespace ValdeNor.UI
                     return true;
                 case ItemType.None:
                 case ItemType.Ticket:
-                case ItemType.TamaTama:
-                case ItemType.Numelon:
-                case ItemType.Character:
-                case ItemType.Time:
-                case ItemType.Fragment:
-                case ItemType.VipPoint:
-                case ItemType.NanashiPiece:
-                case ItemType.Stamina:
                 default:
                     return false;
             }
@@ -288,11 +279,11 @@ namespace ValdeNor.UI
             // directly.
             base.Close().Subscribe(_ => {
                 // nullチェック
-                if (sequenceEndEvent != null)
+                if (bgp != null)
                 {
                     // 戻り値を送る。動かないとき、Wait()で処理が止まるため。
-                    sequenceEndEvent.OnNext(1);
-                    sequenceEndEvent.OnCompleted();
+                    bgp.OnNext(1);
+                    bgp.OnCompleted();
                 }
             }).AddTo(this);
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using UniRx.Async.Triggers;
 using VELBEVEX.Network;
 using ValdeNor.LocalizeText;
 using ValdeNor.Menu;

@@ -5,7 +5,7 @@ using UniRx;
 using UnityEngine.UI;
 using VELBEVEX.AssetBundle;
 using VELBEVEX.Network;
-using VELBEVEX.Network.HomeIndex.ResponseBody.BasicData;
+using static VELBEVEX.Network.HomeIndex.ResponseBody.BasicData;
 using ValdeNor.LocalizeText;
 using Game.Require;
 using CRI.Adx2;

@@ -145,12 +145,12 @@ namespace ValdeNor.UI
             .AddTo(this);
 
             // 長押し移動機能
-            slowButton.onPress.AddListener(() => { AddTiming(-1); });
+            slowButton.ClickAction = slowButton.LongPressAction = () => { AddTiming(-1); };
             // Both press and drag events step the value, so holding or dragging changes it
             // repeatedly.
-            slowButton.onDrag.AddListener(() => { AddTiming(-1); });
-            fastButton.onPress.AddListener(() => { AddTiming(1); });
-            fastButton.onDrag.AddListener(() => { AddTiming(1); });
+            slowButton.DragAction = _ => { AddTiming(-1); };
+            fastButton.ClickAction = fastButton.LongPressAction = () => { AddTiming(1); };
+            fastButton.DragAction = _ => { AddTiming(1); };
         }
 
         private void AddTiming(int add)

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using VELBEVEX.Network.HomeIndex.ResponseBody.BasicData;
+using static VELBEVEX.Network.HomeIndex.ResponseBody.BasicData;
 using ValdeNor.LocalizeText;
 using ValdeNor.Item;
 using UniRx;
@@ -29,7 +29,7 @@ namespace ValdeNor.UI
             // Only the first Initialize creates the icon. The default icon size is used here.
             if (itemIcon == null)
             {
-                itemIcon = ItemManager.Instance.CreateItemImage(itemId, itemIconParent, type: itemType);
+                itemIcon = ItemManager.Instance.CreateItemImage(itemId, itemIconParent, itemType: itemType);
             }
 
             return this;

@@ -45,6 +45,9 @@ namespace UnityEngine
             Resetting?.Invoke();
         }
 
+        /// <summary>Scene loads, web requests and other operations not finished yet.</summary>
+        public static int PendingWork { get { return EngineLoop.PendingWork; } }
+
         public static void Step() { EngineLoop.Step(); }
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) EngineLoop.Step(); }
 

@@ -27,6 +27,25 @@ namespace UnityEngine
         private static readonly List<Func<bool>> polls = new List<Func<bool>>();
         private static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 
+        /// <summary>
+        /// Work outside the engine (a web request in flight). While any is pending, a frame waits
+        /// up to this many wall-clock milliseconds for it, so virtual time does not race ahead of
+        /// the answer.
+        /// </summary>
+        internal const int ExternalWaitMilliseconds = 20;
+        private static readonly List<System.Threading.Tasks.Task> externalWork = new List<System.Threading.Tasks.Task>();
+
+        /// <summary>Scene loads, web requests and other operations not finished yet.</summary>
+        internal static int PendingWork
+        {
+            get
+            {
+                lock (externalWork) return operations.Count(op => !op.isDone) + externalWork.Count(t => !t.IsCompleted);
+            }
+        }
+
+        internal static void Track(System.Threading.Tasks.Task work) { lock (externalWork) externalWork.Add(work); }
+
         internal static void Register(Behaviour b) { if (registered.Add(b)) behaviours.Add(b); }
         internal static void AddCoroutine(Coroutine c) { coroutines.Add(c); }
         internal static void AddOperation(AsyncOperation op) { operations.Add(op); }
@@ -35,6 +54,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            lock (externalWork) externalWork.Clear();
             behaviours.Clear(); registered.Clear(); coroutines.Clear(); operations.Clear(); polls.Clear(); destroyQueue.Clear();
             Suspended = 0; AssetDepth = 0;
             Time.frames = 0; Time.scaledNow = 0; Time.unscaledNow = 0; Time.lastDelta = 0; Time.lastUnscaledDelta = 0; Time.timeScale = 1f; Time.levelLoadTime = 0;
@@ -62,6 +82,10 @@ namespace UnityEngine
 
         internal static void Step()
         {
+            System.Threading.Tasks.Task[] pending;
+            lock (externalWork) { externalWork.RemoveAll(t => t.IsCompleted); pending = externalWork.ToArray(); }
+            if (pending.Length > 0) System.Threading.Tasks.Task.WaitAny(pending, ExternalWaitMilliseconds);
+
             float dt = FrameStep;
             Time.frames++;
             Time.lastUnscaledDelta = dt;
@@ -125,6 +149,7 @@ namespace UnityEngine
             {
                 var name = path.Substring(path.LastIndexOf('/') + 1);
                 var go = new GameObject(name);
+                go.isPlaceholder = true;
                 if (componentTypeOrNull != null && !typeof(Transform).IsAssignableFrom(componentTypeOrNull) && !componentTypeOrNull.IsAbstract)
                 {
                     foreach (var required in SerializedData.RequiredComponents(componentTypeOrNull)) if (go.GetComponent(required) == null) go.AddComponentRaw(required);

@@ -15,6 +15,11 @@ namespace UnityEngine
         internal SceneRecord sceneRecord;
         /// <summary>A prefab or other asset: never part of a scene, gets no messages.</summary>
         internal bool isAsset;
+        /// <summary>
+        /// Made in place of a scene or prefab file's object (an inspector field, a Resources prefab,
+        /// or a clone of one): asked for a component it lacks, it gains it, as the file would have held it.
+        /// </summary>
+        internal bool isPlaceholder;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -131,6 +136,7 @@ namespace UnityEngine
                 copy = new GameObject(name);
                 map[this] = copy;
                 copy.active = active;
+                copy.isPlaceholder = isPlaceholder;
                 copy.layer = layer;
                 copy.tag = tag;
                 map[transform] = copy.transform;
@@ -178,7 +184,24 @@ namespace UnityEngine
             if (destroyed) return null;
             foreach (var c in components)
                 if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-            return null;
+            return isPlaceholder ? GrowComponent(type) : null;
+        }
+
+        private Component GrowComponent(Type type)
+        {
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsGenericTypeDefinition) return null;
+            if (!isAsset) EngineLoop.Suspended++;
+            Component c;
+            try
+            {
+                foreach (var required in SerializedData.RequiredComponents(type)) if (GetComponent(required) == null) AddComponentRaw(required);
+                if (isAsset) EngineLoop.AssetDepth++;
+                try { c = AddComponentRaw(type); SerializedData.Fill(c, 1); }
+                finally { if (isAsset) EngineLoop.AssetDepth--; }
+            }
+            finally { if (!isAsset) EngineLoop.Suspended--; }
+            if (!isAsset) Activate();
+            return c;
         }
         public Component GetComponent(string type)
         {
@@ -190,11 +213,11 @@ namespace UnityEngine
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
         public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
-            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+            return GetComponentsInChildren(type, includeInactive).FirstOrDefault() ?? (isPlaceholder ? GrowComponent(type) : null);
         }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)

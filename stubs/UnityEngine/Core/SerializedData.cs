@@ -113,13 +113,14 @@ namespace UnityEngine
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract || type.IsGenericTypeDefinition || owner.GetType() == type) return null;
-                bool asPrefab = fieldName.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || fieldName.IndexOf("prefs", StringComparison.OrdinalIgnoreCase) >= 0;
+                bool asPrefab = System.Text.RegularExpressions.Regex.IsMatch(fieldName, "(?i)prefab|pref(s)?$");
                 bool asAsset = asPrefab || owner.gameObject.isAsset;
                 if (asAsset) EngineLoop.AssetDepth++;
                 try
                 {
                     var child = new GameObject(fieldName.TrimStart('_'));
-                    if (!asPrefab || owner.gameObject.isAsset) child.transform.SetParent(owner.transform, false);
+                    child.isPlaceholder = true;
+                    if (!asPrefab) child.transform.SetParent(owner.transform, false);
                     if (type == typeof(GameObject)) return child;
                     if (typeof(Transform).IsAssignableFrom(type)) return child.transform;
                     foreach (var required in RequiredComponents(type)) if (child.GetComponent(required) == null) child.AddComponentRaw(required);

@@ -20,6 +20,7 @@ namespace UnityEngine
         public static float smoothDeltaTime { get { return lastDelta; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime { get { return scaledNow; } }
+        public static float fixedUnscaledTime { get { return unscaledNow; } }
         public static float timeScale { get; set; } = 1f;
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get { return frames; } }

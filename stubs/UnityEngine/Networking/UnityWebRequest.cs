@@ -287,6 +287,7 @@ namespace UnityEngine.Networking
             if (timeout > 0) cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
             var token = cancel.Token;
             transfer = Task.Run(() => Run(plan, token));
+            EngineLoop.Track(transfer);
             return new UnityWebRequestAsyncOperation(this);
         }
 

@@ -32,6 +32,7 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public Avatar avatar { get; set; }
         public AnimatorCullingMode cullingMode { get; set; } = AnimatorCullingMode.AlwaysAnimate;
+        public AnimatorUpdateMode updateMode { get; set; } = AnimatorUpdateMode.Normal;
         public bool applyRootMotion { get; set; }
 
         public float speed

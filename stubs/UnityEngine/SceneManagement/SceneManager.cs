@@ -100,6 +100,7 @@ namespace UnityEngine.SceneManagement
             try
             {
                 root = new GameObject(sceneName);
+                root.isPlaceholder = true;
                 var controller = EngineHost.ControllerType(sceneName);
                 if (controller != null)
                 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using VELBEVEX.AssetBundle;
 using ValdeNor.ActorSystem.ShadingModule;
-using ValdeNor.ActorSystem.Sign;
 using UnityEngine;
 using UniRx;
 

@@ -84,7 +84,7 @@ namespace ValdeNor.ActorSystem.FacialModule
        /// <summary>
        /// Same steps as Setup, except the returned stream completes when the blink setup finishes.
        /// </summary>
-       public UniRx.IObservable<UniRx.Unit> SetupAsync(
+       public IObservable<UniRx.Unit> SetupAsync(
             ActorFacialDB db,
             ActorFacialContext context
             , ActorFacialPreset preset

@@ -183,7 +183,7 @@ namespace ValdeNor.ActorSystem.FacialModule
     /// The returned stream emits the cue name when playback ends; callers only hear from it after
     /// Update sees the Removed status.
     /// </summary>
-    public UniRx.IObservable<string> LipSync(string voiceLabel)
+    public IObservable<string> LipSync(string voiceLabel)
     {
       // Replaces any earlier subject, so a previous caller still waiting gets no completion.
       playObservable = new Subject<string>();

@@ -9,6 +9,7 @@ namespace ValdeNor.ActorSystem.FacialModule
 	public enum FacialPartID
 	{
 		Any = 0x0,
+		None = Any,
 		Eyebrow = 0x1,
 		Eye = 0x2,
 		Mouth = 0x4,

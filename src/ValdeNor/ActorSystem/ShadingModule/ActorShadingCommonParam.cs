@@ -1,3 +1,4 @@
+using System;
 using VELBEVEX.AssetBundle;
 using UniRx;
 using UnityEngine;

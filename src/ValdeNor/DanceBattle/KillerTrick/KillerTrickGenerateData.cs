@@ -1,4 +1,3 @@
-using VELBEVEX.Modules.Logger;
 using ValdeNor.Card;
 using ValdeNor.Character;
 using ValdeNor.Team;

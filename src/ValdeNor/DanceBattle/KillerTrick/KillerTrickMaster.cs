@@ -1,7 +1,5 @@
-using VELBEVEX.Modules.Logger;
-using VELBEVEX.Network.DancePlay.ResponseBody.BasicData;
+using static VELBEVEX.Network.DancePlay.ResponseBody.BasicData;
 using ValdeNor.Card;
-using ValdeNor.SuperPlay.Enum;
 using ValdeNor.Team;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,7 +7,6 @@ using CRI.Adx2;
 using System;
 using ValdeNor.User;
 using ValdeNor.Card;
-using LH_Lib;
 using VELBEVEX.AssetBundle;
 using CommonEnums;
 

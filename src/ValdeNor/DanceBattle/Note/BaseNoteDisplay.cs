@@ -1,5 +1,4 @@
 using UnityEngine;
-using ValdeNor.DanceBattle.Audio;
 
 namespace ValdeNor.DanceBattle.Note
 {

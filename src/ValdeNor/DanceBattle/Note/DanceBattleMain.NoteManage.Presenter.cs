@@ -165,7 +165,7 @@ namespace ValdeNor.DanceBattle.Note
 
             // 特殊キー、ロングエンドなど既存の評価が存在しないものに関しては
             // 例外処理でここで制御
-            if (this.NoteData.NoteType == NoteType.Normal || this.NoteData.NoteType == NoteType.Same)
+            if (this.NoteData.NoteType == NoteType.Single || this.NoteData.NoteType == NoteType.Same)
             {
                 // Only Perfect, Great and OK sound; Miss is silent.
                 this.PlayTypeSE(this.NoteData.NoteType);

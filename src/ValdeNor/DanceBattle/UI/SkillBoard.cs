@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game.UIUtility;
 using ValdeNor.DanceBattle.Skill;
-using Cysharp.Threading.Tasks;
 using System;
 using VELBEVEX.AssetBundle;
 using UniRx;
@@ -52,7 +51,7 @@ namespace ValdeNor.DanceBattle.UI
             Sprite charaIcon = null;
 
             // キャラアイコン
-            AssetLoader.LoadAsObservable<Sprite>(string.Format(iconFormat, (int)characterID), retryHandling: (ex, retry, critical, ignore) =>
+            AssetLoader.LoadAsObservable<Sprite>(string.Format(iconFormat, (int)characterID), retryHandlingEvent: (ex, retry, critical, ignore) =>
             {
                 // Load failures are ignored, so the stream completes without a sprite instead of
                 // retrying.

@@ -1,6 +1,7 @@
 namespace ValdeNor.Menu.Common
 {
 	using ValdeNor.UI;
+	using VELBEVEX.Network;
 	using System;
 	using UniRx;
 	using UnityEngine;
@@ -54,11 +55,52 @@ namespace ValdeNor.Menu.Common
             rankGauge.UpdateValues(new int[] { User.UserMaster.UserData.Rank },
 			 maxRank ? 0 : (float)User.UserMaster.UserData.NextExp / (float)User.UserMaster.UserData.NextMaxExp,
 			 new int[] { maxRank ? 0 : User.UserMaster.UserData.NextExp * 100 / User.UserMaster.UserData.NextMaxExp },
-            limitOver: false,
-			 disableGauge: maxRank);
+            isShowLimit: false,
+			 isShowSubLimit: maxRank);
 
             this.rankGauge.gameObject.SetActive(active);
         }
+
+		/// <summary>
+		/// 行動力関連処理
+		/// </summary>
+		public void ActiveActionValue(bool active)
+		{
+			// The watchers are made on the first call only; later calls just show or hide the gauge.
+			if (!IsGenrerateActionValue)
+			{
+				IsGenrerateActionValue = true;
+				this.ObserveEveryValueChanged(GetCurrentActionValue)
+					.CombineLatest(this.ObserveEveryValueChanged(GetMaxActionValue), CalcActionValueRate)
+					.Subscribe(UpdateActionValueGauge)
+					.AddTo(this);
+				// Time left until full, as minutes and seconds.
+				this.ObserveEveryValueChanged(_ => (int)User.UserMaster.UserData.RecoverySecond)
+					.Select(sec => FormatRemainderTime(sec / 60, sec % 60))
+					.Subscribe(SetRemainderActionText)
+					.AddTo(this);
+				this.actionValuePlus.OnClickAsObservable().Subscribe(OnClickActionValuePlus).AddTo(this);
+			}
+
+			this.actionValueGauge.gameObject.SetActive(active);
+		}
+
+		/// <summary>
+		/// スター関連処理
+		/// </summary>
+		public void ActiveStarValue(bool active)
+		{
+			if (!isGenerateStarValue)
+			{
+				isGenerateStarValue = true;
+				this.ObserveEveryValueChanged(_ => User.UserMaster.UserData.StarSum)
+					.Subscribe(star => starValue.UpdateValues(new int[] { star }))
+					.AddTo(this);
+				this.starValuePlusButton.OnClickAsObservable().Subscribe(OnClickStarValuePlus).AddTo(this);
+			}
+
+			this.starValue.gameObject.SetActive(active);
+		}
 
 		/// <summary>
 		/// Device.Status.DeviceStatus 処理
