@@ -8,7 +8,9 @@ using UnityEngine;
 /// acb file under Application.streamingAssetsPath (or the path itself when it is rooted); with a
 /// binder, from the cpk bound to it that has the acb's name (X.acb from X.cpk). A sheet whose file
 /// is missing stays registered with a null acb, as the plugin leaves a sheet whose load failed.
-/// The stand-in reads a sheet at once, so no sheet is ever still loading.
+/// The stand-in reads a sheet at once, so no sheet is ever still loading. The component's own list
+/// (the sheets its inspector held, registered when it wakes) is the acb files shipped in
+/// Application.streamingAssetsPath.
 /// </summary>
 public class CriAtom : MonoBehaviour
 {
@@ -28,6 +30,16 @@ public class CriAtom : MonoBehaviour
         if (instance == null)
         {
             instance = this;
+            if (Directory.Exists(Application.streamingAssetsPath))
+            {
+                var files = Directory.GetFiles(Application.streamingAssetsPath, "*.acb");
+                System.Array.Sort(files, System.StringComparer.Ordinal);
+                foreach (var file in files)
+                {
+                    var name = Path.GetFileNameWithoutExtension(file);
+                    AddCueSheet(name, name + ".acb", name + ".awb");
+                }
+            }
         }
     }
 

@@ -25,7 +25,7 @@ namespace GameServer
     public partial class Server
     {
         /// <summary>APIs answered without a known user.</summary>
-        private static readonly string[] Open = { "gate/open", "user/entry", "user/login", "user/transfer_confirm" };
+        private static readonly string[] Open = { "gate/open", "user/entry", "user/login", "user/transfer_confirm", "user/transfer_get_url" };
         private static readonly JsonSerializerOptions Json = new() { IncludeFields = true };
 
         private readonly Dictionary<string, Func<JsonObject, Player, object>> handlers = new();
@@ -248,11 +248,12 @@ namespace GameServer
 
         /// <summary>
         /// A file under Data/resource/ (names matched without regard to case); a folder is sent as a
-        /// zip of its files.
+        /// zip of its files. data.server.errors {"resource/" + lower-case path: 1} answers 500.
         /// </summary>
         private byte[] Resource(string path)
         {
             var at = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile)), "resource");
+            lock (gate) if (Srv["errors"]?["resource/" + path.ToLowerInvariant()] != null) throw new IOException("An error set for the test.");
             foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
             {
                 at = Directory.Exists(at) ? Directory.EnumerateFileSystemEntries(at).FirstOrDefault(e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase)) : null;

@@ -61,7 +61,12 @@ namespace Game.Tests
                 {
                     if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
                 }
-                if (type.TypeInitializer != null) type.TypeInitializer.Invoke(null, null);
+                if (type.TypeInitializer == null) continue;
+                // TypeInitializer.Invoke runs an initializer only once a process: call it from IL instead.
+                var init = new System.Reflection.Emit.DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+                init.GetILGenerator().Emit(System.Reflection.Emit.OpCodes.Call, type.TypeInitializer);
+                init.GetILGenerator().Emit(System.Reflection.Emit.OpCodes.Ret);
+                init.Invoke(null, null);
             }
         }
     }

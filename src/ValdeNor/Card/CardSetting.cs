@@ -133,6 +133,11 @@ namespace ValdeNor.Card
             }
         }
 
+        private void Awake()
+        {
+            cardButton.onClick.AddListener(OnClickCard);
+        }
+
         private void OnClickCard()
         {
             if (tapAction != null)
@@ -281,7 +286,7 @@ namespace ValdeNor.Card
         {
             CardData = null;
             tapAction = null;
-            cardImage.sprite = null;
+            if (cardImage != null) cardImage.sprite = null;
             illustSprite = null;
             changedIllustSprite = null;
             // Only the locally held copy is released here; the shared IllustData belongs to the

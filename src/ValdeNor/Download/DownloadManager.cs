@@ -197,6 +197,12 @@ namespace ValdeNor.Download
                             )
                             .Subscribe(val =>
                             {
+                                // 閉じるボタン (3 = CANCEL) はダウンロードせずにキャンセル
+                                if (val == 3)
+                                {
+                                    DownloadCancel();
+                                    return;
+                                }
                                 StartDownloadType();
                             })
                             .AddTo(this);

@@ -224,6 +224,12 @@ namespace ValdeNor.Gacha
 			}
 		}
 
+		private void Start()
+		{
+			// The scene joined the button to a draw of this button's gacha and count (the tutorial's own draw before the tutorial ends).
+			gachaButton.OnClickAsObservable().Subscribe(_ => { SingletonMonoBehaviour<GachaManager>.Instance.GachaInfoData.Set(gachaInfoData); if (User.User.IsTutorialEnd) SingletonMonoBehaviour<GachaManager>.Instance.PlayGacha(); else SingletonMonoBehaviour<GachaManager>.Instance.PlayTutorialGacha(); }).AddTo(this);
+		}
+
 		private void OnDestroy()
 		{
 			gachaInfoData = null;

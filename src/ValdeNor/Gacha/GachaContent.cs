@@ -416,6 +416,13 @@ namespace ValdeNor.Gacha
             cardInfoDataList.Clear();
         }
 
+        private void Start()
+        {
+            // The scene joined the rates and line-up buttons.
+            rateButton.OnClickAsObservable().Subscribe(OnTapRate).AddTo(this);
+            CardInfoButton.OnClickAsObservable().Subscribe(OnTapCardInfo).AddTo(this);
+        }
+
         private void OnDestroy()
         {
             gachaButtonList.Clear();

@@ -3,6 +3,7 @@ using VELBEVEX.AssetBundle;
 using CRI.Adx2;
 using ValdeNor.Card;
 using UnityEngine;
+using UniRx;
 using UnityEngine.UI;
 
 namespace ValdeNor.Gacha
@@ -157,6 +158,9 @@ namespace ValdeNor.Gacha
             // Advances the shared gacha state before the production coroutine starts. base.Init
             // only runs after assets finish loading.
             GachaManager.Instance.GachaStateOnNext();
+            // The scene joined the skip button (to the end of the production) and the tap button.
+            skipButton.OnClickAsObservable().Subscribe(_ => ChangeState(GachaProductionState.End)).AddTo(this);
+            tapButton.OnClickAsObservable().Subscribe(_ => TapEvent()).AddTo(this);
             StartCoroutine(InitProduction(() =>
             {
                 base.Init(initEndEvent);                

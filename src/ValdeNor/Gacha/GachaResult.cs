@@ -54,6 +54,8 @@ namespace ValdeNor.Gacha
 		public override void Init(System.Action initEndEvent = null)
 		{
 			SetResult();
+			// The scene joined the OK button to the return to the gacha top.
+			okButton.OnClickAsObservable().Subscribe(ReturnToTop).AddTo(this);
 			base.Init(initEndEvent);
 		}
 

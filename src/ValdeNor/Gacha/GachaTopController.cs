@@ -114,6 +114,8 @@ namespace ValdeNor.Gacha
 			// cloned and the gacha template is cloned inactive.
 			gachaTypeContent.gameObject.SetActive(true);
 			gachaContent.gameObject.SetActive(false);
+			// The scene's tab group lets the template stay off, so its clones start off.
+			if (gachaTypeContent.group != null) { gachaTypeContent.group.allowSwitchOff = true; gachaTypeContent.isOn = false; }
 
 			for (int i = 0; i < data.GachaList.Length; i++)
 			{
@@ -373,6 +375,15 @@ namespace ValdeNor.Gacha
 				}
 				carousels = null;
 			}
+		}
+
+		private void Start()
+		{
+			// The scene joined the history, terms and arrow buttons.
+			gachaHistoryButton.OnClickAsObservable().Subscribe(OnGachaHistoryClick).AddTo(this);
+			VariousTermsButton.OnClickAsObservable().Subscribe(OnVariousTermsClick).AddTo(this);
+			leftArrow.OnClickAsObservable().Subscribe(OnLeftArrowClick).AddTo(this);
+			rightArrow.OnClickAsObservable().Subscribe(OnRightArrowClick).AddTo(this);
 		}
 
 		private void OnDestroy()

@@ -179,6 +179,23 @@ namespace ValdeNor.Menu
         private string previewColorCode = string.Empty;
 
         /// <summary>
+        /// 初期化: the card of CardDetailsData, its details shown and the training panel closed
+        /// </summary>
+        public override void Init(System.Action initEndEvent = null)
+        {
+            if (SceneData is CardDetailsData) cardID = ((CardDetailsData)SceneData).CardID;
+            previewColorCode = string.Format("#{0:X2}{1:X2}{2:X2}", (int)(previewColor.r * 255), (int)(previewColor.g * 255), (int)(previewColor.b * 255));
+            levelupButton.OnClickAsObservable().Subscribe(DoReinforcement).AddTo(this);
+            skillTreeButton.OnClickAsObservable().Subscribe(DoSkillTree).AddTo(this);
+            changeCardImageButton.OnClickAsObservable().Subscribe(TapCardChangeButton).AddTo(this);
+            cardLLTrigger.OnClickAsObservable().Subscribe(TapCardCloseTrigger).AddTo(this);
+            cardLLTrigger.gameObject.SetActive(false);
+            ShowOptionType(CardDetailsOptionType.Training, false);
+            SetCardDetails();
+            base.Init(initEndEvent);
+        }
+
+        /// <summary>
         /// カード詳細をセットする
         /// </summary>
         public void SetCardDetails()

@@ -4,6 +4,8 @@ using ValdeNor.Team;
 using ValdeNor.UI;
 using VELBEVEX;
 using System.Collections.Generic;
+using System.Linq;
+using ValdeNor.Character;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -62,6 +64,57 @@ namespace ValdeNor.Menu
         private CardListSortOptions sortOptions;
 
         private string[] displayInformationtexts;
+
+        /// <summary>
+        /// 初期化: the characters in the circular scroll, the saved sort, and the cards of the
+        /// character the team slot or CharacterManager names
+        /// </summary>
+        public override void Init(System.Action initEndEvent = null)
+        {
+            cardListType = SceneData is CardListData ? ((CardListData)SceneData).CardListType : CardListType.CardList;
+            currentCharacterID = CharacterManager.Instance.CardListCharaID;
+            characterIDs = (CharacterID[])System.Enum.GetValues(typeof(CharacterID));
+            sortOptions = JsonSaveData<CardListSaveData>.Load().Sort;
+            displayInformationtexts = new[] { TextType.CardList.DisplayInformationParameter, TextType.CardList.DisplayInformationLimit, TextType.CardList.DisplayInformationSkillTree, TextType.CardList.DisplayInformationCenterSkill }.Select(t => LocalizeTextManager.GetText(t)).ToArray();
+            cardInfoText.text = displayInformationtexts[(int)cardInformation];
+            desideButtonArea.SetActive(cardListType == CardListType.CardSelect);
+            decideButton.interactable = false;
+            circularScroll.OnCompleteSequence = items =>
+            {
+                currentCharacterID = circularScroll.TargetItem.GetComponent<CardListCharacterSetting>().CharacterID;
+                CreateCardInfoContent();
+            };
+            sortButton.OnClickAsObservable().Subscribe(_ => OnClickSort()).AddTo(this);
+            cardInfoButton.OnClickAsObservable().Subscribe(_ => ChangeCardInfomation()).AddTo(this);
+            decideButton.OnClickAsObservable().Subscribe(_ => OnClickDecide()).AddTo(this);
+            CreateCardInfoContent();
+            circularScroll.Initialize(characterIDs.Length, SetCharacterItem, System.Array.IndexOf(characterIDs, currentCharacterID));
+            base.Init(initEndEvent);
+        }
+
+        /// <summary>並べ替えポップアップ: the chosen sort is saved and applied</summary>
+        private void OnClickSort()
+        {
+            var saveData = JsonSaveData<CardListSaveData>.Load();
+            var popup = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(cardListSortPopupPrefab);
+            ((CardListSortPopup)popup.Popup).Initialize(saveData).Open().Subscribe(sort =>
+            {
+                saveData.Sort = sortOptions = sort;
+                saveData.Save();
+                CardListSort();
+            }, () => Destroy(popup.gameObject)).AddTo(this);
+        }
+
+        /// <summary>選んだカードをチームの枠にセットして戻る</summary>
+        private void OnClickDecide()
+        {
+            var team = TeamManager.Instance.CurrentTeam;
+            new TeamMember(TeamManager.Instance.CurrentTeamID, team.SelectDancerIndex + 1, selectCardID).OnRequestAsObservable().Subscribe(nwData =>
+            {
+                team.ChangeTeamData(nwData.ResponseData.TeamDancerList);
+                PrevScene();
+            }).AddTo(this);
+        }
 
         private void SetCharacterItem(Transform trans, int index)
         {

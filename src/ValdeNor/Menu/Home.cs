@@ -174,7 +174,44 @@ namespace ValdeNor.Menu
             }).AddTo(gameObject);
 
 			SingletonMonoBehaviour<CardManager>.Instance.RemoveAllResourceData();
+
+			teamSelectButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.TeamSelect)).AddTo(gameObject);
+			storySelectButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.StorySelect)).AddTo(gameObject);
+			dancerTopButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.DancerTop)).AddTo(gameObject);
+			unitMakeTopButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.TeamFormation)).AddTo(gameObject);
+			cardListTopButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.CardList)).AddTo(gameObject);
+			gachaButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.Gacha)).AddTo(gameObject);
+			errandButton.OnClickAsObservable().Subscribe(_ => SetErrand()).AddTo(gameObject);
+			newsButton.OnClickAsObservable().Subscribe(_ => CreateNewsPopup()).AddTo(gameObject);
+			presentButton.OnClickAsObservable().Subscribe(_ => CreatePresentBoxPopup()).AddTo(gameObject);
+			missionButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.Mission)).AddTo(gameObject);
+			eventButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.EventTop)).AddTo(gameObject);
+			uiHideButton.OnClickAsObservable().Subscribe(_ => ShowUI(false)).AddTo(gameObject);
+			uiShowButton.OnClickAsObservable().Subscribe(_ => ShowUI(true)).AddTo(gameObject);
+			leftArrowButton.OnClickAsObservable().Subscribe(_ => SlideBanners(true)).AddTo(gameObject);
+			rightArrowButton.OnClickAsObservable().Subscribe(_ => SlideBanners(false)).AddTo(gameObject);
 		}
+
+        /// <summary>ホームのUIの表示を切り替える（非表示の間は表示ボタンだけが出る）.</summary>
+        private void ShowUI(bool isShow)
+        {
+            uiObject.SetActive(isShow);
+            uiHideButton.gameObject.SetActive(isShow);
+            uiShowButton.gameObject.SetActive(!isShow);
+        }
+
+        /// <summary>プレゼントボックスを開く.</summary>
+        private void CreatePresentBoxPopup()
+        {
+            var popup = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(presentBoxPopupPrefab);
+            var presentBox = (PresentBoxPopup)popup.Popup;
+            presentBox.Init().ContinueWith(_ => presentBox.Open()).Subscribe(x =>
+            {
+            }, () =>
+            {
+                Destroy(popup.gameObject);
+            }).AddTo(this);
+        }
 
         void SetCurrentBannerID (int ID)
         {

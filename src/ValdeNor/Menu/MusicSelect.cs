@@ -211,6 +211,7 @@ namespace ValdeNor.Menu
             item.Index = index;
             item.Set(musicScrollList, worksList[index], difficulty, () =>
             {
+                selectWorksData = worksList[item.Index];
                 // 固定枠に移動
                 targetSiblingIndex = item.transform.GetSiblingIndex();
                 targetGlobalPos = item.transform.position;
@@ -402,6 +403,8 @@ namespace ValdeNor.Menu
                                                             }
                                                         }
                                                     });
+
+                                    musicScrollList.Initialize(worksList.Length, SetItem);
 
                                     // 難易度変更ボタン
                                     difficultyButton.OnClickAsObservable()

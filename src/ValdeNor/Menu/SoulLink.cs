@@ -124,6 +124,15 @@ namespace ValdeNor.Menu
 
 
         /// <summary>
+        /// 初期化: the dancer of SoulLinkSceneData in slot 0, then InitSoulLink
+        /// </summary>
+        public override void Init(System.Action initEndEvent = null)
+        {
+            if (SceneData is SoulLinkSceneData) this.charactersID[0] = (int)((SoulLinkSceneData)SceneData).CharacterID;
+            InitSoulLink(() => base.Init(initEndEvent));
+        }
+
+        /// <summary>
         /// Picks the partner for the character in slot 0 as the one with the highest combined bond
         /// level in both directions, loads both actors, then builds the UI. initEndEvent runs on
         /// completion, after the setup in onNext.

@@ -303,6 +303,28 @@ namespace ValdeNor.Menu
             TeamSelectData prevData = SceneData as TeamSelectData;
             NetworkManager nMan = NetworkManager.Instance;
 
+            // The scene file joined these buttons and the flick to their handlers.
+            decideButton.OnClickAsObservable().Subscribe(Init).AddTo(this);
+            editButton.OnClickAsObservable().Subscribe(EditButtonPress).AddTo(this);
+            soulLinkButton.OnClickAsObservable().Subscribe(SoulLinkButtonPress).AddTo(this);
+            soulLinkInterruptButton.OnClickAsObservable().Subscribe(SoulLinkInterrupt).AddTo(this);
+            leftButton.OnClickAsObservable().Subscribe(OnClickLeft).AddTo(this);
+            rightButton.OnClickAsObservable().Subscribe(OnClickRight).AddTo(this);
+            itemButton.OnClickAsObservable().Subscribe(ItemButtonPress).AddTo(this);
+            useAutoTicketButton.OnClickAsObservable().Subscribe(UseAutoTicketButtonPress).AddTo(this);
+            flickTrigger.FlickAction = OnFlick;
+            this.ObserveEveryValueChanged(x => x.direction).Where(d => d != 0).Subscribe(_ => { ChangeDeck(); SetTeam(); }).AddTo(this);
+            this.ObserveEveryValueChanged(_ => IsUseAutoTicket()).Subscribe(SetCheckMark).AddTo(this);
+
+            // The scene file held the carousel dots and item icons that the arrays are sized for.
+            for (int i = 0; i < carousels.Length; i++) carousels[i] = carousels[i] ?? new GameObject("carousel" + i).AddComponent<Image>();
+            for (int i = 0; i < itemIcons.Length; i++) itemIcons[i] = itemIcons[i] ?? new GameObject("itemIcon" + i).AddComponent<Image>();
+
+            // The decks come from TeamManager; the current one is shown first.
+            this.teamArray = Enumerable.Range(1, TeamManager.Instance.TeamLimitNum).Select(TeamManager.Instance.GetTeam).ToArray();
+            this.currentID = TeamManager.Instance.CurrentTeamID > 0 ? TeamManager.Instance.CurrentTeamID : 1;
+            SetTeam();
+
             if (nMan.DanceItemInfo == null)
             {
                 var danceItemInfoApi = new DanceItemInfoApi();

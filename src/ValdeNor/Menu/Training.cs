@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using CRI.Adx2;
 using System;
 using UniRx;
+using UniRx.Triggers;
 
 namespace ValdeNor.Menu
 {
@@ -143,6 +144,8 @@ namespace ValdeNor.Menu
             // successful request.
             skipTrigger.gameObject.SetActive(false);
 
+            // The details screen this panel belongs to (the scene file held the reference).
+            cardDetails = transform.parent.GetComponentInParent<CardDetails>();
             this.cardID = cardID;
             cardData = CardManager.Instance.GetCardData(cardID);
             isUseItem = false;
@@ -606,6 +609,19 @@ namespace ValdeNor.Menu
             /// レスポンスで送られてきた現在のカードのパラメーター
             /// </summary>
             public CardParamsData[] CardParamsList { get; set; }
+        }
+
+        /// <summary>
+        /// The buttons, the decide button's state and the experience animation joined once.
+        /// </summary>
+        private void Start()
+        {
+            cancelButton.OnClickAsObservable().Subscribe(TapCancelButton).AddTo(this);
+            closeTrigger.OnClickAsObservable().Subscribe(TapCloseTrigger).AddTo(this);
+            decideButton.OnClickAsObservable().Subscribe(TapDecideButton).AddTo(this);
+            skipTrigger.OnClickAsObservable().Subscribe(TapSkipTrigger).AddTo(this);
+            this.ObserveEveryValueChanged(SelectIsUseItem).Subscribe(ChangeDecideButtonInteractable).AddTo(this);
+            this.UpdateAsObservable().Where(IsCardEXPAnimStarted).Subscribe(UpdateCardEXPAnim).AddTo(this);
         }
 
         /// <summary>

@@ -246,6 +246,11 @@ namespace ValdeNor.Scenario
 
         void Start()
 		{
+			// The scene held the two images of the auto button (0: off, 1: on).
+			for (int i = 0; i < this.autoButtonImages.Length; i++)
+			{
+				if (this.autoButtonImages[i] == null) { this.autoButtonImages[i] = new GameObject("autoButtonImage" + i).AddComponent<Image>(); this.autoButtonImages[i].transform.SetParent(this.transform, false); }
+			}
 			// AddTo(this) ends these subscriptions when this object is destroyed.
 			this.menuButton.OnClickAsObservable().Subscribe(_ =>
 			{

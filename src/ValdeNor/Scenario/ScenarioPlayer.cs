@@ -137,7 +137,9 @@ namespace ValdeNor.Scenario
             {
                 loads.Add(ScenarioActorAnimationData.LoadAsObservable()
                     .Do(data => scenario3d.AnimationClips = data.animations)
-                    .AsUnitObservable());
+                    .AsUnitObservable()
+                    // モーションのバンドルがなくてもシナリオは進める（キャラクターはポーズを変えない）
+                    .Catch((AssetBundleException ex) => { Debug.LogWarning("ScenarioPlayer: no actor animations " + ex.Message); return Observable.ReturnUnit(); }));
             }
 
             return loads.WhenAll();
@@ -265,7 +267,9 @@ namespace ValdeNor.Scenario
 
         private IObservable<Unit> LoadScenario(string scenarioId)
         {
+            // ダウンロードしたバンドルになければアプリ内の Resources の同じパスから読む
             return AssetLoader.LoadAsObservable<ScenarioData>(ScenarioPath(scenarioId))
+                .Catch((AssetBundleException ex) => Observable.Return(Resources.Load<ScenarioData>(ScenarioPath(scenarioId))).Where(data => data != null))
                 .Do(data =>
                 {
                     this.scenarioId = scenarioId;
@@ -356,7 +360,17 @@ namespace ValdeNor.Scenario
                 }
 
                 var command = commands[currentIndex];
-                var stream = command.Execute(this);
+                IObservable<Unit> stream;
+                try
+                {
+                    stream = command.Execute(this);
+                }
+                catch (Exception ex)
+                {
+                    // 1行の失敗（読めないアセットなど）でシナリオ全体を止めない
+                    Debug.LogError("ScenarioPlayer: " + command.commandId + " " + ex.Message);
+                    stream = Observable.ReturnUnit();
+                }
                 if (command.RunType == RunType.Parallel)
                 {
                     parallelDisposers.Add(stream.Subscribe(_ => { }, ex => Debug.LogError(ex.Message)));
@@ -701,6 +715,7 @@ namespace ValdeNor.Scenario
         {
             int resumeIndex = currentIndex;
             return AssetLoader.LoadAsObservable<TextAsset>(string.Format(danceBattlePathFormat, scenarioId))
+                .Catch((AssetBundleException ex) => Observable.Return(Resources.Load<TextAsset>(string.Format(danceBattlePathFormat, scenarioId))).Where(text => text != null))
                 .Do(text =>
                 {
                     var data = JsonUtility.FromJson<DanceBattleData>(text.text);

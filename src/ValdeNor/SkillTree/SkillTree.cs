@@ -74,6 +74,9 @@ namespace ValdeNor.SkillTree
                 cardID = skillTreeData.CardID;
             }
 
+            // The scene held an icon a panel type and a shortcut icon a type from IllustChanged; blank where none were set.
+            if (treeIcons.Length == 0) treeIcons = new Sprite[Enum.GetValues(typeof(ValdeNor.Item.SkillTreeItemType)).Length];
+            if (shortcutIcons.Length == 0) shortcutIcons = new Sprite[treeIcons.Length - 3];
             SingletonMonoBehaviour<SkillTreeManager>.Instance.InitSkillTree(treeIcons, shortcutIcons);
 
             skillTreeOpen.SelectPanelsLineAction = (isSelect) => SelectPanelsLine(isSelect);

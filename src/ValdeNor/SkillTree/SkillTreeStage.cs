@@ -41,6 +41,8 @@ namespace ValdeNor.SkillTree
         /// <param name="datas">解放状態のデータ</param>
         public void SetSkillTreeNodes(int cardID, VELBEVEX.Network.CardSkillTreeInfo.ResponseBody.BasicData.SkillTreeData[] datas)
         {
+            // The scene held the five level bands; where none were set they are made under the content.
+            for (int i = 0; i < limitBGArray.Length; i++) if (limitBGArray[i] == null) limitBGArray[i] = (RectTransform)new GameObject("limitBG" + i, typeof(RectTransform)).transform;
             CardData card = CardManager.Instance.GetCardData(cardID);
             // The first band limit is rarity times 10, and each later band adds 5; for rarity 3
             // the bands start at levels 30, 35, 40, and so on.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Linq;
 using ValdeNor.UI;
 using UnityEngine.UI;
 using UniRx;
@@ -108,6 +109,11 @@ namespace ValdeNor.Story
 
         private void InitToggles()
         {
+            // The scene held one sort toggle a CardStorySortType (All, Three, four, five, ToggleID = its value).
+            if (cardToggles.Length == 0)
+            {
+                cardToggles = new[] { CardStorySortType.All, CardStorySortType.Three, CardStorySortType.four, CardStorySortType.five }.Select(type => { var toggle = new GameObject("cardToggle" + (int)type).AddComponent<ToggleContent>(); toggle.transform.SetParent(tabObj.transform, false); toggle.Set((int)type); return toggle; }).ToArray();
+            }
             sortType = StoryManager.Instance.CardSortType;
             // Maps the stored sort type to a toggle slot: All uses slot 0, any other value uses
             // its enum value minus 2 as the slot.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
@@ -63,6 +64,13 @@ namespace ValdeNor.Story
             notStillObj.SetActive(false);
             stillContent.gameObject.SetActive(false);
             selectStill.gameObject.SetActive(false);
+
+            // The scene held the screen's StorySelect and one tab a list type (MainStoryChapter to Still, ToggleID = its value).
+            story = transform.parent.GetComponentInParent<StorySelect>();
+            if (tabs.Length == 0)
+            {
+                tabs = Enumerable.Range(1, (int)StoryOptionType.Still).Select(id => { var tab = new GameObject("tab" + id).AddComponent<ToggleContent>(); tab.transform.SetParent(transform, false); tab.Set(id); return tab; }).ToArray();
+            }
 
             for (int i = 0; i < tabs.Length; i++)
             {

@@ -133,6 +133,46 @@ namespace ValdeNor.TeamFormation {
 		/// </summary>
 		private Dictionary<KeyValuePair<int, int>, Sprite> costumeSpriteDict = new Dictionary<KeyValuePair<int, int>, Sprite>();
 
+		/// <summary>
+		/// 初期化: the current team shown with its carousel, the dancers' taps and the buttons joined.
+		/// </summary>
+		public override void Init(Action initEndEvent = null) {
+			currentID = TeamManager.Instance.CurrentTeamID;
+			// The scene held one slot a member; where none were set they are made here, as children of the screen.
+			if (dancerDragAndDrop.Length == 0) dancerDragAndDrop = Slots<UIEventTrigger>();
+			if (selectDancerControllers.Length == 0) selectDancerControllers = Slots<SelectDancerController>();
+			CreateCarousels(TeamManager.Instance.TeamLimitNum);
+			InitDancerTapEvent();
+			for (int i = 0; i < selectDancerControllers.Length; i++) {
+				selectDancerControllers[i].SetPostID(i);
+				selectDancerControllers[i].SetButtonAction(OnClickDancerAction);
+			}
+			flickTrigger.FlickAction = dir => { direction = dir; ChangeDeck(); ChangeTeam(); };
+			leftBtton.OnClickAsObservable().Subscribe(_ => { direction = -1; ChangeDeck(); ChangeTeam(); }).AddTo(this);
+			rightBtton.OnClickAsObservable().Subscribe(_ => { direction = 1; ChangeDeck(); ChangeTeam(); }).AddTo(this);
+			teamNameButton.OnClickAsObservable().Subscribe(_ => OnClickTeamName()).AddTo(this);
+			recommendButton.OnClickAsObservable().Subscribe(_ => OnClickRecommend()).AddTo(this);
+			favoriteButton.OnClickAsObservable().Subscribe(_ => OnClickFavorite()).AddTo(this);
+			switchingButton.OnClickAsObservable().Subscribe(_ => {
+				displaySwitchingView = displaySwitchingView == DisplaySwitchingView.Status ? DisplaySwitchingView.Card : DisplaySwitchingView.Status;
+				foreach (var controller in selectDancerControllers) controller.ShowSwithingView(displaySwitchingView);
+			}).AddTo(this);
+			soulLinkButton.OnClickAsObservable().Subscribe(_ => { soulLinkTriangle.gameObject.SetActive(true); soulLickOffTrigger.gameObject.SetActive(true); }).AddTo(this);
+			soulLickOffTrigger.OnClickAsObservable().Subscribe(_ => { soulLinkTriangle.gameObject.SetActive(false); soulLickOffTrigger.gameObject.SetActive(false); }).AddTo(this);
+			UIOffButton.OnClickAsObservable().Subscribe(_ => OnClickOnOffUI(false)).AddTo(this);
+			UIOnOffTrigger.OnClickAsObservable().Subscribe(_ => OnClickOnOffUI(true)).AddTo(this);
+			UIOnOffTrigger.gameObject.SetActive(false);
+			ChangeTeam();
+			base.Init(initEndEvent);
+		}
+
+		/// <summary>メンバー数の枠を、画面の子として作る</summary>
+		private T[] Slots<T>() where T : Component {
+			var slots = new T[TeamManager.MemberNum];
+			for (int i = 0; i < slots.Length; i++) slots[i] = Instantiate(carousel, transform).GetComponent<T>();
+			return slots;
+		}
+
 		private void InitDancerTapEvent() {
 			characterImages = new Image[dancerDragAndDrop.Length];
 

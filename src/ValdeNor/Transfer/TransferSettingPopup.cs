@@ -57,6 +57,11 @@ namespace ValdeNor.Transfer
 		/// <param name="callback">閉じた時に呼ばれるコールバック</param>
 		public override void Init(Action callback)
 		{
+			byGarvetraIDButton.OnClickAsObservable().Where(_ => !isBusy).Subscribe(_ => OpenGarvetraIDSight()).AddTo(this);
+			byPlatformButton.OnClickAsObservable().Where(_ => !isBusy).Subscribe(_ => RegisterByPlatformStore()).AddTo(this);
+			closeButton.OnClickAsObservable().Where(_ => !isBusy).SelectMany(_ => Close()).Subscribe(_ => { if (bgp != null) { bgp.OnCompleted(); } }).AddTo(this);
+			// 戻ってきたコードは上書きの確認をしてから登録する
+			getUriRP.Where(code => !string.IsNullOrEmpty(code)).Subscribe(code => CheckOverwrite(code, ok => { if (ok) { TransferSetting(code); } })).AddTo(this);
 			UpdateTransferInfo(() =>
 			{
 				base.Init(callback);
@@ -124,7 +129,7 @@ namespace ValdeNor.Transfer
 			{
 				if(success)
 				{
-					getUriRP.Value = codeFormat + Game.Require.DontDestroy<SocialPlatformManager>.Instance.LocalUser.id;
+					getUriRP.Value = Game.Require.DontDestroy<SocialPlatformManager>.Instance.LocalUser.id;
 				}
 				else
 				{

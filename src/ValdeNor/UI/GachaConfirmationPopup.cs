@@ -156,5 +156,12 @@ namespace ValdeNor.UI
 
 			return this;
 		}
+
+		/// <summary>Yes sends the confirmed choice (draw, or buy stars), the close button only closes.</summary>
+		protected override void OnSetClickEvent()
+		{
+			okButton.OnClickAsObservable().Subscribe(__ => popAnim.Close().Subscribe(_ => { result.OnNext(gachaConfirmType); result.OnCompleted(); }).AddTo(this)).AddTo(this);
+			closeButton.OnClickAsObservable().Subscribe(__ => popAnim.Close().Subscribe(_ => result.OnCompleted()).AddTo(this)).AddTo(this);
+		}
 	}
 }

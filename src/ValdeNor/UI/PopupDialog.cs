@@ -92,6 +92,9 @@ namespace ValdeNor.UI
 		public PopupDialog Initialize()
 		{
 			popAnim = transform.GetComponentInChildren<PopupAnimator>();
+			buttonYes.OnClickAsObservable().Subscribe(OnClickYesButton).AddTo(this);
+			buttonNo.OnClickAsObservable().Subscribe(OnClickNoButton).AddTo(this);
+			closeButton.OnClickAsObservable().Subscribe(OnClickCancelButton).AddTo(this);
 			popAnim.Hide();
 			canvas.SetActive(false);
 			return this;

@@ -329,6 +329,14 @@ namespace ValdeNor.UI
 			}
 		}
 
+		private void Start()
+		{
+			// The scene joined the cell's purchase, detail and close buttons.
+			purchaseButton.OnClickAsObservable().Subscribe(OnPurchaseButtonClick).AddTo(this);
+			detailButton.OnClickAsObservable().Subscribe(OnDetailButtonClick).AddTo(this);
+			closeButton.OnClickAsObservable().Subscribe(OnCloseButtonClick).AddTo(this);
+		}
+
 		private void OnDetailButtonClick(Unit unit)
 		{
 			detailWindow.SetActive(true);

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     internal static class SerializedData
     {
-        internal const int FillDepth = 4;
+        internal const int FillDepth = 7;
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         internal static bool IsSerialized(FieldInfo f)
@@ -112,6 +112,14 @@ namespace UnityEngine
             if (!typeof(Object).IsAssignableFrom(type) || depth >= FillDepth) return null;
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
+                if (type == typeof(UI.Graphic)) type = typeof(UI.Image); // a scene's Graphic field holds an Image
+                if (typeof(Component).IsAssignableFrom(type) && type.Assembly != typeof(Object).Assembly)
+                {
+                    // A reference of the game's own type up the hierarchy (the object's own parts or a parent's) points there.
+                    for (var t = owner.transform; t != null; t = t.parent)
+                        foreach (var c in t.gameObject.components)
+                            if (c != owner && type.IsInstanceOfType(c)) return c;
+                }
                 if (type.IsAbstract || type.IsGenericTypeDefinition || owner.GetType() == type) return null;
                 bool asPrefab = System.Text.RegularExpressions.Regex.IsMatch(fieldName, "(?i)prefab|pref(s)?$");
                 bool asAsset = asPrefab || owner.gameObject.isAsset;

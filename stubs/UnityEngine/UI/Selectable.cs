@@ -44,8 +44,8 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>The target graphic as an Image.</summary>
-        public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+        /// <summary>The target graphic as an Image (the editor sets a new button's target to its own Image).</summary>
+        public Image image { get { return (m_TargetGraphic ?? (m_TargetGraphic = GetComponent<Image>())) as Image; } set { m_TargetGraphic = value; } }
 
         public Animator animator { get { return GetComponent<Animator>(); } }
 

@@ -21,6 +21,11 @@ namespace ValdeNor.Menu.Common
 		[SerializeField]
 		private Button sideMenuButton = null;
 
+		void Awake()
+		{
+			this.prevButton.onClick.AddListener(() => { if (this.PrevAction != null) this.PrevAction(); });
+		}
+
 		public void ResetAction()
 		{
 			this.PrevAction = null;
