@@ -28,6 +28,15 @@ namespace ValdeNor.Item
 		Shop = 30,
 		SoulLinkExp,
 		FreeStar = 98,
-		Star = 99
+		Star = 99,
+		// RewardPopup names these item types of the larger program; they show only in the list popup.
+		TamaTama = 100,
+		Numelon,
+		Character,
+		Time,
+		Fragment,
+		VipPoint,
+		NanashiPiece,
+		Stamina
 	}
 }

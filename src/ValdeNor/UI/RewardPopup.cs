@@ -262,6 +262,14 @@ namespace ValdeNor.UI
                     return true;
                 case ItemType.None:
                 case ItemType.Ticket:
+                case ItemType.TamaTama:
+                case ItemType.Numelon:
+                case ItemType.Character:
+                case ItemType.Time:
+                case ItemType.Fragment:
+                case ItemType.VipPoint:
+                case ItemType.NanashiPiece:
+                case ItemType.Stamina:
                 default:
                     return false;
             }
