@@ -71,11 +71,13 @@ namespace Game.Tests
         {
             using (var run = KnownDevice())
             {
-                // The route of a finished tutorial: the Default download (whose end, and the Menu after
-                // it, are the download's part), with no terms nor name on the way.
+                // The route of a finished tutorial: the Default download, then Menu with Home, with no
+                // terms nor name on the way.
                 Assert.True(Until(() => Host.Texts().Contains(SizeTitle), "Title/startButton"));
                 Assert.True(UserApi.IsLogin && UserApi.IsTutorialEnd);
                 Assert.DoesNotContain(Host.AllObjects(), go => go.name == "titleAgreementPopupPrefab(Clone)");
+                Assert.True(Until(() => Host.Scenes().Contains("Home"), Dialog + "buttonYes", Next), "no Home");
+                Assert.Equal("Menu", Host.Scenes().First());
             }
         }
 
