@@ -19,6 +19,8 @@ namespace Player
         private static readonly Dictionary<string, string> SceneControllerTable = new Dictionary<string, string>
         {
             { "DanceBattle", "ValdeNor.DanceBattle.DanceBattleMain" },
+            { "field_001", "ValdeNor.Cutscene.CutsceneActorLocator" },
+            { "field_002", "ValdeNor.Cutscene.CutsceneActorLocator" },
         };
 
         private const float IdleSeconds = 6f;
@@ -57,7 +59,8 @@ namespace Player
             }
         }
 
-        private string Snapshot() { return EngineHost.PendingWork + "|" + string.Join(",", Scenes()) + "|" + string.Join(",", Buttons()) + "|" + string.Join(",", Texts()); }
+        // Digits are left out of the texts: a clock counting down on screen is no work going on.
+        private string Snapshot() { return EngineHost.PendingWork + "|" + string.Join(",", Scenes()) + "|" + string.Join(",", Buttons()) + "|" + System.Text.RegularExpressions.Regex.Replace(string.Join(",", Texts()), "[0-9]", ""); }
 
         public static IEnumerable<GameObject> AllObjects()
         {
@@ -130,7 +133,7 @@ namespace Player
                     var target = Find(path);
                     if (target == null) { output.WriteLine("no such object: " + path); break; }
                     if (parts[0] == "click") PointerInput.Click(target);
-                    else if (parts[0] == "tap") { PointerInput.PointerDown(target); PointerInput.PointerUp(target); }
+                    else if (parts[0] == "tap") { PointerInput.PointerDown(target); EngineHost.Step(); PointerInput.PointerUp(target); }
                     else Type(target, parts.Length > 2 ? parts[2] : "");
                     WaitIdle();
                     break;

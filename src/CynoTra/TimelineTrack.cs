@@ -33,7 +33,7 @@ namespace CynoTra {
 			m_currentTime = 0;
 		}
 
-		public virtual UnityEngine.Object Entity {
+		public virtual object Entity {
 			get {
 				return null;
 			}

@@ -404,7 +404,7 @@ namespace SceneManage
                     isBusy = false;
                 }, () =>
                 {
-                    AssetLoader.UnloadScene(sceneAssetBundleName);
+                    AssetLoader.UnloadScene(sceneAssetBundleName, false);
 
                     if (OnCompleted != null)
                     {

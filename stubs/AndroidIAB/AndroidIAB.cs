@@ -108,6 +108,12 @@ namespace PribeDex
             nextAnswer = answer;
         }
 
+        /// <summary>For tests: a purchase paid in an earlier run of the game that closed before consuming it.</summary>
+        public static void AddUnfinishedPurchase(string productId)
+        {
+            inventory.Add(CreatePurchase(productId, string.Empty, string.Empty, 0));
+        }
+
         /// <summary>For tests: whether the store can take payments.</summary>
         public static void SetCanMakePayment(bool ready)
         {

@@ -57,7 +57,7 @@ public struct CriAtomExPlayback
         get { return time; }
     }
 
-    /// <summary>Pauses (true) or releases a pause (false); a prepared hold stays.</summary>
+    /// <summary>Pauses (true) or releases a pause and a prepared hold (false), as Resume of all playbacks.</summary>
     public void Pause(bool sw = true)
     {
         if (record == null)
@@ -66,6 +66,7 @@ public struct CriAtomExPlayback
         }
         record.Sync();
         record.paused = sw;
+        if (!sw) record.prepared = false;
         record.Sync();
     }
 

@@ -57,7 +57,11 @@ namespace GameServer
 
         private object TutorialUpdateProgress(JsonObject r, Player p) => p.tutorial_progress = I(r, "progress");
 
-        private object TutorialNameEntry(JsonObject r, Player p) => p.user_name = Name(r, "user_name", 1101);
+        private object TutorialNameEntry(JsonObject r, Player p)
+        {
+            p.user_name = Name(r, "user_name", 1101);
+            return p.tutorial_progress = 3;
+        }
 
         private object TutorialEnd(JsonObject r, Player p)
         {
@@ -70,6 +74,7 @@ namespace GameServer
             var pool = Ints(data["tutorial"]["gacha_pool"]);
             var id = pool[rng.Next(pool.Length)];
             AddCard(p, id);
+            p.tutorial_progress = 10;
             return new { card_info_list = new { card_info = CardData(p, id) } };
         }
 
@@ -77,9 +82,11 @@ namespace GameServer
 
         private object TutorialGetReward(JsonObject r, Player p)
         {
-            var id = I(r, "card_id");
-            if (!Ints(data["tutorial"]["reward_cards"]).Contains(id)) throw Fail(3, 4, "Not a reward card.");
+            // The client sends the chosen dancer's character id (TutorialRewardItem): the reward card of that dancer.
+            var id = Ints(data["tutorial"]["reward_cards"]).FirstOrDefault(c => (int)Find("cards", "card_id", c)["character_id"] == I(r, "card_id"));
+            if (id == 0) throw Fail(3, 4, "Not a reward card.");
             var reward = Grant(p, id, 1);
+            p.tutorial_progress = 11;
             return new { card_info = CardData(p, id), reward };
         }
 
@@ -265,7 +272,6 @@ namespace GameServer
             var slot = Slot(p, r);
             var on = !(bool)slot["is_illust_changed"];
             slot["is_illust_changed"] = on;
-            p.cards[(int)slot["card_id"]].illust = on;
             return new { is_illust_changed = on };
         }
 
@@ -446,7 +452,9 @@ namespace GameServer
         {
             var list = data["musics"].DeepClone().AsArray();
             foreach (var l in list.SelectMany(m => m["music_level_list"].AsArray())) l["high_score"] = p.high_scores.GetValueOrDefault((int)l["master_id"]);
-            return new { dance_music_list = list, boost_info = data["boost_info"] };
+            var boost = data["boost_info"].DeepClone();
+            boost["remaining_count"] = Math.Max(0, (int)boost["remaining_count"] - p.boosts);
+            return new { dance_music_list = list, boost_info = boost };
         }
 
         private object DanceItemInfo(JsonObject r, Player p) => new { dance_item_list = A("items").Where(i => (int)i["item_type"] == 4).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"]))) };
@@ -459,6 +467,7 @@ namespace GameServer
             SpendStamina(p, (int)level["behavior_cost"]);
             foreach (var id in Ints(r["use_item_ids"])) Take(p, id, 1);
             p.playing = I(r, "music_master_id");
+            if ((bool?)r["is_boost"] == true) p.boosts++;
             return new
             {
                 music_id = music["music_info"]["music_id"], field_name = music["field_name"], demo_level = music["demo_level"], music_attribute_list = music["music_attribute_list"],
@@ -486,8 +495,9 @@ namespace GameServer
             var cards = team.Select(id =>
             {
                 var (m, c) = HeldCard(p, id);
-                var passed = AddCardExp(m, c, (int)level["card_exp"]);
-                return new { card_id = id, card_level = c.level, card_exp = c.exp, result_card_params_list = passed.Select(l => new { level = l, need_exp = l * Rule("card_exp"), active = Stat(m, "active", l), stylish = Stat(m, "stylish", l), elegant = Stat(m, "elegant", l) }) };
+                var from = c.level;
+                AddCardExp(m, c, (int)level["card_exp"]);
+                return new { card_id = id, card_level = c.level, card_exp = c.exp, result_card_params_list = Enumerable.Range(from, c.level - from + 1).Select(l => new { level = l, need_exp = l * Rule("card_exp"), active = Stat(m, "active", l), stylish = Stat(m, "stylish", l), elegant = Stat(m, "elegant", l) }) };
             }).ToList();
             var charas = team.Select(Chara).ToList();
             var soulRewards = charas.SelectMany(a => charas.Where(b => a < b).SelectMany(b => AddSoulLink(p, a, b, Rule("dance_soul_link_exp")))).ToList();
@@ -674,13 +684,13 @@ namespace GameServer
         private object EventMissionReceive(JsonObject r, Player p)
         {
             var reward = ReceiveMission(p, I(r, "mission_id"));
-            return new { receive_date = Date(), mission_reward = reward, next_mission = MissionData(p, Find("missions", "mission_id", I(r, "mission_id"))) };
+            return new { receive_date = Date(), mission_reward = reward };
         }
 
         private object EventMissionBulkReceive(JsonObject r, Player p)
         {
             var ids = Ints(r["mission_ids"]).Where(id => MissionState(p, Find("missions", "mission_id", id)) == 1).ToList();
-            return new { receive_date = Date(), mission_reward_list = ids.Select(id => ReceiveMission(p, id)).ToList(), next_mission_list = ids.Select(id => MissionData(p, Find("missions", "mission_id", id))) };
+            return new { receive_date = Date(), mission_reward_list = ids.Select(id => ReceiveMission(p, id)).ToList() };
         }
 
         private object EventInfo(JsonObject r, Player p)
@@ -689,7 +699,7 @@ namespace GameServer
             var next = A("event_point_rewards").FirstOrDefault(x => (int)x["required_point"] > p.event_point);
             return new
             {
-                event_id = e["event_id"], event_type = e["event_type"], event_status = e["event_status"], story_id = e["story_id"], duration = e["duration"],
+                event_id = e["event_id"], event_type = e["event_type"], event_status = e["event_status"], story_id = p.read.Contains((int)e["story_id"]) ? 0 : (int)e["story_id"], duration = e["duration"],
                 is_story_unread = !p.read.Contains((int)e["story_id"]),
                 point_event = new { p.event_point, next_reward_point = (int?)next?["required_point"] ?? 0, next_available_reward_list = next?["reward_list"].AsArray().Select(Reward), ranking_event = new { rank_order = RankOrder(p) } },
                 exchange_event = new { is_exchange_period = EventOn, necessary_victory = e["necessary_victory"], exchange_item_list = e["exchange_item_list"]?.AsArray().Select(x => ItemData((int)x["item_id"], (int)x["count"])) },

@@ -12,7 +12,7 @@ namespace GameServer
     {
         public string uid, pwd, player_id, sessionid, user_name = "", transfer_code, platform_code;
         public int rank = 1, exp, title_id, free_star_value, paid_star_value, tutorial_progress, favorite_team_id = 1;
-        public int action_value, age_type, login_days, event_point, errand_id, playing, month_paid;
+        public int action_value, age_type, login_days, event_point, errand_id, playing, month_paid, boosts;
         public long action_time, last_login_day, errand_end;
         public int[] errand_characters = { 1, 2 };
         public Dictionary<int, int> items = new(), exchanged = new(), missions = new(), high_scores = new();

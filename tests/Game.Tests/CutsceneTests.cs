@@ -1,7 +1,16 @@
+using System.Linq;
+using CRI.Adx2;
 using CynoTra;
+using Player;
+using SceneManage;
+using SceneManage.Scene;
+using UniRx;
 using UnityEngine;
+using ValdeNor.ActorSystem;
 using ValdeNor.Cutscene;
+using ValdeNor.DanceBattle;
 using Xunit;
+using UserApi = ValdeNor.User.User;
 
 namespace Game.Tests
 {
@@ -23,6 +32,69 @@ namespace Game.Tests
             }
 
             public int No { get { return currentDivision; } }
+        }
+
+        /// <summary>Starts the game and logs in on its server.</summary>
+        private static GameRun Login()
+        {
+            var run = new GameRun(withServer: true).Start();
+            bool done = false;
+            UserApi.GateOpen().SelectMany(_ => UserApi.UserEntry()).SelectMany(_ => UserApi.UserLogin()).SelectMany(_ => UserApi.UserInfo()).Subscribe(_ => done = true);
+            Assert.True(EngineHost.RunUntil(() => done, 60f), "no login");
+            return run;
+        }
+
+        [Fact]
+        public void TheBattleOpeningFiresItsTracksAtTheirTimesThenTheDanceCutscenePlays()
+        {
+            using (var run = Login())
+            {
+                SceneLoader.Instance.ChangeScene(Scenes.Menu, null, new[] { Scenes.TeamSelect });
+                Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("TeamSelect"), 60f));
+                run.Host.WaitIdle();
+                run.Do("click TeamSelect/decideButton");
+                run.Do("click MusicSelect/musicScrollList/itemBase0");
+                run.Do("click MusicSelect/transitButton");
+                CutscenePlayer opening = null;
+                Assert.True(EngineHost.RunUntil(() => (opening = Object.FindObjectsOfType<CutscenePlayer>().FirstOrDefault(p => p.Data.name == "op_001(Clone)")) != null, 60f), "no opening");
+                Assert.True(EngineHost.RunUntil(() => opening.CurrentTime > 1.6f, 5f));
+                Assert.True(opening.GetCamera().Body.transform.localPosition == new Vector3(0, 1.5f, -2), "camera " + opening.GetCamera().Body.transform.localPosition);
+                Assert.Equal("pupil_smile", opening.GetActor(0).Facial.PupilTexture?.name);
+                Assert.True(SoundManager.IsPlaying(SoundCategory.VOICE), "no voice");
+                Assert.True(EngineHost.RunUntil(() => Host.AllObjects().Any(o => o.name == "eff_dance(Clone)"), 1f), "no effect");
+                Assert.True(EngineHost.RunUntil(() => DanceBattleMain.CurrentState == DanceBattleState.Dance, 5f));
+                Assert.Contains(Object.FindObjectsOfType<CutscenePlayer>(), p => p.Data.name == "dnc_001(Clone)" && p.IsPlaying);
+            }
+        }
+
+        [Fact]
+        public void AnActorIsBuiltWithAllItsModules()
+        {
+            using (Login())
+            {
+                Actor actor = null;
+                var context = new ActorContext();
+                context.SetCostumeAsync(1, 11).Subscribe(_ => Actor.CreateAsync(context, 0).Subscribe(a => actor = a));
+                Assert.True(EngineHost.RunUntil(() => actor != null, 20f), "not built");
+                Assert.True(actor.IsSetup());
+                Assert.DoesNotContain(new Object[] { actor.Spring, actor.HeadLook, actor.Facial, actor.Blink, actor.LipSync, actor.IK, actor.Interaction, actor.Dance, actor.Pose, actor.Shading }, m => m == null);
+                Assert.True(actor.Blink.IsAutoBlink);
+                actor.HeadLook.LookTarget = actor.Skeleton["chr_Head"];
+                actor.Facial.SetPreset(1);
+                Assert.Equal(1, actor.Facial.GetCurrentPresetId());
+            }
+        }
+
+        [Fact]
+        public void HomeShowsTheCentreDancerInThreeD()
+        {
+            using (MenuTests.ToHome())
+            {
+                var view = Object.FindObjectOfType<Scenario3d>();
+                Actor actor = null;
+                Assert.True(EngineHost.RunUntil(() => (actor = view.GetActor((ValdeNor.Scenario.CharaId)1)) != null && actor.IsSetup(), 20f), "no actor");
+                Assert.NotNull(actor.GetComponent<ValdeNor.Menu.ModelClickHandler>());
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Player;
 using SceneManage.Scene;
 using UniRx;
 using UnityEngine;
@@ -10,6 +11,34 @@ namespace Game.Tests
 {
     public class DancerTests
     {
+        private static string Text(string path) => Host.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+
+        [Fact]
+        public void DancerTopListsTheTeamsDancersAndOpensOne()
+        {
+            using (var run = TeamTests.Open(Scenes.DancerTop))
+            {
+                Assert.Equal("Noel Gekkoin", Text("DancerTop/scrollTeam/itemBase1/team2/characterName0"));
+                run.Do("click DancerTop/scrollTeam/itemBase1/team2/characterNameButton0");
+                Assert.Equal("Noel Gekkoin", Text("DancerDetails/profileUI/characterName"));
+            }
+        }
+
+        [Fact]
+        public void DancerDetailsListsKillerTricksAndVoicesAndLinksToSoulLink()
+        {
+            using (var run = TeamTests.Open(Scenes.DancerDetails, new ValdeNor.Menu.DancerDetailsSceneData(CommonEnums.CharacterID.Sora, Scenes.DancerTop)))
+            {
+                Assert.Equal("Merry Panic", Text("DancerDetails/profileUI/teamName"));
+                run.Do("click DancerDetails/killerTrickToggle");
+                Assert.Equal("Sky Jump", Text("DancerDetails/killerTrickListUI/contentParent/killerTrickContent(Clone)/killerTrickName"));
+                run.Do("click DancerDetails/voiceToggle");
+                Assert.Equal(new[] { "Greeting", "Cheer" }, Host.Texts().Where(t => t.Contains("contentObj(Clone)/title")).Select(t => t.Substring(t.LastIndexOf(' ') + 1)));
+                run.Do("click DancerDetails/soulLinkButton");
+                Assert.Contains("SoulLink", Host.Scenes());
+            }
+        }
+
         [Fact]
         public void SoulLinkPresentRaisesThePairsPointsAndOneNotHeldIsRefused()
         {

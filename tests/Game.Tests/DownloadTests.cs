@@ -54,8 +54,7 @@ namespace Game.Tests
             var log = new List<string>();
             var progress = new HashSet<string>();
             string dataDir;
-            // The second news (tag_type 2) wants NewsCell.tagIconSprites, which the stand-in leaves empty.
-            const string news = "{\"data\":{\"news\":[{\"news_title\":\"Welcome\",\"news_url\":\"http://127.0.0.1/news/1\",\"banner_path\":\"\",\"release_date\":\"2026/12/01\",\"tag_type\":1,\"is_batch_icon\":false}]}}";
+            const string news = "{\"data\":{\"news\":[{\"news_title\":\"Welcome\",\"news_url\":\"http://127.0.0.1/news/1\",\"banner_path\":\"\",\"release_date\":\"2026/12/01\",\"tag_type\":1,\"is_batch_icon\":false},{\"news_title\":\"Notice\",\"news_url\":\"http://127.0.0.1/news/2\",\"banner_path\":\"\",\"release_date\":\"2026/12/02\",\"tag_type\":2,\"is_batch_icon\":false}]}}";
             using (var run = Begin(DownloadType.Default, log, before: r => r.Server.Admin(news), during: _ => Assert.True(EngineHost.RunUntil(() =>
                 {
                     var text = Host.Find("DownloadManager/downloadUI/progressText");
@@ -65,6 +64,7 @@ namespace Game.Tests
             {
                 dataDir = run.DataDir;
                 Assert.Contains(Host.AllObjects(), go => go.name == "newsPopupPrefab(Clone)");
+                Assert.Contains(Host.AllObjects(), go => go.name == "tagIcon" && go.activeInHierarchy);
                 Assert.True(progress.Count > 1, string.Join(",", progress));
                 Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "movie/op/dankira_OP_4M_5e1d.mp4")));
                 Assert.True(File.Exists(Path.Combine(CriWare.installTargetPath, "VOICE_PART.cpk")));
@@ -95,9 +95,9 @@ namespace Game.Tests
         public void TutorialSetShowsTheProfilesThenTheAssetLoadsFromTheCache()
         {
             var log = new List<string>();
-            // The fifteen profile images get their sprites (their holders stay inactive: see the report).
-            using (var run = Begin(DownloadType.Tuotorial, log, during: _ => Assert.True(EngineHost.RunUntil(() => Host.AllObjects().Count(go =>
-                Host.PathOf(go).StartsWith("DownloadManager/downloadUI/profileUI/contentParent/") && go.GetComponents<Image>().FirstOrDefault()?.sprite?.name.StartsWith("chrProfile_") == true) == 15, 30f), "no profiles")))
+            // The fifteen profile images get their sprites; one shows.
+            Func<GameObject, bool> profile = go => Host.PathOf(go).StartsWith("DownloadManager/downloadUI/profileUI/contentParent/") && go.GetComponents<Image>().FirstOrDefault()?.sprite?.name.StartsWith("chrProfile_") == true;
+            using (var run = Begin(DownloadType.Tuotorial, log, during: _ => Assert.True(EngineHost.RunUntil(() => Host.AllObjects().Count(profile) == 15 && Host.AllObjects().Any(go => profile(go) && go.activeInHierarchy), 30f), "no profiles")))
             {
                 run.Server.Admin("{\"data\":{\"server\":{\"errors\":{\"resource/android/tutorial/tutorialimage_1a6b6e69\":1}}}}");
                 Sprite sprite = null;

@@ -77,7 +77,39 @@ namespace Game.Tests
                 Assert.Contains("confirmUseStarText: 500", confirm);
                 Assert.Contains("GachaResult", Host.Scenes());
                 Assert.Equal(2500, run.Server.Player.free_star_value);
-                Assert.Equal(10, run.Server.Player.gacha_history[0]["card_list"].AsArray().Count);
+                var cards = run.Server.Player.gacha_history[0]["card_list"].AsArray();
+                Assert.Equal(10, cards.Count);
+                foreach (var mark in new[] { "newIcon", "limitBreak" })
+                    Assert.Equal(cards.Count(c => (int)c["card_type"] == (mark == "newIcon" ? 1 : 2)), Host.AllObjects().Count(g => g.activeInHierarchy && g.name == mark && Host.PathOf(g).StartsWith("GachaResult/")));
+                run.Do("click GachaResult/oneMoreButton/gachaButton");
+                run.Do("click " + Popup("okButton"));
+                run.Do("click GachaProduction/skipButton");
+                Assert.Equal(2000, run.Server.Player.free_star_value);
+                Assert.Equal(2, run.Server.Player.gacha_history.Count);
+            }
+        }
+
+        [Fact]
+        public void RatesPopupShowsTheServersRates()
+        {
+            using (var run = Open(Scenes.Gacha))
+            {
+                run.Do("click Gacha/gachaTopController/gachaContentParent/gachaContent(Clone)/rateButton");
+                Assert.Contains(Host.Texts(), t => t.EndsWith("rarityContent(Clone)/probabilityText: 5.000%"));
+            }
+        }
+
+        [Fact]
+        public void TutorialGachaDrawsOnceForFree()
+        {
+            using (var run = Open(Scenes.Gacha, "{\"tutorial_progress\":9}"))
+            {
+                run.Do("click " + Host.Buttons().Single(x => x.EndsWith("gachaButton(Clone)/gachaButton")));
+                run.Do("click " + Popup("okButton"));
+                run.Do("click GachaProduction/skipButton");
+                Assert.Contains("GachaResult", Host.Scenes());
+                Assert.Equal(3000, run.Server.Player.free_star_value);
+                Assert.Equal(7, run.Server.Player.cards.Count);
             }
         }
 

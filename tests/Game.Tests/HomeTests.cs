@@ -1,6 +1,7 @@
 using System.Linq;
 using Player;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -9,6 +10,8 @@ namespace Game.Tests
     /// <summary>Home's jobs (issue 8), from the player's start on the server stand-in.</summary>
     public class HomeTests
     {
+        private const string Custom = "popupAnimatorCustomPrefab(Clone)/popupAnim/";
+
         [Fact]
         public void HomeShowsTheHomeDataBannersAndNotices()
         {
@@ -41,6 +44,78 @@ namespace Game.Tests
                 Assert.False(Host.Find("Home/uiObject").activeSelf);
                 run.Do("click Home/uiShowButton");
                 Assert.True(Host.Find("Home/uiObject").activeSelf);
+            }
+        }
+
+        [Fact]
+        public void EachButtonOpensItsScreen()
+        {
+            using (var run = MenuTests.ToHome())
+            {
+                foreach (var (button, scene) in new[] { ("teamSelect", "TeamSelect"), ("storySelect", "StorySelect"), ("dancerTop", "DancerTop"), ("unitMakeTop", "TeamFormation"), ("cardListTop", "CardList"), ("gacha", "Gacha"), ("mission", "Mission") })
+                {
+                    run.Do("click Home/" + button + "Button");
+                    Assert.Equal(new[] { "Menu", scene }, Host.Scenes().ToArray());
+                    run.Do("click Menu/commonActionsControl/prevButton");
+                }
+                // The event top goes on to the event's opening story.
+                PointerInput.Click(Host.Find("Home/eventButton"));
+                Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("EventTop"), 30f));
+            }
+        }
+
+        [Fact]
+        public void NewsOpensFromItsButton()
+        {
+            using (var run = MenuTests.ToHome())
+            {
+                run.Do("click Home/newsButton");
+                Assert.Contains(Custom + "newsPopupPrefab(Clone)/cellParent/newsCell(Clone)/newsTitle: The Winter Festival", Host.Texts());
+            }
+        }
+
+        [Fact]
+        public void StaminaPlusRecoversWithAnItemAndLeadsToTheShopWithout()
+        {
+            using (var run = MenuTests.ToHome(",\"action_value\":0,\"items\":{\"10\":1}"))
+            {
+                const string Recovery = Custom + "ActionValueRecoveryPopup(Clone)/";
+                run.Do("click Menu/commonActionsControl/sideMenuButton");
+                run.Do("click Menu/content/buttonBase/Gacha/button");
+                run.Do("click Menu/commonParamsControl/actionValuePlus");
+                run.Do("click " + Recovery + "okButton");
+                Assert.Equal(50, run.Server.Player.action_value);
+                Assert.Equal("50", Host.Find("Menu/commonParamsControl/actionValueGauge/currentValueText").GetComponent<Text>().text);
+                run.Do("click " + Recovery + "okButton");
+                run.Do("click Menu/commonParamsControl/actionValuePlus");
+                run.Do("click " + Recovery + "okButton");
+                Assert.Equal(new[] { "Menu", "Shop" }, Host.Scenes().ToArray());
+            }
+        }
+
+        [Fact]
+        public void PresentBoxListsReceivesOneAndAllShowsTheHistoryAndSorts()
+        {
+            using (var run = MenuTests.ToHome())
+            {
+                const string Box = Custom + "presentBoxPopupPrefab(Clone)/", Sort = Custom + "presentSortPopupPrefab(Clone)/";
+                run.Do("click Home/presentButton");
+                var count = Host.Find(Box + "countText").GetComponent<Text>();
+                Assert.Equal("4 / 300", count.text);
+                foreach (var (deadline, shown) in new[] { (2, "0 / 300"), (0, "4 / 300") })
+                {
+                    run.Do("click " + Box + "sortButton");
+                    run.Do("click " + Sort + "toggleDeadline" + deadline);
+                    run.Do("click " + Sort + "okButton");
+                    Assert.Equal(shown, count.text);
+                }
+                run.Do("click " + Host.Buttons().First(b => b.StartsWith(Box) && b.EndsWith("/receiveButton")));
+                run.Do("click PopupManager/rewardPopup/tapButton");
+                Assert.Equal(3, run.Server.Player.presents.Count);
+                run.Do("click " + Box + "allReceiveButton");
+                Assert.Empty(run.Server.Player.presents);
+                run.Do("click " + Box + "toggleHistory");
+                Assert.Equal("4 / 300", count.text);
             }
         }
     }

@@ -11,14 +11,23 @@ namespace Game.Tests
 {
     public class SelectTests
     {
-        /// <summary>Starts the game, logs in on its server and opens the menu's child scene.</summary>
-        private static GameRun LoginTo(Scenes scene)
+        /// <summary>
+        /// Starts the game (its server's data changed by admin), logs in and opens the menu's child scene; with
+        /// played, the result of that song level as DanceBattleMain hands it on (won, 650000 to 400000, 5 misses).
+        /// </summary>
+        private static GameRun LoginTo(Scenes scene, string admin = "{}", int played = 0)
         {
-            var run = new GameRun(withServer: true).Start();
+            var judged = new ValdeNor.DanceBattle.Score.EvaluateData();
+            judged.EvaluateDict[ValdeNor.DanceBattle.Note.EvaluateType.Miss] = 5;
+            var data = played == 0 ? null : new ValdeNor.DanceBattle.ResultData("First Step", played, ValdeNor.DanceBattle.MusicDifficulty.Hard, ValdeNor.DanceBattle.RivalLevel.Beginner,
+                new ValdeNor.DanceBattle.Score.ScoreData(true, 650000, 400000, 120, judged), null, "field_001", new System.Collections.Generic.Dictionary<int, int>(), null, Scenes.Menu, new[] { scene });
+            var run = new GameRun(withServer: true);
+            run.Server.Admin(admin);
+            run.Start();
             bool done = false;
             UserApi.GateOpen().SelectMany(_ => UserApi.UserEntry()).SelectMany(_ => UserApi.UserLogin()).SelectMany(_ => UserApi.UserInfo()).Subscribe(_ => done = true);
             Assert.True(EngineHost.RunUntil(() => done, 60f), "no login");
-            SceneLoader.Instance.ChangeScene(Scenes.Menu, null, new[] { scene });
+            SceneLoader.Instance.ChangeScene(Scenes.Menu, data, new[] { scene });
             Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains(scene.ToString()), 60f), "no " + scene);
             run.Host.WaitIdle();
             return run;
@@ -36,6 +45,16 @@ namespace Game.Tests
                 run.Do("click TeamSelect/decideButton");
                 Assert.Contains("MusicSelect", Host.Scenes());
                 Assert.True(ValdeNor.Menu.MusicSelect.TeamSelectData.AutoPlay);
+            }
+        }
+
+        [Fact]
+        public void TeamSelectWithoutAnAutoTicketLeadsToTheShop()
+        {
+            using (var run = LoginTo(Scenes.TeamSelect, "{\"data\":{\"player\":{\"items\":{\"51\":2}}}}"))
+            {
+                run.Do("click TeamSelect/useAutoTicketButton");
+                Assert.Contains("Shop", Host.Scenes());
             }
         }
 
@@ -63,6 +82,88 @@ namespace Game.Tests
                 Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("DanceBattle"), 30f), "no DanceBattle");
                 Assert.Equal(103, run.Server.Player.playing); // the first song's Hard level
                 Assert.Equal(ValdeNor.DanceBattle.MusicDifficulty.Hard, VELBEVEX.JsonSaveData<ValdeNor.SaveData.PlayDanceSaveData>.Load().Difficulty);
+                Assert.Equal(1, run.Server.Player.boosts); // the adrenaline boost starts on while one remains
+            }
+        }
+    
+        [Fact]
+        public void MusicSelectPreviewsTheSongAndTheBoostToggledOffIsNotUsed()
+        {
+            using (var run = LoginTo(Scenes.TeamSelect))
+            {
+                run.Do("click TeamSelect/decideButton");
+                Assert.Equal("BGM_SHICYOU_DANCE_001", SceneLoader.CurrentBGM);
+                Assert.Equal(CriAtomExPlayback.Status.Playing, CRI.Adx2.SoundManager.GetStatus(SceneLoader.CurrentBGMInfo));
+                run.Do("click MusicSelect/specialProductionToggle");
+                run.Do("click MusicSelect/musicScrollList/itemBase0");
+                run.Do("click MusicSelect/transitButton");
+                Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("DanceBattle"), 30f), "no DanceBattle");
+                Assert.Equal(0, run.Server.Player.boosts);
+            }
+        }
+
+        [Fact]
+        public void MusicSelectWithTooLittleStaminaOpensTheRecoveryPopup()
+        {
+            using (var run = LoginTo(Scenes.TeamSelect, "{\"data\":{\"rules\":{\"max_action_value\":15},\"player\":{\"action_value\":15}}}"))
+            {
+                run.Do("click TeamSelect/decideButton");
+                run.Do("click MusicSelect/difficultyButton"); // Hard costs 20
+                run.Do("click MusicSelect/musicScrollList/itemBase0");
+                run.Do("click MusicSelect/transitButton");
+                Assert.NotNull(Object.FindObjectOfType<ValdeNor.ActionValueRecovery.ActionValueRecoveryPopup>());
+                Assert.DoesNotContain("DanceBattle", Host.Scenes());
+            }
+        }
+    
+        [Fact]
+        public void ResultReportsThePlayShowsScoreLevelUpsAndRewardsThenReturnsToTeamSelect()
+        {
+            using (var run = LoginTo(Scenes.DanceBattleResult, "{\"data\":{\"player\":{\"exp\":90,\"action_value\":99,\"playing\":103,\"soul_links\":{\"1-2\":95}}}}", 103))
+            {
+                var seen = new System.Collections.Generic.List<string>();
+                for (int i = 0; i < 20 && !Host.Scenes().Contains("TeamSelect"); i++)
+                {
+                    seen.AddRange(Host.Texts());
+                    run.Do("click " + (Host.Buttons().FirstOrDefault(b => b.StartsWith("popupAnimatorCustomPrefab")) ?? "DanceBattleResult/transitMenuTopButton"));
+                }
+                foreach (var shown in new[] { "resultSetting/score: 650000", "resultPopup(Clone)/afterRank: 2", "resultPopup(Clone)/afterLevel: 2", "resultPopup(Clone)/afterSoulLinkLevel: 2", "nameText: Stardust" })
+                    Assert.Contains(seen, t => t.EndsWith(shown));
+                Assert.Contains("TeamSelect", Host.Scenes());
+                Assert.Equal(2, run.Server.Player.rank);
+            }
+        }
+
+        [Fact]
+        public void ResultOfAPlayTheServerDidNotStartReturnsToTeamSelect()
+        {
+            using (var run = LoginTo(Scenes.DanceBattleResult, played: 101))
+            {
+                run.Do("click defaultDialogPrefs(Clone)/buttonYes"); // error 1505: the play is not the one started
+                Assert.Contains("TeamSelect", Host.Scenes());
+            }
+        }
+    
+        [Fact]
+        public void TimingAdjustmentAveragesTheTapOffsetsAndSavesTheDelay()
+        {
+            using (var run = LoginTo(Scenes.TimingAdjustment))
+            {
+                UnityEngine.EventSystems.PointerInput.Click(Host.Find(Host.Buttons().First(b => b.EndsWith("playButton"))));
+                for (int i = 0; i < 4; i++)
+                {
+                    Assert.True(EngineHost.RunUntil(() => ValdeNor.Menu.TimingAdjustment.ElapsedTimeRP.Value >= 2.05f + i * 0.5f, 10f)); // the test chart's note i ends at 2 + i / 2 s
+                    var lane = Host.Find("TimingAdjustment/tapEvaluateManager/" + (ValdeNor.DanceBattle.Note.NoteLaneType)i);
+                    UnityEngine.EventSystems.PointerInput.PointerDown(lane); EngineHost.Step(); UnityEngine.EventSystems.PointerInput.PointerUp(lane);
+                }
+                run.Host.WaitIdle();
+                const string Popup = "popupAnimatorCustomPrefab(Clone)/popupAnim/timingAdjustmentPopupPrefab(Clone)/";
+                Assert.Equal("3", Host.Find(Popup + "resultText").GetComponent<UnityEngine.UI.Text>().text); // the taps came 0.066 s late on average: 3 frames
+                for (int i = 0; i < 3; i++) UnityEngine.EventSystems.PointerInput.Click(Host.Find(Popup + "fastButton"));
+                UnityEngine.EventSystems.PointerInput.Click(Host.Find(Popup + "backButton"));
+                EngineHost.RunFor(1f);
+                Assert.Equal(3, VELBEVEX.JsonSaveData<ValdeNor.SaveData.ConfigSaveData>.Load().TapTimingValue);
+                Assert.Equal(3 / 60f, CRI.Adx2.SoundManager.UserDelayTime);
             }
         }
     }

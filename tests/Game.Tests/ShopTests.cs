@@ -65,11 +65,61 @@ namespace Game.Tests
                 PribeDex.AndroidIAB.SetNextPurchaseAnswer(PribeDex.StoreAnswer.Paid);
                 run.Do("click Shop/infiniteScroll/itemBase0/purchaseButton");
                 Assert.Contains("popupAnimatorCustomPrefab(Clone)/popupAnim/purchaseCompletedPopupPrefab(Clone)/afterCountText: 3100", Host.Texts());
+                run.Do("click " + Popup("okButton"));
+                Assert.DoesNotContain(Host.Texts(), t => t.Contains("purchaseCompletedPopupPrefab"));
                 Assert.Equal(100, run.Server.Player.paid_star_value);
                 Assert.Single(run.Server.Player.shop_history);
                 Assert.Empty(PribeDex.AndroidIAB.Inventory);
                 run.Do("click Shop/buyHistoryButton");
                 Assert.Contains(Host.Buttons(), x => x.Contains("shopHistoryPopupPrefab(Clone)"));
+            }
+        }
+
+        [Fact]
+        public void AnUnfinishedPurchaseIsRestoredFirstAtTheNextOpen()
+        {
+            PribeDex.AndroidIAB.Reset();
+            PribeDex.AndroidIAB.AddUnfinishedPurchase("star_100");
+            using (var run = GachaTests.Open(Scenes.Shop))
+            {
+                run.Do("click defaultDialogPrefs(Clone)/buttonYes");
+                Assert.Equal(100, run.Server.Player.paid_star_value);
+                Assert.Empty(PribeDex.AndroidIAB.Inventory);
+            }
+        }
+
+        [Fact]
+        public void ItemExchangeConfirmsTakesTheStarsAndAddsTheItem()
+        {
+            using (var run = GachaTests.Open(Scenes.Shop))
+            {
+                run.Do("click Shop/itemToggle");
+                run.Do("click Shop/infiniteScroll/itemBase0/purchaseButton");
+                run.Do("click " + Popup("purchaseButton"));
+                Assert.Equal(2970, run.Server.Player.free_star_value);
+                Assert.Equal(4, run.Server.Player.items[10]);
+                Assert.Contains(Host.Texts(), t => t.EndsWith("afterCountText: 4"));
+            }
+        }
+
+        [Fact]
+        public void ItemExchangeIsRefusedWhenStarsAreShort()
+        {
+            using (var run = GachaTests.Open(Scenes.Shop, "{\"free_star_value\":10}"))
+            {
+                run.Do("click Shop/itemToggle");
+                run.Do("click Shop/infiniteScroll/itemBase0/purchaseButton");
+                Assert.Contains(Host.AllObjects(), g => g.activeInHierarchy && g.name.StartsWith("notEnoughConfirmaitionPopupPrefab"));
+                Assert.Equal(3, run.Server.Player.items[10]);
+            }
+        }
+
+        [Fact]
+        public void ItemListShowsTheItemsHeld()
+        {
+            using (var run = GachaTests.Open(Scenes.ItemList))
+            {
+                Assert.Contains("ItemList/itemContentParent/itemContentPrefab(Clone)/nameText: Stamina Drink", Host.Texts());
             }
         }
     }

@@ -29,8 +29,6 @@ namespace Game.Tests
             UserApi.GateOpen().SelectMany(_ => UserApi.UserEntry()).SelectMany(_ => UserApi.UserLogin()).SelectMany(_ => UserApi.UserInfo())
                 .SelectMany(_ => UserApi.LoadAsObservableCachedResources()).Subscribe(_ => done = true);
             Assert.True(EngineHost.RunUntil(() => done, 30f), "no login");
-            // The bundle Tutorial/FirstTransit (menu and asset jobs) is not served yet: an empty one in its place.
-            typeof(ValdeNor.Menu.MenuChildScene).GetField("firstTransitData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, ScriptableObject.CreateInstance<VELBEVEX.Excel.FirstTransitData>());
             if (story != null) SceneLoader.Instance.ChangeScene(Scenes.Story, story, null);
             else SceneLoader.Instance.ChangeScene(Scenes.Menu, null, new[] { Scenes.StorySelect });
             run.Host.WaitIdle();
@@ -92,6 +90,39 @@ namespace Game.Tests
                 Assert.False(Host.Find("Story/scenarioPlayer/view/namePlate").activeSelf);
                 var log = Host.Find("Story/scenarioPlayer").GetComponent<ScenarioPlayer>().GetLogList();
                 Assert.Equal(new[] { "Sora", "Reiji", "" }, log.Select(l => l.CharaName).ToArray());
+            }
+        }
+
+        [Fact]
+        public void SkipFastForwardsToTheEndAndReturnsToStorySelect()
+        {
+            using (var run = Open(null, "Chapter 1: The First Stage", "A New Coach", "defaultDialogPrefs(Clone)/buttonYes", "menuButton", "skipButton", "defaultDialogPrefs(Clone)/buttonYes"))
+            {
+                Assert.True(EngineHost.RunUntil(() => !Host.Scenes().Contains("Story"), 10f), string.Join(",", Host.Scenes()));
+                Assert.Contains("StorySelect", Host.Scenes());
+            }
+        }
+
+        [Fact]
+        public void AutoModeAdvancesWithoutTaps()
+        {
+            using (var run = Open(null, "Chapter 1: The First Stage", "A New Coach", "defaultDialogPrefs(Clone)/buttonYes", "menuButton"))
+            {
+                PointerInput.Click(Host.Find("Story/scenarioPlayer/view/menuBar/autoButton"));
+                Assert.True(EngineHost.RunUntil(() => Text("Story/scenarioPlayer/view/messageText") == "A memory of the old stage.", 10f), Text("Story/scenarioPlayer/view/messageText"));
+            }
+        }
+
+        [Fact]
+        public void LogPopupListsTheShownMessages()
+        {
+            using (var run = Open(null, "Chapter 1: The First Stage", "A New Coach", "defaultDialogPrefs(Clone)/buttonYes", "screenButton", "menuButton", "logButton"))
+            {
+                Assert.False(Host.Find("Story/scenarioPlayer/view/uis").activeSelf);
+                Assert.Equal(2, Host.Texts().Count(t => t.Contains("/logContent(Clone)/messageText: ")));
+                Assert.Contains(Host.Texts(), t => t.EndsWith("logContent(Clone)/messageText: The first stage is today."));
+                run.Do("click " + Host.Buttons().First(b => b.EndsWith("closeButton")));
+                Assert.True(Host.Find("Story/scenarioPlayer/view/uis").activeSelf);
             }
         }
 

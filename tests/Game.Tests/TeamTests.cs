@@ -5,6 +5,7 @@ using SceneManage;
 using SceneManage.Scene;
 using UniRx;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using ValdeNor.Team;
 using Xunit;
@@ -53,6 +54,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TeamFormationPicksAKillerTrickRenamesAppliesTheRecommendationAndSwitchesTheIllustration()
+        {
+            using (var run = Open(Scenes.TeamFormation, null, p => { p.killer_tricks.Add(12); p.cards[102] = new GameServer.Card { illust = true }; }))
+            {
+                var team = run.Server.Player.teams[0];
+                run.Do("click " + Host.Buttons().First(b => b.EndsWith("killerTrickItem/killerTrickItemButton")));
+                PointerInput.Click(UnityEngine.Object.FindObjectsOfType<ValdeNor.Menu.KillerTrickItem>().First(k => k.KillerTrick?.KillerTrickID == 12).GetComponentInChildren<Button>().gameObject);
+                run.Host.WaitIdle();
+                Assert.Equal(12, (int)team["dancer_list"][0]["killer_trick_id"]);
+                Assert.Contains(Host.Texts(), t => t.EndsWith("killerTrickName: Sunrise Spin"));
+                Func<string, string> named = name => Host.PathOf(Host.AllObjects().First(g => g.name == name && g.activeInHierarchy));
+                run.Do("click TeamFormation/teamNameButton");
+                run.Do("type " + named("teamNameInput"));
+                run.Do("click " + named("decideButton"));
+                run.Do("click defaultDialogPrefs(Clone)/buttonYes");
+                run.Do("type " + named("teamNameInput") + " Stars");
+                run.Do("click " + named("decideButton"));
+                Assert.Equal("Stars", (string)team["team_name"]);
+                Assert.Equal("Stars", Text("TeamFormation/teamName"));
+                run.Do("click TeamFormation/recommendButton");
+                run.Do("click " + named("decideButton"));
+                Assert.Equal(102, (int)team["dancer_list"][0]["card_id"]);
+                Assert.Equal(102, TeamManager.Instance.CurrentTeam.Leader.CardID);
+                run.Do("click TeamFormation/switchingButton");
+                run.Do("click " + Host.Buttons().First(b => b.EndsWith("cardView/changeIllustButton")));
+                run.Do("click defaultDialogPrefs(Clone)/buttonYes");
+                Assert.False((bool)team["dancer_list"][0]["is_illust_changed"]);
+                Assert.True(run.Server.Player.cards[102].illust);
+            }
+        }
+
+        [Fact]
         public void CardListSelectsACardForTheTeamSlot()
         {
             using (var run = Open(Scenes.TeamFormation, null, p => p.cards[102] = new GameServer.Card()))
@@ -65,6 +98,24 @@ namespace Game.Tests
                 Assert.Contains("TeamFormation", Host.Scenes());
                 Assert.Equal(102, (int)run.Server.Player.teams[0]["dancer_list"][0]["card_id"]);
                 Assert.Equal(102, TeamManager.Instance.CurrentTeam.Leader.CardID);
+            }
+        }
+
+        [Fact]
+        public void CardListSortsTheCardsAndKeepsTheSort()
+        {
+            using (var run = Open(Scenes.TeamFormation))
+            {
+                run.Do("click " + Host.Buttons().First(b => b.EndsWith("statusView/cardSettingS/cardButton")));
+                run.Do("click CardList/sortButton");
+                PointerInput.Click(Host.AllObjects().First(g => g.name == "sortTypeToggle1"));
+                run.Do("click " + Host.Buttons().First(b => b.EndsWith("decideButton") && !b.StartsWith("CardList")));
+                Assert.Equal(ValdeNor.UI.CardListSortOptions.HighRarity, VELBEVEX.JsonSaveData<ValdeNor.SaveData.CardListSaveData>.Load().Sort);
+                var sort = Text("CardList/sortText");
+                Assert.NotEqual("Obtained (Newest)", sort);
+                run.Do("click Menu/commonActionsControl/prevButton");
+                run.Do("click " + Host.Buttons().First(b => b.EndsWith("statusView/cardSettingS/cardButton")));
+                Assert.Equal(sort, Text("CardList/sortText"));
             }
         }
 
@@ -83,6 +134,38 @@ namespace Game.Tests
                 Assert.True(card.level > 1);
                 Assert.Contains(">" + card.level + "<", preview);
                 Assert.Equal(card.level.ToString(), Text("CardDetails/cardLevel"));
+            }
+        }
+
+        [Fact]
+        public void SkillTreeOpensPanelsForTheirCostOffersTheShopWhenStarsAreShortAndJumpsToTheStory()
+        {
+            using (var run = Open(Scenes.SkillTree, new ValdeNor.Menu.SkillTreeSceneData(102, Scenes.CardDetails), p => p.cards[102] = new GameServer.Card { level = 15 }))
+            {
+                var p = run.Server.Player;
+                Action<int> tap = id => { PointerInput.Click(UnityEngine.Object.FindObjectsOfType<ValdeNor.SkillTree.SkillTreeNode>().First(n => n.transform.parent.name == "skillTreeStage" && n.SkillTreeData.PanelID == id).GetComponentInChildren<Button>().gameObject); run.Host.WaitIdle(); };
+                Action<int, bool> open = (id, stars) =>
+                {
+                    tap(id);
+                    if (stars) run.Do("click SkillTree/skillTreeOpen/changeItemToggle");
+                    run.Do("click SkillTree/skillTreeOpen/openButton");
+                    run.Do("click " + Host.Buttons().First(b => b.Contains("ConfirmationPopup") && b.EndsWith("okButton")));
+                };
+                open(6, true);
+                Assert.Equal(new[] { 1, 4, 5, 6 }, p.cards[102].panels);
+                Assert.Equal(2900, p.free_star_value);
+                p.free_star_value = 0;
+                open(2, false);
+                Assert.Contains(2, p.cards[102].panels);
+                Assert.Equal(40, p.items[40]);
+                open(3, true);
+                Assert.Contains("Shop", Host.Scenes());
+                Assert.DoesNotContain(3, p.cards[102].panels);
+                SceneLoader.Instance.ChangeChildScenes(Scenes.SkillTree, new ValdeNor.Menu.SkillTreeSceneData(102, Scenes.CardDetails));
+                run.Host.WaitIdle();
+                tap(6);
+                run.Do("click " + Host.Buttons().First(b => b.EndsWith("buttonYes")));
+                Assert.Contains("Story", Host.Scenes());
             }
         }
 

@@ -1,59 +1,132 @@
 using System;
 using System.Linq;
 using Player;
-using SceneManage;
-using SceneManage.Scene;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using ValdeNor.Story;
-using ValdeNor.Tutorial;
+using VELBEVEX.Network;
 using Xunit;
 using UserApi = ValdeNor.User.User;
 
 namespace Game.Tests
 {
-    /// <summary>The first play (issue 18) on the server stand-in, from a new device's entry.</summary>
+    /// <summary>The first play (issue 18) on the server stand-in, from Title.</summary>
     public class TutorialTests
     {
+        private const string Dialog = "defaultDialogPrefs(Clone)/", Custom = "popupAnimatorCustomPrefab(Clone)/popupAnim/", Next = "DownloadManager/downloadUI/nextButton";
+        private const string Agreement = Custom + "titleAgreementPopupPrefab(Clone)/", Name = Custom + "resistUserNamePopupPref(Clone)/", Navi = Custom + "firstTransitPopup(Clone)/";
+        private const string Screen = "Story/scenarioPlayer/screenButton", Message = "Story/scenarioPlayer/view/messageText", Caption = "TutorialManager/view/canvas/captionPanelPrefab(Clone)/";
+
+        private static string Text(string path) => Host.Find(path).GetComponent<Text>().text;
+
+        /// <summary>Runs the game until cond holds, pressing each of the buttons named whenever it is on offer.</summary>
+        private static bool Until(Func<bool> cond, params string[] press)
+        {
+            return EngineHost.RunUntil(() =>
+            {
+                foreach (var path in press.Where(p => Host.Buttons().Contains(p))) PointerInput.Click(Host.Find(path));
+                return cond();
+            }, 60f);
+        }
+
         /// <summary>
-        /// A new device's entry and login, then the opening story as Title starts it once the tutorial
-        /// download is done (Title.GoToTutorialStory; the download itself is the asset job's).
+        /// Starts from Title until the scene opens: a new device agrees to the terms and picks はじめから
+        /// (the tutorial), whose download leads to the opening story; a user stopped at a later
+        /// progress (saved on the server) starts again where Title sends that progress.
         /// </summary>
-        internal static GameRun OpeningStory()
+        private static GameRun Start(string scene, int progress = 1)
         {
             var run = new GameRun(withServer: true).Start();
-            bool done = false;
-            UserApi.GateOpen().SelectMany(_ => UserApi.UserEntry()).SelectMany(_ => UserApi.UserLogin()).Subscribe(_ => done = true);
-            Assert.True(EngineHost.RunUntil(() => done, 30f), "no login");
-            run.Server.Admin("{\"player\":{\"tutorial_progress\":2}}");
-            TutorialManager.Instance.Progress = 2;
-            SceneLoader.Instance.ChangeScene(Scenes.Story, new StorySceneData(StorySceneData.SelectMode.Resume, Scenes.Title) { ScenarioId = "tu001_001" }, null);
+            if (progress == 1)
+            {
+                Assert.True(Until(() => Host.Buttons().Contains(Agreement + "termsOfServiceButton"), "Title/startButton"));
+                PointerInput.Click(Host.Find(Agreement + "agreeToggle"));
+            }
+            else
+            {
+                UserApi.GateOpen().ContinueWith(_ => UserApi.UserEntry()).Subscribe();
+                Assert.True(EngineHost.RunUntil(() => NetworkManager.IsEntry, 30f));
+                run.Server.Admin("{\"player\":{\"tutorial_progress\":" + progress + "}}");
+            }
+            Assert.True(Until(() => Host.Scenes().Contains(scene), "Title/startButton", Agreement + "startButton", "Title/firstTimeButton", Dialog + "buttonYes", Next));
             run.Host.WaitIdle();
             return run;
+        }
+
+        /// <summary>Taps the tutorial's caption once a line.</summary>
+        private static void Lines(GameRun run, int count)
+        {
+            for (int i = 0; i < count; i++) run.Do("click " + Caption + "button");
         }
 
         [Fact]
         public void OpeningStoryAsksForTheNameRefusesABadOneAndSavesTheGoodOne()
         {
-            using (var run = OpeningStory())
+            using (var run = Start("Story"))
             {
-                const string popup = "popupAnimatorCustomPrefab(Clone)/popupAnim/resistUserNamePopupPref(Clone)/";
-                Assert.True(EngineHost.RunUntil(() => Host.Find("Story/scenarioPlayer/view/messageText").GetComponent<Text>().text.StartsWith("Welcome to the academy"), 5f));
-                run.Do("click Story/scenarioPlayer/screenButton");
-                run.Do("click Story/scenarioPlayer/screenButton");
-                Assert.NotNull(Host.Find(popup + "nameInput"));
-                run.Do("type " + popup + "nameInput <b>C</b>");
-                run.Do("click " + popup + "decideButton");
-                Assert.Equal(ValdeNor.LocalizeText.LocalizeTextManager.GetText(ValdeNor.LocalizeText.TextType.UserName.NGName), Host.Find("defaultDialogPrefs(Clone)/message").GetComponent<Text>().text);
+                Assert.True(EngineHost.RunUntil(() => Text(Message).StartsWith("Welcome to the academy"), 5f));
+                Assert.True(Until(() => Host.Buttons().Contains(Name + "decideButton"), Screen));
+                run.Do("type " + Name + "nameInput <b>C</b>");
+                run.Do("click " + Name + "decideButton");
+                Assert.Equal(ValdeNor.LocalizeText.LocalizeTextManager.GetText(ValdeNor.LocalizeText.TextType.UserName.NGName), Text(Dialog + "message"));
                 Assert.Equal(2, run.Server.Player.tutorial_progress);
-                run.Do("click defaultDialogPrefs(Clone)/buttonYes");
-                run.Do("type " + popup + "nameInput Coach");
-                run.Do("click " + popup + "decideButton");
+                run.Do("click " + Dialog + "buttonYes");
+                run.Do("type " + Name + "nameInput Coach");
+                run.Do("click " + Name + "decideButton");
                 Assert.True(EngineHost.RunUntil(() => run.Server.Player.user_name == "Coach", 5f));
-                Assert.Equal(3, TutorialManager.Instance.Progress);
-                Assert.True(EngineHost.RunUntil(() => Host.Find("Story/scenarioPlayer/view/messageText").GetComponent<Text>().text == "Now choose the team you will coach.", 5f));
+                Assert.Equal(3, run.Server.Player.tutorial_progress);
+                Assert.True(EngineHost.RunUntil(() => Text(Message) == "Now choose the team you will coach.", 5f));
+            }
+        }
+
+        [Fact]
+        public void TeamIsPickedInTheNaviConfirmedAndSaved()
+        {
+            using (var run = Start("Story"))
+            {
+                Assert.True(Until(() => Host.Buttons().Contains(Name + "decideButton"), Screen));
+                run.Do("type " + Name + "nameInput Coach");
+                run.Do("click " + Name + "decideButton");
+                Assert.True(Until(() => Host.Buttons().Contains(Navi + "closeButton"), Screen));
+                run.Do("click " + Navi + "rightArrowButton");
+                run.Do("click " + Navi + "closeButton");
+                Assert.StartsWith("「エトワール」", Text("popupDialogPrefab(Clone)/message"));
+                run.Do("click popupDialogPrefab(Clone)/buttonYes");
+                Assert.Equal(2, run.Server.Player.favorite_team_id);
+                Assert.Equal(4, run.Server.Player.tutorial_progress);
+                Assert.True(Until(() => Text(Message) == "Let's see them dance. Follow the guide.", Screen));
+            }
+        }
+
+        /// <summary>
+        /// A start at the progress the battle leaves (9) resumes at the tutorial gacha; the draw, the
+        /// reward card and the First download follow, and the tutorial ends at Home.
+        /// </summary>
+        [Fact]
+        public void ResumedAtTheGachaItDrawsPicksTheRewardCardAndEndsAtHome()
+        {
+            const string reward = Custom + "tutorialCompleteRewardPrefab(Clone)/";
+            using (var run = Start("Gacha", 9))
+            {
+                Assert.Equal("Tutorial step 30_0.", Text(Caption + "messageText"));
+                Lines(run, 3);
+                run.Do("click Gacha/gachaTopController/gachaContentParent/gachaContent(Clone)/gachaButtonStarParent/gachaButton(Clone)/gachaButton");
+                run.Do("click " + Custom + "gachaConfirmationPopupPrefab(Clone)/okButton");
+                Assert.Equal(10, run.Server.Player.tutorial_progress);
+                Assert.True(Until(() => Host.Scenes().Contains("GachaResult"), "GachaProduction/skipButton"));
+                run.Host.WaitIdle();
+                Lines(run, 3);
+                Assert.Equal(3, Host.Buttons().Count(b => b.StartsWith(reward + "colum0/")));
+                run.Do("click " + reward + "colum0/rewardItem1/button");
+                run.Do("click " + reward + "decide");
+                Assert.Equal(11, run.Server.Player.tutorial_progress);
+                Assert.Contains(502, run.Server.Player.cards.Keys);
+                run.Do("click " + Custom + "rewardPopup(Clone)/tapButton");
+                Lines(run, 2);
+                Assert.True(Until(() => Host.Scenes().Contains("Home"), Dialog + "buttonYes", Next));
+                Assert.Equal(0, run.Server.Player.tutorial_progress);
+                Assert.True(UserApi.IsTutorialEnd);
             }
         }
     }

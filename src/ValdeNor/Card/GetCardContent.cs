@@ -34,6 +34,8 @@ namespace ValdeNor.Card
             infoData = new GetCardInfo(data.CardID, data.CardType, data.Rarity, data.LimitNum);
             var cardData = CardManager.Instance.GetCardData(data.CardID);
             cardIcon.SetCard(cardData);
+            // The prefab held the marks hidden until the result shows them.
+            newIcon.SetActive(false); limitBreak.SetActive(false); itemConversion.SetActive(false);
 
             switch (data.CardType)
             {
@@ -42,6 +44,8 @@ namespace ValdeNor.Card
                 case CardType.Limit:
                     // LimitNum counts from 1, so a first limit break (1) uses sprite index 0. It
                     // must lie between 1 and the sprite count.
+                    // The prefab held one count sprite a limit break (art: blank ones here).
+                    if (limitBreakCountSprites.Length < data.LimitNum) System.Array.Resize(ref limitBreakCountSprites, data.LimitNum);
                     limitBreakCount.sprite = limitBreakCountSprites[data.LimitNum - 1];
                     break;
                 case CardType.LimitOver:

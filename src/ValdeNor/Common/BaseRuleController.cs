@@ -118,11 +118,12 @@ namespace ValdeNor.Common
 			closeButton.gameObject.SetActive(alwaysShowButton || currentNum >= contentList.Count - 1);
 		}
 
-		/// <summary> 閉じて結果なしで完了を通知する </summary>
+		/// <summary> 閉じて表示中のページ番号を通知し、完了する（チュートリアルのチーム選択はこの番号） </summary>
 		private void ClosePopup()
 		{
 			popAnim.Close().Subscribe(_ =>
 			{
+				bgp.OnNext(currentNum);
 				bgp.OnCompleted();
 			}).AddTo(this);
 		}

@@ -81,7 +81,7 @@ namespace ValdeNor.Cutscene
             shadingController = null;
         }
 
-        public override Object Entity
+        public override object Entity
         {
             get { return shadingController; }
         }

@@ -248,7 +248,7 @@ namespace ValdeNor.Cutscene
             controller = null;
         }
 
-        public override UnityEngine.Object Entity
+        public override object Entity
         {
             get { return controller; }
         }

@@ -47,7 +47,7 @@ namespace ValdeNor.Cutscene
             ikController = null;
         }
 
-        public override Object Entity
+        public override object Entity
         {
             get
             {

@@ -66,7 +66,7 @@ namespace ValdeNor.Cutscene
 			}
 		}
 
-		public override UnityEngine.Object Entity
+		public override object Entity
 		{
 			get
 			{

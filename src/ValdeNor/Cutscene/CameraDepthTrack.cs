@@ -33,7 +33,7 @@ namespace ValdeNor.Cutscene
             this.cutCamera = null;
         }
 
-        public override Object Entity
+        public override object Entity
         {
             get { return cutCamera; }
         }

@@ -30,7 +30,7 @@ namespace ValdeNor.Cutscene
             // Unity's implicit bool makes a destroyed camera read as not initialized.
             get { return cameraCache; }
         }
-        public override Object Entity
+        public override object Entity
         {
             get { return cameraCache; }
         }

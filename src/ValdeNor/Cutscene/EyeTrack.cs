@@ -34,7 +34,7 @@ namespace ValdeNor.Cutscene
             headlookController = null;
         }
 
-        public override UnityEngine.Object Entity
+        public override object Entity
         {
             get { return headlookController; }
         }

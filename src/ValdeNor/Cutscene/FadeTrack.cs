@@ -42,7 +42,7 @@ namespace ValdeNor.Cutscene
             fader = null;
         }
 
-        public override UnityEngine.Object Entity
+        public override object Entity
         {
             get
             {

@@ -34,7 +34,7 @@ namespace ValdeNor.Cutscene
             // Cleared so that the next OnInitialize fetches the controller again.
             field = null;
         }
-        public override Object Entity
+        public override object Entity
         {
             get { return field; }
         }

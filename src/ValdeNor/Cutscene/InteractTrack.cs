@@ -52,7 +52,7 @@ namespace ValdeNor.Cutscene
 			controller = null;
 		}
 
-		public override Object Entity
+		public override object Entity
 		{
 			get
 			{

@@ -45,13 +45,13 @@ namespace ValdeNor.Cutscene
         }
 
         /// <summary>
-        /// Reading this after terminate throws, because m_trans has been cleared.
+        /// The adapter the ITransformEntity actions move; null after terminate.
         /// </summary>
-        public override UnityEngine.Object Entity
+        public override object Entity
         {
             get
             {
-                return m_trans.transform;
+                return m_trans;
             }
         }
     }

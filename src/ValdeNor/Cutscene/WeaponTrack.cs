@@ -46,7 +46,7 @@ namespace ValdeNor.Cutscene
 			danceController = null;
 		}
 
-		public override Object Entity
+		public override object Entity
 		{
 			get
 			{

@@ -321,6 +321,9 @@ namespace ValdeNor.DanceBattle
 
             SetAutoPlayConfig();
 
+            // The scene held the note sound manager.
+            if (FindObjectOfType<NoteSoundManager>() == null) gameObject.AddComponent<NoteSoundManager>();
+
             // リズムゲームの初期化
             rhythmGameManager.Init();
 
@@ -1112,6 +1115,8 @@ namespace ValdeNor.DanceBattle
                 float elapsedTime = 0;
                 int changeTime = 0;
 
+                // The scene held a sprite a second of the countdown; blank where none were set.
+                if (timeSprites.Length == 0) timeSprites = new Sprite[pauseTime];
                 timeCount.sprite = timeSprites[changeTime++];
                 // This uses Application.targetFrameRate, so the countdown length in real seconds
                 // depends on the actual frame rate.

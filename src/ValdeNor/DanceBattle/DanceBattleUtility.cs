@@ -186,5 +186,26 @@ namespace ValdeNor.DanceBattle
         private const string afterNameVoiceFormat = "VO_BATTLE_NAMECALL_AFTER_C{0:D3}_{1:D3}";
         // 必殺技割込
         private const string bookingVoiceFormat = "VO_BATTLE_WARIKOMI_C{0:D3}_001";
+    
+
+        /// <summary>
+        /// The scene held a trigger and an effect a lane, named after the lane: where none were set
+        /// they are made as copies of the manager's object without the manager.
+        /// </summary>
+        public static void CreateLanes(MonoBehaviour manager, int laneCount, out DanceBattleTapTrigger[] tapTriggers, out TapEffect[] tapEffects)
+        {
+            var laneObject = UnityEngine.Object.Instantiate(manager.gameObject);
+            UnityEngine.Object.DestroyImmediate(laneObject.GetComponent(manager.GetType()));
+            tapTriggers = new DanceBattleTapTrigger[laneCount];
+            tapEffects = new TapEffect[laneCount];
+            for (int i = 0; i < laneCount; i++)
+            {
+                var lane = UnityEngine.Object.Instantiate(laneObject, manager.transform);
+                lane.name = ((Note.NoteLaneType)i).ToString();
+                tapTriggers[i] = lane.GetComponent<DanceBattleTapTrigger>();
+                tapEffects[i] = lane.GetComponent<TapEffect>();
+            }
+            UnityEngine.Object.Destroy(laneObject);
+        }
     }
 }

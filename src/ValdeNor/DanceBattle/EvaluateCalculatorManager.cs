@@ -74,6 +74,8 @@ namespace ValdeNor.DanceBattle
         // UI周り初期化処理
         public void Init(int noteSum)
         {
+            // The scene held a gauge and a type sprite an attribute; blank where none were set.
+            if (typeSprites.Length == 0) typeSprites = attributeGaugeSprites = new Sprite[Enum.GetValues(typeof(FieldAttribute)).Length];
             scoreSetting = Resources.Load<ScoreSetting>(scoreSettingFileName);
             scoreSetting.Init(noteSum);
             playerCalculator.Init(scoreSetting, TeamID.Player);

@@ -315,6 +315,13 @@ namespace ValdeNor.DanceBattle
                 var rivalSkillData = DanceBattleUtility.DanceBattle.StageData.RivalTeamDeck.Actors[0].SkillData;
                 
                 var skillControllers = GetComponents<SkillController>();
+                // The scene held a skill controller a team on this object, joined to its team's calculator.
+                if (skillControllers.Length == 0)
+                {
+                    skillControllers = new[] {
+                        GetComponent<SkillController>().Join(TeamID.Player, evaluateManager.CalculatorManager.Calculator(TeamID.Player)),
+                        gameObject.AddComponent<SkillController>().Join(TeamID.Rival, evaluateManager.CalculatorManager.Calculator(TeamID.Rival)) };
+                }
 
                 if (playerSkillData != null && playerSkillData.SkillId > 0)
                 {

@@ -25,6 +25,14 @@ namespace ValdeNor.DanceBattle
 
         private System.Action OnActivate;
 
+        /// <summary>Joins the controller to its team and the team's calculator, as the scene did.</summary>
+        public SkillController Join(TeamID teamID, EvaluateCalculator calculator)
+        {
+            this.teamID = teamID;
+            evaluateController = calculator;
+            return this;
+        }
+
         public void Init(CommonEnums.CharacterID characterID, SkillData skill)
         {
             if (teamID == ValdeNor.DanceBattle.TeamID.Player)

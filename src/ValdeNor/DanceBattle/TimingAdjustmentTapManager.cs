@@ -41,6 +41,12 @@ namespace ValdeNor.DanceBattle
                 evaluateControllers = new EvaluateController[laneSettings.SettingList.Length];
             }
 
+            // The scene held a trigger and an effect a lane: made where none were set.
+            if (tapTriggers.Length == 0)
+            {
+                DanceBattleUtility.CreateLanes(this, laneSettings.SettingList.Length, out tapTriggers, out tapEffects);
+            }
+
             for (int i = 0; i < laneSettings.SettingList.Length; i++)
             {
                 NoteLaneSettingList.NoteLaneSetting data = laneSettings.SettingList[i];

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using CommonEnums;
 using UniRx;
 using UnityEngine;
@@ -29,6 +30,9 @@ namespace ValdeNor.Dancer
         public void SetDancerList(TeamID teamID, CharacterID[] characterIDArray, string[] charaNames, Action<CharacterID> tapAction)
         {
             TeamID = teamID;
+            // The prefab held one layout a team; where none were set they are made here, as children.
+            if (teamContents.Length == 0) teamContents = CommonEnums.CommonEnums.TeamIDs.Select(id => new GameObject("team" + (int)id, typeof(Animator)).AddComponent<TeamContent>()).ToArray();
+            foreach (var content in teamContents) content.transform.SetParent(transform, false);
             for (int i = 0; i < teamContents.Length; i++)
             {
                 // All teams are hidden first so that only the chosen team's layout stays visible.

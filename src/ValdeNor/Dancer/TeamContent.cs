@@ -30,6 +30,8 @@ namespace ValdeNor.Dancer
         /// <param name="tapAction">キャラクターか名前をタップしたときのイベント</param>
         public void SetDancerTeam(TeamID teamID, CharacterID[] characterIDArray, string[] charaNames, System.Action<CharacterID> tapAction)
         {
+            // The prefab held a name, a button and a name button a member, and the animator; where none were set they are made here.
+            if (characterName == null || characterName.Length == 0) { characterName = Parts<Text>("characterName"); characterButton = Parts<Button>("characterButton"); characterNameButton = Parts<Button>("characterNameButton"); anim = GetComponent<Animator>(); }
             for (int i = 0; i < characterName.Length; i++)
             {
                 var characterID = characterIDArray[i];
@@ -41,6 +43,14 @@ namespace ValdeNor.Dancer
             }
         }
         
+        /// <summary>メンバー数の部品を、この子として作る</summary>
+        private T[] Parts<T>(string name) where T : Component
+        {
+            var parts = new T[Team.TeamManager.MemberNum];
+            for (int i = 0; i < parts.Length; i++) { parts[i] = new GameObject(name + i, typeof(T)).GetComponent<T>(); parts[i].transform.SetParent(transform, false); }
+            return parts;
+        }
+
         /// <summary>
         /// アニメーションを開始させる
         /// </summary>

@@ -77,6 +77,8 @@ namespace ValdeNor.Download
         private void CreateLoadingImage(int index)
         {
             var createLoadingImage = Instantiate(loadingImage, contentParent);
+            // The template is hidden in Awake, so each copy is shown here.
+            createLoadingImage.gameObject.SetActive(true);
             createLoadingImage.LoadImage(profileIndexArray[index]);
             createLoadingImage.HideImage();
             loadingImageList.Add(createLoadingImage);

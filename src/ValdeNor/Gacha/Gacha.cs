@@ -92,6 +92,8 @@ namespace ValdeNor.Gacha
             if(!User.User.IsTutorialEnd)
             {
                  //チュートリアルデータを再度書き込み
+                // The scene held the tutorial's gacha list: it ships in Resources.
+                JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("Gacha/TutorialGachaList").text, tutorialGachaList);
                 data = tutorialGachaList;
                 TutorialSaveData _saveData = JsonSaveData<TutorialSaveData>.Load();
                 _saveData.UserInfo = tutorialUserData;

@@ -117,6 +117,8 @@ namespace ValdeNor.Menu
         /// <summary> 初期化 </summary>
         public override void Init(Action initEndEvent = null)
         {
+            // The scene held a page object a ResultPage; where none were set they are made here, as children of the screen.
+            if (switchObj.Length == 0) { switchObj = new GameObject[4]; for (int i = 0; i < switchObj.Length; i++) (switchObj[i] = new GameObject(((ResultPage)i).ToString())).transform.SetParent(transform, false); }
             // If SceneData is missing or of another type, resultData stays null and the next line
             // throws.
             if (MenuController.SceneData != null && MenuController.SceneData is ResultData)
@@ -156,6 +158,7 @@ namespace ValdeNor.Menu
                 InitUIPage();
                 // 次へ
                 NextState();
+                transitMenuTopButton.OnClickAsObservable().Subscribe(_ => NextState()).AddTo(this);
                 // The actor loads in parallel with the score animation already started by
                 // NextState above.
                 bgImageName = resultData.FieldImageName;

@@ -222,6 +222,10 @@ namespace ValdeNor.Menu
         /// </summary>
         public override void Init(Action initEndEvent)
         {
+            // The dancer and the tab of DancerDetailsSceneData, the room and the profile, then the tabs joined.
+            if (SceneData is DancerDetailsSceneData) { characterID = ((DancerDetailsSceneData)SceneData).CharacterID; selectType = ((DancerDetailsSceneData)SceneData).DancerDetailsType; }
+            SetRoomBg();
+            profileUI.SetProfile((int)characterID);
             profileToggle.actionOnToggle += isOn =>
             {
                 // Tap sound and state change happen only for a real switch after init; the panel
@@ -257,6 +261,8 @@ namespace ValdeNor.Menu
                 }
                 SetVoice(isOn);
             };
+
+            InitIsOnToggle();
 
             soulLinkButton.OnClickAsObservable().Subscribe(_ =>
             {

@@ -102,6 +102,13 @@ namespace ValdeNor.Menu
         private void SetUIs()
         {
             exchangeButton.OnClickAsObservable().Subscribe(OnClickExchangeButton).AddTo(this);
+            // The scene held one possession slot and one total slot a cost type (1 to 3).
+            if (possessionItemIcons.Length == 0) { possessionItemIcons = Slots<Image>("possessionItemIcon"); possessionItemCountTexts = Slots<Text>("possessionItemCountText"); totalPriceItemIcons = Slots<Image>("totalPriceItemIcon"); totalPriceItemCountTexts = Slots<Text>("totalPriceItemCountText"); }
+        }
+
+        private T[] Slots<T>(string name) where T : Component
+        {
+            return Enumerable.Range(0, 3).Select(i => { var slot = new GameObject(name + i, typeof(T)).GetComponent<T>(); slot.transform.SetParent(transform, false); return slot; }).ToArray();
         }
 
         private void SetEventExchangeData(Action initEndEvent = null)

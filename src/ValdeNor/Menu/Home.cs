@@ -185,7 +185,7 @@ namespace ValdeNor.Menu
 			newsButton.OnClickAsObservable().Subscribe(_ => CreateNewsPopup()).AddTo(gameObject);
 			presentButton.OnClickAsObservable().Subscribe(_ => CreatePresentBoxPopup()).AddTo(gameObject);
 			missionButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.Mission)).AddTo(gameObject);
-			eventButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.EventTop)).AddTo(gameObject);
+			eventButton.OnClickAsObservable().Subscribe(_ => ChangeChildScene(Scenes.EventTop, new EventSceneData(eventId, Scenes.Home))).AddTo(gameObject);
 			uiHideButton.OnClickAsObservable().Subscribe(_ => ShowUI(false)).AddTo(gameObject);
 			uiShowButton.OnClickAsObservable().Subscribe(_ => ShowUI(true)).AddTo(gameObject);
 			leftArrowButton.OnClickAsObservable().Subscribe(_ => SlideBanners(true)).AddTo(gameObject);

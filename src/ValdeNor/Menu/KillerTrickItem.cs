@@ -30,6 +30,12 @@ namespace ValdeNor.Menu
 
         public KillerTrick KillerTrick => killerTrick;
 
+        /// <summary>The button, as the prefab joined it.</summary>
+        private void Awake()
+        {
+            killerTrickItemButton.OnClickAsObservable().Subscribe(OnTapButton).AddTo(this);
+        }
+
         public void SetKillerTrickItem(KillerTrick trick, Action<KillerTrick> tapAction = null)
         {
             killerTrick = trick;

@@ -327,6 +327,12 @@ namespace ValdeNor.Menu
         {
             // 初期処理
             SetDefaultPrevAction();
+            // The scene held the side menu on this object, the raycast blocker hidden, and the lists of
+            // the children that show the side menu, the user's info and the stamina; where it set
+            // none, every child does.
+            GetComponent<SideMenu>().Build(this);
+            HideRaycastBlock();
+            if (hasSideMenuScenes.Length == 0) hasSideMenuScenes = showBaseUserInfo = showActionValueScenes = (Scenes[])System.Enum.GetValues(typeof(Scenes));
         }
 
 

@@ -437,6 +437,7 @@ namespace ValdeNor.Menu
                                     // 全項目の読み込み完了時の処理
                                     this.UpdateAsObservable()
                                         .Where(_ => list.Where(i => i.IsInit && i.IsLoadedRes).Count() == list.Count())
+                                        .First()
                                         .Subscribe(_ =>
                                         {
                                             // Stops any playing track before starting the preview

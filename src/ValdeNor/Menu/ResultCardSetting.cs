@@ -44,6 +44,8 @@ namespace ValdeNor.Menu
         /// <param name="cardData">カードデータ</param>
         public void SetCardData(CardData cardData)
         {
+            // The scene held a text a parameter (active, stylish, elegant).
+            if (parameters.Length == 0) parameters = new[] { Instantiate(level, transform), Instantiate(level, transform), Instantiate(level, transform) };
             cardName.text = cardData.CardName;
             level.text = cardData.CardLevel.ToString();
             progress.fillAmount = (float)cardData.Exp;

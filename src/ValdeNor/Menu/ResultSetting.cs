@@ -102,6 +102,14 @@ namespace ValdeNor.Menu
         }
 
 
+        /// <summary> The scene held the win and lose banners, a text a judgement and a card panel a dancer: where none were set they are made here. </summary>
+        private void Awake()
+        {
+            if (winLoseObj.Length == 0) winLoseObj = new[] { Instantiate(fullCombo, transform), Instantiate(fullCombo, transform) };
+            if (evaluates.Length == 0) evaluates = System.Enum.GetValues(typeof(Note.EvaluateType)).Cast<object>().Select(_ => Instantiate(score, transform)).ToArray();
+            if (resultCardSetting.Length == 0) resultCardSetting = Enumerable.Range(0, Team.TeamManager.MemberNum).Select(_ => Instantiate(fullCombo, transform).GetComponent<ResultCardSetting>()).ToArray();
+        }
+
         public void SetResultData(ResultData resultData, BridgeResultData bridgeData)
         {
             musicNameText.text = resultData.MusicName;

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 namespace ValdeNor.Menu
 {
-    public class SideMenu : MonoBehaviour
+    public partial class SideMenu : MonoBehaviour
     {
         [SerializeField]
         private Button sideMenuButton;

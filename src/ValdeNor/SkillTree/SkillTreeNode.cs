@@ -167,6 +167,8 @@ namespace ValdeNor.SkillTree
             // The material is set only when the type changes. The field starts at NotOpen, so the
             // first call with NotOpen leaves the inspector's material in place.
             if (prevType != this.lineType){
+                // The prefab held a material a line type; blank where none were set.
+                if (lineMaterials.Length == 0) lineMaterials = new Material[System.Enum.GetValues(typeof(LineType)).Length];
                 line.material = lineMaterials[(int)this.lineType];
             }
         }

@@ -86,6 +86,16 @@ namespace ValdeNor.SkillTree
         public Action<bool> SelectPanelsLineAction { get; set; }
 
         /// <summary>
+        /// The cancel and open buttons and the star toggle, as the scene joined them.
+        /// </summary>
+        private void Awake()
+        {
+            canselButton.OnClickAsObservable().Subscribe(OnClickCansel).AddTo(this);
+            openButton.OnClickAsObservable().Subscribe(OnClickOpen).AddTo(this);
+            changeItemToggle.OnValueChangedAsObservable().Subscribe(OnChangeValue).AddTo(this);
+        }
+
+        /// <summary>
         /// 開放.
         /// </summary>
         /// <returns></returns>

@@ -146,7 +146,7 @@ namespace ValdeNor.Story
                         eventData.Reward = storySceneData.Reward;
 
                     }
-                    ChangeScene(SceneManage.Scene.Scenes.EventTop, new SceneManage.Scene.Scenes[] { SceneManage.Scene.Scenes.EventTop }, eventData);
+                    ChangeScene(SceneManage.Scene.Scenes.Menu, new SceneManage.Scene.Scenes[] { SceneManage.Scene.Scenes.EventTop }, eventData);
                     break;
 
                 default:

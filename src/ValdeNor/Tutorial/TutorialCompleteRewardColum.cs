@@ -23,6 +23,8 @@ namespace ValdeNor.Tutorial
 		 ******************************/
 		public void Init(TutorialCompRewardList.ResponseBody.BasicData.RewardData[] rewards, Action<int,Sprite, string, string> selected)
 		{
+			// The prefab held one card a row; where none were set they are made here, as children.
+			if ( rewardItemRows == null || rewardItemRows.Length == 0 ) rewardItemRows = rewards.Select((_, i) => { var item = new GameObject("rewardItem" + i, typeof(TutorialRewardItem)); item.transform.SetParent(transform, false); return item.GetComponent<TutorialRewardItem>(); }).ToArray();
 			var cnt = rewardItemRows.Length;
 			for ( var i = 0; i < cnt; i++ )
 			{

@@ -76,6 +76,8 @@ namespace ValdeNor.Tutorial
 		public void Init(TutorialCompRewardList.ResponseBody.BasicData.RewardData[] rewards)
 		{
 			maxColum = 0;
+			// The prefab held one column a row of rowNums cards; where none were set they are made here, as children.
+			if ( colums.Length == 0 ) colums = Enumerable.Range(0, rewards.Length / rowNums).Select(i => { var colum = new GameObject("colum" + i, typeof(TutorialCompleteRewardColum)); colum.transform.SetParent(transform, false); return colum.GetComponent<TutorialCompleteRewardColum>(); }).ToArray();
 			for ( var i = 0; i < colums.Length; i++ )
 			{
 				var columRewards = rewards.Skip(i * rowNums).Take(rowNums).ToArray();
@@ -84,6 +86,10 @@ namespace ValdeNor.Tutorial
 				colums[i].Init(columRewards, Selected);
 				maxColum++;
 			}
+			// The scene joined the decide and cancel buttons, and the selection switches the view.
+			decide.OnClickAsObservable().Where(_ => CanDecideAction).Subscribe(Decide).AddTo(gameObject);
+			cancel.OnClickAsObservable().Where(_ => CanAction).Subscribe(Cancel).AddTo(gameObject);
+			this.ObserveEveryValueChanged(_ => isSelected).Subscribe(SetDecideInteractable).AddTo(gameObject);
 		}
 
 		/*******************************

@@ -26,12 +26,22 @@ namespace ValdeNor.Tutorial
 		/// </summary>
 		public void Init(TutorialCompRewardList.ResponseBody.BasicData.RewardData reward, Sprite spriteS, Sprite spriteL, Action<int, Sprite, string, string> selected)
 		{
+			// The prefab held the card's image, button and name; where none were set they are made here, as children.
+			if ( button == null ) { cardImage = Part<Image>("cardImage"); button = Part<Button>("button"); dancerName = Part<Text>("dancerName"); }
 			this.reward = reward;
 			rewardID = reward.CharacterId;
 			cardSpriteL = spriteL;
 			cardImage.sprite = spriteS;
 			dancerName.text = CommonEnums.CommonEnums.GetCharacterFullName((CharacterID)reward.CharacterId);
 			button.onClick.AddListener(() => OnSelected(selected));
+		}
+
+		/// <summary>部品を、この子として作る</summary>
+		private T Part<T>(string partName) where T : Component
+		{
+			var part = new GameObject(partName, typeof(T)).GetComponent<T>();
+			part.transform.SetParent(transform, false);
+			return part;
 		}
 
 		private void OnSelected(Action<int, Sprite, string, string> selected)

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UniRx;
 using VELBEVEX;
 using System;
+using System.Linq;
 using DG.Tweening;
 using CRI.Adx2;
 using ValdeNor.SaveData;
@@ -50,12 +51,32 @@ namespace ValdeNor.UI
 			// This is the inverse of CalcSortOrder: 5 % 2 = 1 selects the order toggle and 5 / 2 =
 			// 2 selects the type toggle.
 			int loadData = (int)data.Sort;
+			// The scene held two order toggles and three type toggles, a ToggleGroup each; where none were set they are made here.
+			if (this.sortOrderToggles.Length == 0) { this.sortOrderToggles = Toggles("sortOrderToggle", 2); this.sortTypeToggles = Toggles("sortTypeToggle", 3); }
 			this.sortOrderToggles[loadData % 2].isOn = true;
 			this.sortTypeToggles[loadData / 2].isOn = true;
 
 			this.popAnim.Hide();
 
 			return this;
+		}
+
+		/// <summary>トグルを一組、この子として作る</summary>
+		private Toggle[] Toggles(string name, int count)
+		{
+			var group = new GameObject(name + "Group", typeof(ToggleGroup)).GetComponent<ToggleGroup>();
+			group.transform.SetParent(transform, false);
+			var toggles = new Toggle[count];
+			for (int i = 0; i < count; i++) { toggles[i] = new GameObject(name + i, typeof(Toggle)).GetComponent<Toggle>(); toggles[i].transform.SetParent(group.transform, false); toggles[i].group = group; }
+			return toggles;
+		}
+
+		/// <summary>The cancel and decide buttons and the toggles' sound, as the scene joined them.</summary>
+		protected override void OnSetClickEvent()
+		{
+			canselButton.OnClickAsObservable().Subscribe(OnClickCanself).AddTo(this);
+			decideButton.OnClickAsObservable().Subscribe(OnClickDecide).AddTo(this);
+			foreach (var toggle in sortOrderToggles.Concat(sortTypeToggles)) toggle.onValueChanged.AddListener(OnChangeToggle);
 		}
 
 		private void OnClickCanself(Unit t)

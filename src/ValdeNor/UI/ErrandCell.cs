@@ -95,6 +95,7 @@ namespace ValdeNor.UI
             titleText.text = title;
             costText.text = costNum.ToString();
             timeText.text = time.ToString();
+            toggle.onValueChanged.AddListener(isOn => { IsToggleOn = isOn; selectLandmark.SetActive(isOn); });
         }
     }
 }

@@ -58,6 +58,7 @@ namespace ValdeNor.UI
             filledImage.fillAmount = (float)data.AchievementNum / (float)data.MaxAchievementNum;
 
             SetCellStatus(MissionStatus);
+            receiveButton.OnClickAsObservable().Subscribe(_ => ReceiveMission()).AddTo(this);
 
             ItemManager.Instance.CreateItemImage(
                 data.MissionReward.ItemId,

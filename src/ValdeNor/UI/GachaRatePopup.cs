@@ -65,6 +65,8 @@ namespace ValdeNor.UI
             // hidden.
             gachaTitleContent.gameObject.SetActive(true);
             gachaRateContent.gameObject.SetActive(false);
+            // The scene's tab group lets the template stay off, so its clones start off.
+            if (gachaTitleContent.group != null) { gachaTitleContent.group.allowSwitchOff = true; gachaTitleContent.isOn = false; }
 
             for (int i = 0; i < data.DischargeConditionsList.Length; i++)
             {

@@ -76,6 +76,11 @@ namespace ValdeNor.UI
             itemList.Clear();
             itemList = null;
         }
+        /// <summary>The close button, as the scene joined it.</summary>
+        protected override void InitializeUI()
+        {
+            closeButton.OnClickAsObservable().Subscribe(TapClose).AddTo(this);
+        }
         void TapClose(Unit unit)
         {
             popAnim.Close().Subscribe(_ =>

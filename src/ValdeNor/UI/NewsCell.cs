@@ -22,7 +22,7 @@ namespace ValdeNor.UI
         /// <summary>
         /// Indexed by TagType minus 2, so TagType 2 uses element 0 and TagType 3 uses element 1.
         /// </summary>
-        [SerializeField] private Sprite[] tagIconSprites = null;
+        [SerializeField] private Sprite[] tagIconSprites = new Sprite[2];
 
         /// <summary>
         /// Set only by the popup overload of Initialize; OnClickButton needs it.

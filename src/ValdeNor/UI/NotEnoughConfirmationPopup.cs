@@ -77,6 +77,13 @@ namespace ValdeNor.UI
 			return this;
 		}
 
+		/// <summary>The close and OK buttons, as the scene joined them.</summary>
+		protected override void OnSetClickEvent()
+		{
+			closeButton.OnClickAsObservable().Subscribe(OnClickClose).AddTo(this);
+			okButton.OnClickAsObservable().Subscribe(OnClickOk).AddTo(this);
+		}
+
 		private void OnClickClose(Unit a)
 		{
 			// The result is completed only after the close animation ends, so subscribers run once

@@ -37,6 +37,16 @@ namespace ValdeNor.UI
 			danceBGMSlider.value = config.DanceBGMVolume;
 			danceSESlider.value = config.DanceSEVolume;
 			danceVoiceSlider.value = config.DanceVoiceVolume;
+			// The scene held one quality toggle a level of QualitySettings; where none were set they are made here.
+			if (qualityToggles.Length == 0)
+			{
+				qualityToggles = new Toggle[QualitySettings.names.Length];
+				for (int i = 0; i < qualityToggles.Length; i++)
+				{
+					qualityToggles[i] = new GameObject("qualityToggle" + i).AddComponent<Toggle>();
+					qualityToggles[i].transform.SetParent(transform, false);
+				}
+			}
 			pushNotificationToggle.isOn = config.IsPushNotification;
 			screenRotationToggle.isOn = config.IsScreenRotation;
 			for (int i = 0; i < qualityToggles.Length; i++)
@@ -45,9 +55,30 @@ namespace ValdeNor.UI
 			}
 			tapTimingText.text = ((int)config.TapTimingValue).ToString();
 
+			// Each change is saved at once; the volumes reach the sound manager through the menu's sound mode.
+			systemBGMSlider.onValueChanged.AddListener(v => Change(() => config.SystemBGMVolume = v));
+			systemSESlider.onValueChanged.AddListener(v => Change(() => config.SystemSEVolume = v));
+			systemVoiceSlider.onValueChanged.AddListener(v => Change(() => config.SystemVoiceVolume = v));
+			danceBGMSlider.onValueChanged.AddListener(v => Change(() => config.DanceBGMVolume = v));
+			danceSESlider.onValueChanged.AddListener(v => Change(() => config.DanceSEVolume = v));
+			danceVoiceSlider.onValueChanged.AddListener(v => Change(() => config.DanceVoiceVolume = v));
+			pushNotificationToggle.onValueChanged.AddListener(on => Change(() => config.IsPushNotification = on));
+			screenRotationToggle.onValueChanged.AddListener(on => Change(() => config.IsScreenRotation = on));
+			for (int i = 0; i < qualityToggles.Length; i++)
+			{
+				int level = i;
+				qualityToggles[i].onValueChanged.AddListener(on => { if (on) Change(() => config.QualityLevel = level); });
+			}
 			timingAdjustmentButton.OnClickAsObservable().Subscribe(_ => ClosePopup(true)).AddTo(this);
 			closeButton.OnClickAsObservable().Subscribe(_ => ClosePopup(false)).AddTo(this);
 			AddInputEvent();
+		}
+
+		private void Change(System.Action change)
+		{
+			change();
+			config.Save();
+			CRI.Adx2.SoundManager.SetSoundMode(CRI.Adx2.SoundMode.MENU);
 		}
 
 		/// <summary>

@@ -36,7 +36,7 @@ namespace ValdeNor.UI
 
 		public IObservable<Unit> Initialize(string name, int itemId, ShopItemExchange.ResponseBody.BasicData.PackInfoData[] data, Shop shop)
 		{ 
-			var subject = new Subject<Unit>();
+			var subject = new ReplaySubject<Unit>();
 
 			itemNameText.text = string.Format(LocalizeTextManager.GetText(TextType.Shop.PurchaseCompleted), name);
 			packNameText.text = name;

@@ -379,6 +379,57 @@ namespace ValdeNor.UI {
 			this.HideBlockImage();
 			yield break;
 		}
+		/// <summary>
+		/// The scene joined these to their handlers: close, receive all, the list and history tabs
+		/// (the list shown first), the order of each list, and the sort popup.
+		/// </summary>
+		protected override void InitializeUI()
+		{
+			this.backButton.OnClickAsObservable().Subscribe(_ => this.popAnim.Close().Subscribe(__ => this.bgp.OnCompleted()).AddTo(this)).AddTo(this);
+			this.allReceiveButton.OnClickAsObservable().Subscribe(_ => { this.ShowBlockImage(); this.CollectiveReceipt(); }).AddTo(this);
+			this.toggleList.isOn = true;
+			this.toggleList.OnValueChangedAsObservable().Subscribe(this.ShowTab).AddTo(this);
+			this.toggleHistory.OnValueChangedAsObservable().Subscribe(isHistory => this.toggleList.isOn = !isHistory).AddTo(this);
+			this.orderListButton.OnClickAsObservable().Subscribe(_ =>
+			{
+				this.isReversePresent = !this.isReversePresent;
+				this.sortedDataList.Reverse();
+				this.infiniteScrollPresent.Initialize(this.SetPresentItem, this.sortedDataList.Count);
+			}).AddTo(this);
+			this.orderHistoryButton.OnClickAsObservable().Subscribe(_ =>
+			{
+				this.isReverseHistory = !this.isReverseHistory;
+				this.historyDataList.Reverse();
+				this.infiniteScrollHistory.Initialize(this.SetHistoryItem, this.historyDataList.Count);
+			}).AddTo(this);
+			this.sortButton.OnClickAsObservable().Subscribe(_ => this.OpenSortPopup()).AddTo(this);
+			this.AddInputEvent();
+		}
+
+		/// <summary>Shows the present list or the receipt history (loaded from the server).</summary>
+		private void ShowTab(bool isList)
+		{
+			this.toggleHistory.isOn = !isList;
+			this.presentBoxObj.SetActive(isList);
+			this.scrollPresent.SetActive(isList);
+			this.receiptHistoryObj.SetActive(!isList);
+			this.scrollHistory.SetActive(!isList);
+			if (isList) { this.SetPresentCountText(); } else { this.SetHistoryData(); }
+		}
+
+		/// <summary>Filters the list by deadline and type (all of them at first) and shows the result.</summary>
+		private void OpenSortPopup()
+		{
+			if (this.typeToggleFlags == null || this.typeToggleFlags.Length == 0) { this.typeToggleFlags = Enumerable.Repeat(true, sortTypeTotal).ToArray(); }
+			var popupAnimator = DontDestroy<PopupManager>.Instance.CreateCustomDialog(this.presentSortPopupPrefab);
+			((PresentSortPopup)popupAnimator.Popup).Initialize(this, this.deadlineToggleNum, this.typeToggleFlags).Open().Subscribe(_ =>
+			{
+				this.infiniteScrollPresent.SetScrollRange(this.sortedDataList.Count);
+				this.infiniteScrollPresent.Initialize(this.SetPresentItem, this.sortedDataList.Count);
+				this.SetPresentCountText();
+			}, () => Destroy(popupAnimator.gameObject)).AddTo(this);
+		}
+
 		public void ShowBlockImage()
 		{
 			this.blockImageObj.SetActive(true);

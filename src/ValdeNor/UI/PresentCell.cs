@@ -40,6 +40,11 @@ namespace ValdeNor.UI
 		public int ItemType { get; private set; }
 		public int PresentId { get; private set; }
 
+		private void Awake()
+		{
+			ReceiveButton();
+		}
+
 		/// <summary>
 		/// After the reward dialog closes, the claimed gift is removed from both the full list and
 		/// the filtered list, so it stays gone when the filter is applied again.

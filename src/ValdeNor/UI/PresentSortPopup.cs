@@ -31,10 +31,25 @@ namespace ValdeNor.UI
 		public PresentSortPopup Initialize(PresentBoxPopup popup, int num, bool[] flags)
 		{
 			popAnim.Hide();
+			// The scene held a deadline toggle each (all, with, without) and a type toggle each PresentType.
+			if (toggleTypes.Length == 0)
+			{
+				var deadlineGroup = gameObject.AddComponent<ToggleGroup>();
+				toggleDeadlines = Enumerable.Range(0, 3).Select(i => NewToggle("toggleDeadline" + i)).ToArray();
+				foreach (var toggle in toggleDeadlines) { toggle.group = deadlineGroup; }
+				toggleTypes = Enumerable.Range(0, flags.Length).Select(i => NewToggle("toggleType" + i)).ToArray();
+			}
 			presentboxPopup = popup;
 			GetDeadlineToggleCheck(num);
 			GetTypeToggleCheck(flags);
 			return this;
+		}
+
+		private Toggle NewToggle(string name)
+		{
+			var toggle = new GameObject(name).AddComponent<Toggle>();
+			toggle.transform.SetParent(transform, false);
+			return toggle;
 		}
 
 		/// <summary>

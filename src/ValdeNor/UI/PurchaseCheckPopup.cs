@@ -34,7 +34,7 @@ namespace ValdeNor.UI
 
 		public IObservable< Unit> Initialize(string itemName, int cost, int itemId, int itemType, int productCount)
 		{
-			var subject = new Subject<Unit>();
+			var subject = new ReplaySubject<Unit>();
 
 			// This is the star balance after paying. For example, 500 stars and a cost of 120 show
 			// 380. Nothing here stops the value from going negative.

@@ -74,9 +74,7 @@ namespace ValdeNor.UI
         }
         public IObservable<Unit> Initialize(string name,int itemId,int totalCount,int beforeCount,int itemType)
         {
-            // A plain Subject drops any signal raised before subscription, so if CreateItemImage
-            // calls back synchronously, later subscribers see only nothing.
-            var subject = new Subject<Unit>();
+            var subject = new ReplaySubject<Unit>();
             nameText.text = string.Format(LocalizeTextManager.GetText(TextType.Shop.PurchaseCompleted), name);
             itemNameText.text = name;
             afterCountText.text = totalCount.ToString();
@@ -90,6 +88,13 @@ namespace ValdeNor.UI
             });
             
             return subject.AsObservable();
+        }
+
+        protected override void InitializeUI()
+        {
+            // The scene joined the close and OK buttons.
+            closeButton.OnClickAsObservable().Subscribe(OnCloseButtonClicked).AddTo(this);
+            okButton.OnClickAsObservable().Subscribe(OnOkButtonClicked).AddTo(this);
         }
 
         private void OnCloseButtonClicked(Unit _)

@@ -42,6 +42,15 @@ namespace ValdeNor.UI
             }
         }
 
+        /// <summary>The buttons and toggles, as the scene joined them.</summary>
+        protected override void OnSetClickEvent()
+        {
+            canselButton.OnClickAsObservable().Subscribe(OnClickCansel).AddTo(this);
+            decideButton.OnClickAsObservable().Subscribe(OnClickDecide).AddTo(this);
+            dancerFixingToggle.onValueChanged.AddListener(SetDancerFixingToggle);
+            foreach (var toggle in recommendToggles) toggle.onValueChanged.AddListener(SetToggle);
+        }
+
         private void OnClickCansel(Unit _)
         {
             // Cancel completes the stream without a value, so the caller can tell cancel from

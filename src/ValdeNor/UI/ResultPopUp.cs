@@ -101,6 +101,12 @@ namespace ValdeNor.UI
             return this;
         }
 
+        /// <summary> タップで閉じる </summary>
+        protected override void InitializeUI()
+        {
+            tapButton.OnClickAsObservable().Subscribe(OnTapClose).AddTo(this);
+        }
+
         /// <summary>
         /// Closing waits for the close animation to finish before bgp gets its value and completes.
         /// Anything subscribed to bgp therefore sees the pop-up as gone only after the animation

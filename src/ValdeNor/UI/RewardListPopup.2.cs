@@ -147,6 +147,11 @@ namespace ValdeNor.UI
             itemContentList = null;
         }
 
+        protected override void InitializeUI()
+        {
+            tapButton.OnClickAsObservable().Subscribe(OnClickTapButton).AddTo(this);
+        }
+
         private void OnClickTapButton(Unit a)
         {
             // The end event fires only after the close animation completes, and is completed so a

@@ -281,6 +281,11 @@ namespace ValdeNor.UI
             itemContentList = null;
         }
 
+        protected override void InitializeUI()
+        {
+            tapButton.OnClickAsObservable().Subscribe(OnClickTapButton).AddTo(this);
+        }
+
         private void OnClickTapButton(Unit a)
         {
             // Closes through the base class, unlike the list popup, which calls the animation

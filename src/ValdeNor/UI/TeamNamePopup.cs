@@ -43,5 +43,11 @@ namespace ValdeNor.UI {
 			teamNameText.text = GetText(TeamName);
 			return this;
 		}
+
+		/// <summary>The close and decide buttons, as the scene joined them: decide sends 1 before completing.</summary>
+		protected override void InitializeUI() {
+			closeButton.onClick.AsObservable().SelectMany(_ => popAnim.Close()).Subscribe(__ => bgp?.OnCompleted()).AddTo(this);
+			decideButton.onClick.AsObservable().SelectMany(_ => popAnim.Close()).Subscribe(__ => { bgp?.OnNext(1); bgp?.OnCompleted(); }).AddTo(this);
+		}
 	}
 }

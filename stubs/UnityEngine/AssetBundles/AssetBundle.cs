@@ -5,9 +5,12 @@
 // the bundle with its file extension, e.g. "TutorialNavi.json", "chrProfile_01.png",
 // "prefabs/NoteLane.prefab". What an entry gives depends on the type the code asks for:
 //   - a ScriptableObject type: the entry's JSON, read with JsonUtility (e.g. "TutorialNavi.json");
+//     an asset reference written there as an inline object is a sub-asset (a ScriptableObject
+//     made from it, any other asset a blank one named by its "name");
 //   - TextAsset: the entry's bytes (any extension);
 //   - GameObject or a Component type: a placeholder prefab carrying the component, fields filled
-//     (the entry's content is not read; an empty ".prefab" entry is enough);
+//     (the entry's content is not read; an empty ".prefab" entry is enough), or, for an entry
+//     written as JSON, the prefab it describes (see Prefab below);
 //   - Texture2D or Sprite: a blank texture sized from the PNG or JPEG header, if the entry is one;
 //   - anything else (AudioClip, Material, AnimationClip, ...): a blank placeholder named after the
 //     entry (content not read).
@@ -171,7 +174,9 @@ namespace UnityEngine
                 var instance = ScriptableObject.CreateInstance(type);
                 try
                 {
-                    JsonUtility.FromJsonOverwrite(System.Text.Encoding.UTF8.GetString(bytes), instance);
+                    var json = System.Text.Encoding.UTF8.GetString(bytes);
+                    JsonUtility.FromJsonOverwrite(json, instance);
+                    SubAssets(instance, json);
                 }
                 catch (ArgumentException e)
                 {
@@ -183,7 +188,7 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = EngineLoop.CreatePrefabPlaceholder(StripExtension(entry), type == typeof(GameObject) ? null : type);
+                var go = bytes.Length > 0 && bytes[0] == (byte)'{' ? Prefab(bytes) : EngineLoop.CreatePrefabPlaceholder(StripExtension(entry), type == typeof(GameObject) ? null : type);
                 if (go == null) return null;
                 return type == typeof(GameObject) ? (Object)go : go.GetComponent(type);
             }
@@ -197,6 +202,88 @@ namespace UnityEngine
                 return sprite;
             }
             return Placeholder(type, assetName);
+        }
+
+        /// <summary>
+        /// An asset reference written inline as an object is a sub-asset of the bundle: a
+        /// ScriptableObject made from that object, any other asset a blank one named by its "name".
+        /// </summary>
+        private static void SubAssets(ScriptableObject target, string json)
+        {
+            using (var doc = System.Text.Json.JsonDocument.Parse(json)) SubAsset(target, target.GetType(), doc.RootElement, null, true);
+        }
+
+        /// <summary>
+        /// A prefab entry written as JSON: {"name":..,"components":[{"type":"Namespace.Class","data":{fields}}],
+        /// "children":[nodes]}; in the data a reference to an object of the prefab is {"path":"Child/Grandchild"}
+        /// ("" for the root), null for none. Fields left out are filled as the engine fills a placeholder's.
+        /// </summary>
+        internal static GameObject Prefab(byte[] bytes)
+        {
+            EngineLoop.AssetDepth++;
+            try
+            {
+                using (var doc = System.Text.Json.JsonDocument.Parse(bytes))
+                {
+                    var made = new List<(Component, System.Text.Json.JsonElement)>();
+                    var root = Node(doc.RootElement, null, made);
+                    foreach (var (c, data) in made)
+                    {
+                        JsonUtility.FromJsonOverwrite(data.GetRawText(), c);
+                        SubAsset(c, c.GetType(), data, root.transform, true);
+                        SerializedData.Fill(c, 1);
+                        foreach (var f in SerializedData.SerializedFields(c.GetType())) // a reference written null stays empty
+                            if (typeof(Object).IsAssignableFrom(f.FieldType) && data.TryGetProperty(f.Name, out var v) && v.ValueKind == System.Text.Json.JsonValueKind.Null) f.SetValue(c, null);
+                    }
+                    return root;
+                }
+            }
+            finally { EngineLoop.AssetDepth--; }
+        }
+
+        private static GameObject Node(System.Text.Json.JsonElement e, Transform parent, List<(Component, System.Text.Json.JsonElement)> made)
+        {
+            var go = new GameObject(e.GetProperty("name").GetString());
+            if (parent != null) go.transform.SetParent(parent, false);
+            if (e.TryGetProperty("components", out var list))
+                foreach (var c in list.EnumerateArray())
+                {
+                    var name = c.GetProperty("type").GetString();
+                    var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).First(t => t != null);
+                    made.Add((go.AddComponentRaw(type), c.GetProperty("data")));
+                }
+            if (e.TryGetProperty("children", out var children))
+                foreach (var child in children.EnumerateArray()) Node(child, go.transform, made);
+            return go;
+        }
+
+        private static object SubAsset(object value, Type type, System.Text.Json.JsonElement e, Transform root, bool top = false)
+        {
+            if (e.ValueKind == System.Text.Json.JsonValueKind.Array && type.IsArray)
+            {
+                var array = value as Array ?? Array.CreateInstance(type.GetElementType(), e.GetArrayLength());
+                for (int i = 0; i < array.Length && i < e.GetArrayLength(); i++) array.SetValue(SubAsset(array.GetValue(i), type.GetElementType(), e[i], root), i);
+                return array;
+            }
+            if (e.ValueKind != System.Text.Json.JsonValueKind.Object || e.TryGetProperty("instanceID", out _)) return value;
+            if (!top && typeof(Object).IsAssignableFrom(type))
+            {
+                if (root != null && e.TryGetProperty("path", out var path))
+                {
+                    var at = path.GetString() == "" ? root : root.Find(path.GetString());
+                    return type == typeof(GameObject) ? at.gameObject : typeof(Transform).IsAssignableFrom(type) ? (object)at : at.GetComponent(type);
+                }
+                if (type.IsAbstract) return value;
+                if (!typeof(ScriptableObject).IsAssignableFrom(type))
+                    return Placeholder(type, e.TryGetProperty("name", out var n) ? n.GetString() : type.Name);
+                var sub = ScriptableObject.CreateInstance(type);
+                JsonUtility.FromJsonOverwrite(e.GetRawText(), sub);
+                value = sub;
+            }
+            if (value == null || type.IsPrimitive || value is string) return value;
+            foreach (var f in SerializedData.SerializedFields(value.GetType()))
+                if (e.TryGetProperty(f.Name, out var v)) f.SetValue(value, SubAsset(f.GetValue(value), f.FieldType, v, root));
+            return value;
         }
 
         private static Texture2D Texture(byte[] bytes, string assetName)

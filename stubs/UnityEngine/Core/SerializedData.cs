@@ -70,7 +70,7 @@ namespace UnityEngine
             }
             if (IsSerializableClass(type))
             {
-                var copy = Activator.CreateInstance(type, true);
+                var copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null ? System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type) : Activator.CreateInstance(type, true);
                 foreach (var f in SerializedFields(type)) f.SetValue(copy, CopyValue(f.GetValue(value), map, depth + 1));
                 return copy;
             }
@@ -89,6 +89,13 @@ namespace UnityEngine
             {
                 var current = f.GetValue(owner);
                 if (current is Object existing && existing != null) continue;
+                if (current is Array slots && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
+                {
+                    // An array the code sized: the scene filled each of its slots.
+                    for (int i = 0; i < slots.Length; i++)
+                        if (!(slots.GetValue(i) is Object slot && slot != null)) slots.SetValue(Placeholder(owner, f.FieldType.GetElementType(), f.Name + i, depth, 0), i);
+                    continue;
+                }
                 if (current != null && !(current is Object)) continue;
                 var value = Placeholder(owner, f.FieldType, f.Name, depth, 0);
                 if (value != null) f.SetValue(owner, value);

@@ -10,7 +10,8 @@ namespace UnityEngine
     /// Loads assets from the folder "Resources" beside the running program (the build copies the
     /// repository's Resources/ there). A ScriptableObject is read from &lt;path&gt;.json with
     /// JsonUtility; a TextAsset from &lt;path&gt;.txt, .json, .csv, .bytes (and a few other text
-    /// extensions); a GameObject or Component is a placeholder prefab made by the engine loop; any
+    /// extensions); a GameObject or Component is a placeholder prefab made by the engine loop (or
+    /// the prefab that a &lt;path&gt;.prefab JSON file describes, see AssetBundle.Prefab); any
     /// other asset type (Sprite, Texture2D, Material, AudioClip...) is a blank placeholder named
     /// after the file. A missing ScriptableObject or TextAsset gives null, as in Unity. Paths are
     /// matched without regard to case, like Unity's. Loaded assets are kept, so loading the same
@@ -144,7 +145,8 @@ namespace UnityEngine
                 var existing = go.GetComponent(type);
                 if (existing != null) return existing;
             }
-            go = EngineLoop.CreatePrefabPlaceholder(path, wantsComponent ? type : null);
+            var described = FindFile(path, new[] { ".prefab" }); // a prefab written as JSON (see AssetBundle.Prefab)
+            go = described != null ? AssetBundle.Prefab(File.ReadAllBytes(described)) : EngineLoop.CreatePrefabPlaceholder(path, wantsComponent ? type : null);
             if (go == null) return null;
             prefabs[key] = go;
             return wantsComponent ? (Object)go.GetComponent(type) : go;

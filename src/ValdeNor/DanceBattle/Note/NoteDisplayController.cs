@@ -56,6 +56,9 @@ namespace ValdeNor.DanceBattle.Note
 
         public void Init()
         {
+            // The prefab held a sprite a note type and one a judgement; blank where none were set.
+            if (noteSprites.Length == 0) noteSprites = new Sprite[System.Enum.GetValues(typeof(NoteType)).Length];
+            if (evaluateSprites.Length == 0) evaluateSprites = new Sprite[System.Enum.GetValues(typeof(EvaluateType)).Length];
             defaultColor = spriteRenderer.color;
             defaultScale = this.transform.localScale;
         }

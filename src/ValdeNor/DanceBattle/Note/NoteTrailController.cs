@@ -68,6 +68,8 @@ namespace ValdeNor.DanceBattle.Note
             this.startPositions = startPositions;
             this.endPositions = endPositions;
 
+            // The prefab held the four corners of the trail quad; blank where none were set.
+            if (startVertices.Length == 0) startVertices = endVertices = new Vector3[4];
             CreateMesh();
             gameObject.transform.localRotation = Quaternion.Euler(0, 0, 0);
             // Zero lets the ElapsedTime > prevTime check pass on the first frame. Updates are

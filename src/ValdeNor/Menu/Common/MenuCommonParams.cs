@@ -70,6 +70,8 @@ namespace ValdeNor.Menu.Common
 			if (!IsGenrerateActionValue)
 			{
 				IsGenrerateActionValue = true;
+				// The scene held the stamina recovery popup as the "+" button's prefab.
+				if (this.recoveryPopupPref == null) this.recoveryPopupPref = Resources.Load<ValdeNor.ActionValueRecovery.ActionValueRecoveryPopup>("UI/ActionValueRecoveryPopup");
 				this.ObserveEveryValueChanged(GetCurrentActionValue)
 					.CombineLatest(this.ObserveEveryValueChanged(GetMaxActionValue), CalcActionValueRate)
 					.Subscribe(UpdateActionValueGauge)
@@ -250,7 +252,7 @@ namespace ValdeNor.Menu.Common
 		/// </summary>
 		void OnClickActionValuePlus(Unit _)
 		{
-			this.CreateRecoveryActionValueInfo(true, null, null);
+			this.CreateRecoveryActionValueInfo(false, null, null);
 		}
 
 		/// <summary>

@@ -18,6 +18,11 @@ namespace ValdeNor.Menu.Common
 
 		private System.Action onClickFirstTransit = null;
 
+		void Awake()
+		{
+			this.firstTransitButton.OnClickAsObservable().Subscribe(OnClickFirstTransit).AddTo(this);
+		}
+
 		/// <summary>
 		/// タイトル更新
 		/// </summary>

@@ -11,6 +11,8 @@ namespace ValdeNor.Menu.Common
         private void Init()
         {
             this.isInit = true;
+            // The scene held the title list popup as the title button's prefab.
+            if (this.playerTitlePopupPrefab == null) this.playerTitlePopupPrefab = UnityEngine.Resources.Load<UI.TitleListPopup>("UI/TitleListPopup");
 
             SetUserName();
             LoadTitleImage();
