@@ -16,7 +16,7 @@ namespace ValdeNor
                 storyButton.OnClickAsObservable().Subscribe(OnClickStoryButton).AddTo(this);
                 eventMissionButton.OnClickAsObservable().Subscribe(OnClickEventMissionButton).AddTo(this);
                 pointButton.OnClickAsObservable().Subscribe(OnClickPointButton).AddTo(this);
-                rankingRewardButton.OnClickAsObservable().Subscribe(OnClickRankingRewardButton).AddTo(this);
+                rankingRewardButton.OnClickAsObservable().Subscribe(_ => ShowRankingRewardPopup()).AddTo(this);
                 rankingButton.OnClickAsObservable().Subscribe(OnClickRankingButton).AddTo(this);
                 exchangeButton.OnClickAsObservable().Subscribe(OnClickExchangeButton).AddTo(this);
             }

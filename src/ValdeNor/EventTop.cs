@@ -578,7 +578,7 @@ namespace ValdeNor
             {
                 PopupAnimatorCustom animatorCustom = Game.Require.DontDestroy<PopupManager>.Instance.CreateCustomDialog(eventRankingPopupPrefab);
                 EventRankingPopup rankingPopup = (EventRankingPopup)animatorCustom.Popup;
-                rankingPopup.Open(false)
+                rankingPopup.Initialize().ContinueWith(_ => rankingPopup.Open(false))
                     .Subscribe(x =>
                     {
                         return;

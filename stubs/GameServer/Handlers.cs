@@ -175,10 +175,12 @@ namespace GameServer
             };
         }
 
-        /// <summary>A login bonus of "days" for today's login: today's reward goes to the presents.</summary>
+        /// <summary>A login bonus of "days" for today's login: today's reward goes to the presents. The monthly
+        /// (normal) one repeats its days over every day of the month, as its calendar reads them.</summary>
         private JsonObject Bonus(Player p, JsonObject b, int[] yearMonth)
         {
             var days = b["days"].AsArray();
+            if (yearMonth != null) days = new JsonArray(Enumerable.Range(0, DateTime.DaysInMonth(yearMonth[0], yearMonth[1])).Select(i => days[i % days.Count].DeepClone()).ToArray());
             var today = (p.login_days - 1) % days.Count;
             b.Remove("days");
             if (yearMonth != null) b["year_month"] = new JsonArray(yearMonth[0], yearMonth[1]);
@@ -301,7 +303,7 @@ namespace GameServer
         private object CardSkillTreeInfo(JsonObject r, Player p)
         {
             var (m, c) = HeldCard(p, I(r, "card_id"));
-            return new { is_event_card = false, skill_tree_list = A("skill_tree").Select(t => { var o = Panel(m, t); o["open_type"] = OpenType(c, t, c.panels); return o; }), stardust_list = Stardust(p) };
+            return new { is_event_card = false, skill_tree_list = Tree(m).Select(o => { o["open_type"] = OpenType(c, o, c.panels); return o; }), stardust_list = Stardust(p) };
         }
 
         private object CardSkillTreeOpen(JsonObject r, Player p)
@@ -309,8 +311,8 @@ namespace GameServer
             var (opened, rewards, kt, costume, c, m) = OpenPanels(p, r, new List<int> { I(r, "panel_id") });
             return new
             {
-                panel_id = opened[0], open_type = 2, next_panel_list = NextPanels(c, opened), panel_open_reward = rewards[0], card_result = CardResult(p, m),
-                killer_trick_result = kt, costume_result = costume, skill_tree_open_rate = OpenRate(c), stardust_list = Stardust(p), user_data = Stars(p),
+                panel_id = opened[0], open_type = 2, next_panel_list = NextPanels(c, m, opened), panel_open_reward = rewards[0], card_result = CardResult(p, m),
+                killer_trick_result = kt, costume_result = costume, skill_tree_open_rate = OpenRate(c, m), stardust_list = Stardust(p), user_data = Stars(p),
             };
         }
 
@@ -319,12 +321,12 @@ namespace GameServer
         {
             var (m, c) = HeldCard(p, I(r, "card_id"));
             var path = new List<int>();
-            for (var id = I(r, "panel_id"); id != 0 && !c.panels.Contains(id); id = (int)Find("skill_tree", "panel_id", id)["skill_tree_panel"]["prev_panel_id"]) path.Insert(0, id);
+            for (var id = I(r, "panel_id"); id != 0 && !c.panels.Contains(id); id = (int)Tree(m).Find(t => (int)t["panel_id"] == id)["skill_tree_panel"]["prev_panel_id"]) path.Insert(0, id);
             var (opened, rewards, kt, costume, _, _) = OpenPanels(p, r, path);
             return new
             {
-                open_panel_list = opened.Select(id => new { panel_id = id, open_type = 2 }), next_panel_list = NextPanels(c, opened), panel_open_reward_list = rewards, card_result = CardResult(p, m),
-                killer_trick_result = kt, costume_result = costume, skill_tree_open_rate = OpenRate(c), stardust_list = Stardust(p), user_data = Stars(p),
+                open_panel_list = opened.Select(id => new { panel_id = id, open_type = 2 }), next_panel_list = NextPanels(c, m, opened), panel_open_reward_list = rewards, card_result = CardResult(p, m),
+                killer_trick_result = kt, costume_result = costume, skill_tree_open_rate = OpenRate(c, m), stardust_list = Stardust(p), user_data = Stars(p),
             };
         }
 
@@ -337,7 +339,7 @@ namespace GameServer
         {
             var (m, c) = HeldCard(p, I(r, "card_id"));
             var done = new List<int>(c.panels);
-            var panels = path.Select(id => Find("skill_tree", "panel_id", id) ?? throw Fail(3, 1305, "No such panel.")).ToList();
+            var panels = path.Select(id => Tree(m).Find(t => (int)t["panel_id"] == id) ?? throw Fail(3, 1305, "No such panel.")).ToList();
             foreach (var t in panels)
             {
                 var state = OpenType(c, t, done);
@@ -371,7 +373,7 @@ namespace GameServer
             return (path, rewards, kt, costume, c, m);
         }
 
-        private object NextPanels(Card c, List<int> opened) => A("skill_tree").Where(t => opened.Contains((int)t["skill_tree_panel"]["prev_panel_id"]) && !c.panels.Contains((int)t["panel_id"]))
+        private object NextPanels(Card c, JsonObject m, List<int> opened) => Tree(m).Where(t => opened.Contains((int)t["skill_tree_panel"]["prev_panel_id"]) && !c.panels.Contains((int)t["panel_id"]))
             .Select(t => new { next_panel_id = (int)t["panel_id"], next_open_type = OpenType(c, t, c.panels) });
 
         private object CardResult(Player p, JsonObject m) => Pick(CardData(p, (int)m["card_id"]), "active", "stylish", "elegant");
@@ -397,7 +399,28 @@ namespace GameServer
             return o;
         }
 
-        private int OpenRate(Card c) => c.panels.Count * 100 / Math.Max(1, A("skill_tree").Count);
+        private int OpenRate(Card c, JsonObject m) => c.panels.Count * 100 / Math.Max(1, Tree(m).Count);
+
+        /// <summary>
+        /// The card's tree: a card with no killer trick of its own has no killer-trick panel; the panel after it
+        /// follows the one before it, and the panels after it move up one id (the client finds a panel at id - 1).
+        /// </summary>
+        private List<JsonObject> Tree(JsonObject m)
+        {
+            var tree = A("skill_tree").Select(t => Panel(m, t)).ToList();
+            foreach (var gone in tree.Where(t => (int)t["skill_tree_panel"]["reward_type"] == 6 && (int)t["skill_tree_panel"]["reward_value"] == 0).OrderByDescending(t => (int)t["panel_id"]).ToList())
+            {
+                tree.Remove(gone);
+                int id = (int)gone["panel_id"], prev = (int)gone["skill_tree_panel"]["prev_panel_id"];
+                foreach (var t in tree)
+                {
+                    var link = (int)t["skill_tree_panel"]["prev_panel_id"];
+                    t["skill_tree_panel"]["prev_panel_id"] = link == id ? prev : link > id ? link - 1 : link;
+                    if ((int)t["panel_id"] > id) t["panel_id"] = (int)t["panel_id"] - 1;
+                }
+            }
+            return tree;
+        }
 
         private object TrainingItems(Player p) => A("items").Where(i => (int)i["item_effect_type"] == 10).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"])));
 
@@ -479,7 +502,7 @@ namespace GameServer
         /// <summary>
         /// Records the battle that dance/play started (else 1505): the high score, rank and card
         /// experience, the team's soul links, the rewards of a win, the event points and their rewards,
-        /// and the progress of the "dance" missions.
+        /// the progress of the "dance" missions, and the short story a level's first win opens.
         /// </summary>
         private object DanceResult(JsonObject r, Player p)
         {
@@ -489,6 +512,7 @@ namespace GameServer
             var (music, level) = Level(master);
             int score = I(r, "score"), rankExp = (int)level["rank_exp"];
             var win = score >= I(r, "rival_score");
+            var first = !p.high_scores.ContainsKey(master);
             p.high_scores[master] = Math.Max(score, p.high_scores.GetValueOrDefault(master));
             for (p.exp += rankExp; p.exp >= p.rank * Rule("rank_exp"); p.rank++) p.exp -= p.rank * Rule("rank_exp");
             var team = Team(p, I(r, "team_id"))["dancer_list"].AsArray().Select(d => (int)d["card_id"]).ToList();
@@ -523,7 +547,7 @@ namespace GameServer
                 result_item_list = items,
                 soul_link_reward_list = soulRewards,
                 mission_reward_list = new object[0],
-                short_story = (object)null,
+                short_story = win && first ? level["short_story"] : null,
                 user_action_info = Stamina(p),
             };
         }

@@ -161,7 +161,7 @@ namespace GameServer
             {
                 card_level = c.level, max_level = MaxLevel(m, c), card_exp = c.exp, need_exp = c.level * Rule("card_exp"),
                 active = Stat(m, "active", c.level) + c.active, stylish = Stat(m, "stylish", c.level) + c.stylish, elegant = Stat(m, "elegant", c.level) + c.elegant,
-                limit_break_count = c.limit_break, skill_tree_open_rate = OpenRate(c), is_illust_changed = c.illust, center_skill = Skill(m),
+                limit_break_count = c.limit_break, skill_tree_open_rate = OpenRate(c, m), is_illust_changed = c.illust, center_skill = Skill(m),
             });
         }
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Player;
 using SceneManage;
 using SceneManage.Scene;
@@ -20,12 +22,16 @@ namespace Game.Tests
     public class BattleTests
     {
         private const string Lanes = "DanceBattle/rhythmGameManager/evaluateManager/tapEvaluateManager/";
+        private const string UI = "DanceBattle/rhythmGameManager/danceBattleUI/";
 
-        /// <summary>Logs in, picks the first song in music select (auto-play ticket or not) and starts its battle.</summary>
-        private static GameRun StartBattle(bool autoPlay, List<DanceBattleState> states = null)
+        /// <summary>
+        /// Logs in, picks the first song in music select (auto-play ticket or not) and starts its battle; the rival's
+        /// killer trick only where asked (a 13 s song has no room for it: its window closes 28 s before the end).
+        /// </summary>
+        private static GameRun StartBattle(bool autoPlay, List<DanceBattleState> states = null, string musics = null, bool rivalTrick = false)
         {
             var run = new GameRun(withServer: true).Start();
-            run.Server.Admin("{\"data\":{\"player\":{\"tutorial_progress\":0}}}");
+            run.Server.Admin("{\"data\":{\"player\":{\"tutorial_progress\":0},\"rival\":{\"is_use\":" + (rivalTrick ? "true" : "false") + "}" + (musics == null ? "" : ",\"musics\":" + musics) + "}}");
             bool done = false;
             UserApi.GateOpen().SelectMany(_ => UserApi.UserEntry()).SelectMany(_ => UserApi.UserLogin()).SelectMany(_ => UserApi.UserInfo()).Subscribe(_ => done = true);
             Assert.True(EngineHost.RunUntil(() => done, 60f), "no login");
@@ -74,8 +80,14 @@ namespace Game.Tests
         public void AutoPlayRunsTheSongFromMusicSelectToTheResult()
         {
             var states = new List<DanceBattleState>();
-            using (StartBattle(autoPlay: true, states))
+            // The fever chance adds up over the field changes: 10 % from the start + 90 % at 1 s roll Fever for sure.
+            var musics = JsonNode.Parse(File.ReadAllText(GameServer.Server.DefaultDataFile))["musics"];
+            musics[0]["music_attribute_list"][1]["change_time"] = 1;
+            musics[0]["music_attribute_list"][1]["fever_probability"] = 90;
+            using (StartBattle(autoPlay: true, states, musics.ToJsonString()))
             {
+                Assert.True(EngineHost.RunUntil(() => Elapsed > 1.1f, 10f));
+                Assert.Equal(FieldAttribute.Fever, DanceBattleUtility.DanceBattle.CurrentAttribute);
                 var result = Result(states);
                 Assert.Equal(new[] { DanceBattleState.Ready, DanceBattleState.OpeningDemo, DanceBattleState.Dance, DanceBattleState.EndingDemo },
                     states.SkipWhile(s => s != DanceBattleState.Ready).Take(4));
@@ -130,14 +142,82 @@ namespace Game.Tests
                 Tap("Right", 5.3f);           // beyond 0.5 s: not judged,
                 Tap("Right", 6f);             // so this one is Perfect
                 Tap("Left", 7f, 8.3f);        // Perfect, and the release within a window: Perfect
+                EngineHost.RunFor(0.5f);      // the gauge: the lead over the sum of both shown scores (time factor full under 30 s)
+                var calculators = Object.FindObjectOfType<EvaluateCalculatorManager>();
+                float player = calculators.Calculator(TeamID.Player).ShowScore, rival = calculators.Calculator(TeamID.Rival).ShowScore;
+                Assert.Equal((player - rival) / (player + rival), Object.FindObjectOfType<ValdeNor.DanceBattle.UI.ScoreGauge>().GaugeValue, 3);
                 var result = Result();        // the pair at 10 s: Miss
                 Assert.Equal(new[] { 3, 1, 1, 3 }, new[] { EvaluateType.Perfect, EvaluateType.Great, EvaluateType.OK, EvaluateType.Miss }.Select(t => result.ScoreData.EvaluateData.EvaluateDict[t]));
                 // base score of the lane x level rate (Normal: level 2, 1.1) x judgement rate x combo bonus
                 // (1.1 from a combo of a quarter of the notes); a Miss scores nothing and breaks the combo.
+                // The leader's skill (card 101, Bright Start: Score, on Evaluate, at every 2 combo) adds 100 twice.
                 float expected = 1.1f * (baseScore[NoteLaneType.Left] * 0.8f + baseScore[NoteLaneType.LeftCenter] * 0.5f * 1.1f
-                    + baseScore[NoteLaneType.Right] + baseScore[NoteLaneType.Left] * 1.1f * 2);
+                    + baseScore[NoteLaneType.Right] + baseScore[NoteLaneType.Left] * 1.1f * 2) + 2 * 100;
                 Assert.InRange(result.ScoreData.Score, (int)expected - 1, (int)expected + 1);
                 Assert.Equal(result.ScoreData.Score >= result.ScoreData.RivalScore, result.ScoreData.IsWinner);
+            }
+        }
+
+        /// <summary>
+        /// The killer trick on "Starlight Parade" (NotesSheet/mus_dnc_002, 45 s: the trick can start up to
+        /// 28 s before the end; notes at 16, 25, 30, 35 and 40 s on the lanes Left to Right and Left).
+        /// </summary>
+        [Fact]
+        public void TheKillerTrickTakesAPartnerWinsTheFieldOnItsAttributeAndItsHeldScoreCountsInAfterwards()
+        {
+            // The song first, its field Active; the rival (generator Active) books its trick.
+            var musics = JsonNode.Parse(File.ReadAllText(GameServer.Server.DefaultDataFile))["musics"].AsArray();
+            var song = musics[1]; musics.RemoveAt(1); musics.Insert(0, song);
+            song["music_attribute_list"][0]["music_attribute"] = 1;
+            using (StartBattle(autoPlay: false, musics: musics.ToJsonString(), rivalTrick: true))
+            {
+                var battle = DanceBattleUtility.DanceBattle;
+                var player = Object.FindObjectOfType<EvaluateCalculatorManager>().Calculator(TeamID.Player).ScoreData;
+                Assert.True(EngineHost.RunUntil(() => Elapsed >= 3f, 30f));
+                Assert.Contains(UI + "icons2", Host.Buttons());                         // the trigger offers the trick
+                PointerInput.Click(Host.Find(UI + "icons2"));                         // Mahiru (Elegant) starts it
+                Assert.True(EngineHost.RunUntil(() => DanceBattleMain.CurrentState == DanceBattleState.BookingPlayerKillerTrickPrepare, 1f));   // the rival books its own
+                EngineHost.RunFor(1.5f);
+                PointerInput.Click(Host.Find(UI + "selectPartner/faces1/button"));    // with Sora
+                Assert.Equal(new[] { 2, 0 }, battle.KillerTrick.Indexes);
+                Assert.True(Run(() => DanceBattleMain.CurrentState == DanceBattleState.BookingKillerTrick, null), "no trick");
+                Assert.True(EngineHost.RunUntil(() => Elapsed >= 17f, 30f));
+                Assert.Equal(0f, player.Score);                                         // the note at 16 s is held aside
+                Assert.True(Run(() => DanceBattleMain.IsDancing, null), "no Dance");
+                // then counted in, on the field Elegant won (the notes after it missed): base x level rate 1.1
+                // x killer trick rate 1.3 x attribute match 1.3.
+                float held = battle.StageData.PlayerBaseCalcDict[FieldAttribute.Elegant][NoteLaneType.Left] * 1.1f * 1.3f * 1.3f;
+                var result = Result();
+                Assert.InRange(result.ScoreData.Score, (int)held - 1, (int)held + 1);
+            }
+        }
+
+        /// <summary>The combo bonus as the game loads it: 1.1 from a quarter of the notes, 1.2 from a half, 1.3 from three quarters.</summary>
+        [Fact]
+        public void TheComboBonusRisesAtAQuarterAHalfAndThreeQuartersOfTheNotes()
+        {
+            var setting = Resources.Load<ScoreSetting>("DanceBattle/Evaluate/ScoreSetting");
+            setting.Init(8);
+            Assert.Equal(new[] { 1f, 1.1f, 1.1f, 1.2f, 1.2f, 1.3f, 1.3f }, new[] { 1, 2, 3, 4, 5, 6, 8 }.Select(setting.GetComboBonusRate));
+        }
+
+        /// <summary>The player wins with a (floored) score at least the rival's: a tie wins, a point less loses.</summary>
+        [Fact]
+        public void TheBattleIsWonOnATieAndLostBelowTheRival()
+        {
+            using (new GameRun())
+            {
+                var go = new GameObject();
+                var manager = go.AddComponent<EvaluateCalculatorManager>();
+                EvaluateCalculator Team(string field)
+                {
+                    var calculator = go.AddComponent<EvaluateCalculator>();
+                    typeof(EvaluateCalculatorManager).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(manager, calculator);
+                    return calculator;
+                }
+                EvaluateCalculator player = Team("playerCalculator"), rival = Team("rivalCalculator");
+                rival.ScoreData.Score = 500f;
+                Assert.Equal(new[] { true, true, false }, new[] { 500.9f, 600f, 499.9f }.Select(score => { player.ScoreData.Score = score; return manager.GetResultData().IsWinner; }));
             }
         }
     }

@@ -1,9 +1,9 @@
-using System.Collections.Generic;
 using System.Linq;
 using Player;
 using SceneManage.Scene;
 using UniRx;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using VELBEVEX.Network;
 using Xunit;
 
@@ -34,27 +34,50 @@ namespace Game.Tests
                 Assert.Equal("Sky Jump", Text("DancerDetails/killerTrickListUI/contentParent/killerTrickContent(Clone)/killerTrickName"));
                 run.Do("click DancerDetails/voiceToggle");
                 Assert.Equal(new[] { "Greeting", "Cheer" }, Host.Texts().Where(t => t.Contains("contentObj(Clone)/title")).Select(t => t.Substring(t.LastIndexOf(' ') + 1)));
+                System.Func<bool> voice = () => CRI.Adx2.SoundManager.IsPlaying(CRI.Adx2.SoundCategory.VOICE);
+                Assert.False(voice());
+                PointerInput.Click(Host.Find(Host.Buttons().First(b => b.EndsWith("contentObj(Clone)/playButton"))));
+                Assert.True(EngineHost.RunUntil(voice, 5f), "no voice");
                 run.Do("click DancerDetails/soulLinkButton");
                 Assert.Contains("SoulLink", Host.Scenes());
             }
         }
 
         [Fact]
+        public void DressingRoomListsTheCostumesWearsOneAndJumpsToItsCardsSkillTree()
+        {
+            using (var run = TeamTests.Open(Scenes.DancerDetails, new ValdeNor.Menu.DancerDetailsSceneData(CommonEnums.CharacterID.Sora, Scenes.DancerTop)))
+            {
+                run.Do("click DancerDetails/roomButton");
+                var costumes = Object.FindObjectsOfType<ValdeNor.Dancer.CostumeContent>().Where(c => c.costumeData != null).ToArray();
+                Assert.Equal(new[] { "Team Wear", "Sunrise Coat" }, costumes.Select(c => c.costumeData.CostumeName));
+                Assert.Contains(Host.Texts(), t => t.EndsWith("costumeNameText: Team Wear"));
+                PointerInput.Click(costumes[1].GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "wearButton").gameObject);
+                run.Host.WaitIdle();
+                Assert.Contains(Host.Texts(), t => t.EndsWith("costumeNameText: Sunrise Coat"));
+                run.Do("click " + Host.Buttons().First(b => b.EndsWith("costumeDetails/skillTreeButton")));
+                Assert.Equal(102, ((ValdeNor.Menu.SkillTreeSceneData)Object.FindObjectOfType<ValdeNor.SkillTree.SkillTree>().SceneData).CardID);
+            }
+        }
+
+        [Fact]
         public void SoulLinkPresentRaisesThePairsPointsAndOneNotHeldIsRefused()
         {
-            using (var run = TeamTests.Open(Scenes.TeamFormation))
+            using (var run = TeamTests.Open(Scenes.DancerDetails, new ValdeNor.Menu.DancerDetailsSceneData(CommonEnums.CharacterID.Sora, Scenes.DancerTop)))
             {
                 var p = run.Server.Player;
-                int code = 0, level = 0;
-                new DancerUseSoulLinkItem(1, 2, 61).OnRequestAsObservable<DancerUseSoulLinkItem>().Subscribe(_ => code = -1, e => code = 1);
-                Assert.True(EngineHost.RunUntil(() => code != 0, 30f));
-                Assert.Equal(-1, code);
+                int code = 0, stars = p.free_star_value;
+                run.Do("click DancerDetails/soulLinkButton");
+                Assert.Equal("2", Text("SoulLink/totalSoulLinkLevelText"));
+                run.Do("click SoulLink/presentButton");
+                PointerInput.Click(Object.FindObjectsOfType<ValdeNor.Item.ItemContent>().First(c => c.ItemData?.ItemID == 61).gameObject);
+                run.Do("click defaultDialogPrefs(Clone)/buttonYes");
+                Assert.Equal("3", Text("SoulLink/totalSoulLinkLevelText"));
+                Assert.Equal("2", Text("SoulLink/soulLinkSettings1/targetLevelText0"));
                 Assert.Equal(100, p.soul_links.Values.Sum());
-                Assert.Equal(0, p.items.GetValueOrDefault(61));
-                new DancerSoulLinkRewardList(new[] { 1, 2 }).OnRequestAsObservable<DancerSoulLinkRewardList>().Subscribe(x => level = x.ResponseData.RewardList.Count(r => r.IsReceivedReward), e => level = -1);
-                Assert.True(EngineHost.RunUntil(() => level != 0, 30f));
-                Assert.True(level >= 1);
-                code = 0;
+                Assert.Equal(stars + 20, p.free_star_value);
+                run.Do("click SoulLink/rewardListButton");
+                Assert.Equal(new[] { true, false, false }, Object.FindObjectsOfType<ValdeNor.UI.SoulLinkRewardCell>().Where(c => c.name.EndsWith("(Clone)")).Select(c => c.transform.Find("doneImageObj").gameObject.activeSelf));
                 new DancerUseSoulLinkItem(1, 2, 61).OnRequestAsObservable<DancerUseSoulLinkItem>().Subscribe(_ => code = -1, e => code = ((NetworkException)e).ErrorCode);
                 Assert.True(EngineHost.RunUntil(() => code != 0, 30f));
                 Assert.Equal(1401, code);

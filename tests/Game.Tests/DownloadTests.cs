@@ -12,15 +12,13 @@ using ValdeNor.Download;
 using VELBEVEX.AssetBundle;
 using Xunit;
 using UserApi = ValdeNor.User.User;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
     /// <summary>Title's download sets on the server stand-in's resource folder (stubs/GameServer/Data/resource).</summary>
     public class DownloadTests
     {
-        private const string Dialog = "defaultDialogPrefs(Clone)/";
-        private const string Next = "DownloadManager/downloadUI/nextButton";
-
         /// <summary>
         /// A started game after a real entry and login (then before), DownloadManager.Download as Title
         /// calls it ("done" or "cancel" logged); with yes the size dialog is confirmed, then during runs

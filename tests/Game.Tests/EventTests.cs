@@ -7,14 +7,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using VELBEVEX.Network;
 using Xunit;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
     /// <summary>Events, missions and errands (issue 17), from Home on the server stand-in.</summary>
     public class EventTests
     {
-        private const string Custom = "popupAnimatorCustomPrefab(Clone)/popupAnim/";
-
         private static string Text(string path) => Host.Find(path).GetComponent<Text>().text;
 
         [Fact]
@@ -36,6 +35,17 @@ namespace Game.Tests
                 Assert.Equal("4", Text("EventTop/rankingText"));
                 run.Do("click EventTop/pointButton");
                 Assert.Contains(Custom + "eventConfirmationPopupPrefab(Clone)/eventpointReward/infiniteScrollCustom/itemBase1/baseRT(Clone)/titleText: 500", Host.Texts());
+                run.Do("click " + Custom + "eventConfirmationPopupPrefab(Clone)/closeButton");
+                run.Do("click EventTop/rankingRewardButton");
+                const string ranking = Custom + "eventRankingRewardPopupPrefab(Clone)/";
+                Assert.Equal("4 位", Text(ranking + "rankingText"));
+                Assert.Equal("200個", Text(ranking + "infiniteScrollCustom/itemBase1/cellRT(Clone)/countText"));
+                run.Do("click " + ranking + "closeButton");
+                run.Do("click EventTop/rankingButton");
+                const string row = Custom + "eventRankingPopupPrefab(Clone)/infiniteScroll/itemBase0/";
+                Assert.Equal(new[] { "4", "Tester", "0 Pt" }, new[] { Text(row + "rankText"), Text(row + "nameText"), Text(row + "eventPointText") });
+                run.Do("click " + Custom + "eventRankingPopupPrefab(Clone)/closeButton");
+                Assert.DoesNotContain(Host.Buttons(), b => b.StartsWith(Custom + "eventRanking"));
             }
         }
 
@@ -134,6 +144,14 @@ namespace Game.Tests
                 run.Do("click Home/errandButton");
                 Assert.Equal(0, p.errand_id);
                 Assert.True(p.soul_links["1-2"] >= 30);
+                const string reward = Custom + "errandRewardPopupPrefab(Clone)/", soul = Custom + "errandSoulLinkPopupPrefab(Clone)/";
+                Assert.Equal("Lesson Note×1", Text(reward + "rewardText").Trim());
+                run.Do("click " + reward + "okButton");
+                Assert.True(EngineHost.RunUntil(() => Host.Find(soul + "soulLinkSettings0/targetFillImage0")?.GetComponent<Image>().fillAmount == 30f / 1000, 10f)); // the pair's 30 of the table's last need
+                run.Do("click " + soul + "screenButton");
+                Assert.Null(Host.Find(soul + "screenButton"));
+                run.Do("click Menu/commonActionsControl/prevButton");
+                Assert.False(Host.Find("Home/errandFinishObj").activeSelf);
             }
         }
 

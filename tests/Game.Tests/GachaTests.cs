@@ -104,7 +104,7 @@ namespace Game.Tests
         {
             using (var run = Open(Scenes.Gacha, "{\"tutorial_progress\":9}"))
             {
-                run.Do("click " + Host.Buttons().Single(x => x.EndsWith("gachaButton(Clone)/gachaButton")));
+                run.Do("click " + Host.Buttons().Single(x => x.EndsWith("GachaButton/gachaButton")));
                 run.Do("click " + Popup("okButton"));
                 run.Do("click GachaProduction/skipButton");
                 Assert.Contains("GachaResult", Host.Scenes());

@@ -14,6 +14,10 @@ namespace Game.Tests
     /// </summary>
     public sealed class GameRun : IDisposable
     {
+        /// <summary>Paths of the popups that many screens open.</summary>
+        public const string Dialog = "defaultDialogPrefs(Clone)/", Custom = "popupAnimatorCustomPrefab(Clone)/popupAnim/", Next = "DownloadManager/downloadUI/nextButton";
+        public const string Agreement = Custom + "titleAgreementPopupPrefab(Clone)/", Name = Custom + "resistUserNamePopupPref(Clone)/";
+
         public readonly string DataDir;
         public readonly StringWriter Output = new StringWriter();
         public readonly Host Host;

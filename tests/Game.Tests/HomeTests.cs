@@ -21,6 +21,8 @@ namespace Game.Tests
                 Assert.True(Host.Find("Home/existPresentNotice").activeSelf);
                 Assert.Contains("Home/scrollBanner/itemBase1/bannerButton", Host.Buttons());
                 Assert.True(Host.Find("Home/eventButton").activeSelf);
+                // The header is set on the first open too.
+                Assert.Contains("Menu/userBaseInfo/userName: Tester", Host.Texts());
             }
         }
 
@@ -65,6 +67,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LoginBonusShowsSpecialNormalAndTotalThenPickUpNewsThenTheVoice()
+        {
+            // A special bonus joins the normal and the day-1 total bonus of every first login.
+            using (var run = MenuTests.ToHome("},\"special_login_bonus\":[{\"background_image_id\":1,\"days\":[{\"item_id\":1,\"count\":5},{\"item_id\":1,\"count\":6}]}],\"home\":{", true))
+            {
+                var home = Host.Find("Home").GetComponent<ValdeNor.Menu.Home>();
+                foreach (var (popup, clicks) in new[] { ("specialLoginBonus", "screen screen reward reward"), ("normalLoginBonus", "screen screen reward reward"), ("totalLoginBonus", "close"), ("pickUpNews", "close close") })
+                {
+                    foreach (var click in clicks.Split(' '))
+                    {
+                        var path = Custom + (click == "reward" ? "rewardPopup(Clone)/tap" : popup + "PopupPrefab(Clone)/" + click) + "Button";
+                        Assert.True(EngineHost.RunUntil(() => Host.Buttons().Contains(path), 30f), path);
+                        if (click != "reward") Assert.Equal(new[] { popup + "PopupPrefab(Clone)" }, Host.Buttons().Where(b => b.StartsWith(Custom) && !b.Contains("/rewardPopup(Clone)/")).Select(b => b.Split('/')[2]).Distinct());
+                        Assert.False(home.IsScenarioPlayback);
+                        PointerInput.Click(Host.Find(path));
+                        EngineHost.RunFor(2f);
+                    }
+                }
+                Assert.True(EngineHost.RunUntil(() => home.IsScenarioPlayback && CRI.Adx2.SoundManager.IsPlaying(CRI.Adx2.SoundCategory.VOICE), 10f));
+            }
+        }
+
+        [Fact]
         public void NewsOpensFromItsButton()
         {
             using (var run = MenuTests.ToHome())
@@ -101,8 +126,8 @@ namespace Game.Tests
                 const string Box = Custom + "presentBoxPopupPrefab(Clone)/", Sort = Custom + "presentSortPopupPrefab(Clone)/";
                 run.Do("click Home/presentButton");
                 var count = Host.Find(Box + "countText").GetComponent<Text>();
-                Assert.Equal("4 / 300", count.text);
-                foreach (var (deadline, shown) in new[] { (2, "0 / 300"), (0, "4 / 300") })
+                Assert.Equal("2 / 300", count.text);
+                foreach (var (deadline, shown) in new[] { (2, "0 / 300"), (0, "2 / 300") })
                 {
                     run.Do("click " + Box + "sortButton");
                     run.Do("click " + Sort + "toggleDeadline" + deadline);
@@ -111,11 +136,11 @@ namespace Game.Tests
                 }
                 run.Do("click " + Host.Buttons().First(b => b.StartsWith(Box) && b.EndsWith("/receiveButton")));
                 run.Do("click PopupManager/rewardPopup/tapButton");
-                Assert.Equal(3, run.Server.Player.presents.Count);
+                Assert.Single(run.Server.Player.presents);
                 run.Do("click " + Box + "allReceiveButton");
                 Assert.Empty(run.Server.Player.presents);
                 run.Do("click " + Box + "toggleHistory");
-                Assert.Equal("4 / 300", count.text);
+                Assert.Equal("2 / 300", count.text);
             }
         }
     }

@@ -13,22 +13,24 @@ using ValdeNor.SaveData;
 using VELBEVEX;
 using Xunit;
 using UserApi = ValdeNor.User.User;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
     /// <summary>The menu shell's jobs (issue 7), from the player's start on the server stand-in.</summary>
     public class MenuTests
     {
-        private const string Side = "click Menu/commonActionsControl/sideMenuButton", Entry = "click Menu/content/buttonBase/", Custom = "popupAnimatorCustomPrefab(Clone)/popupAnim/";
+        private const string Side = "click Menu/commonActionsControl/sideMenuButton", Entry = "click Menu/content/buttonBase/";
 
         /// <summary>
         /// Starts, logs in a user past the tutorial (server data changed first by admin) as Title does,
         /// and changes to Menu with Home as Title's TransitHome does.
         /// </summary>
-        internal static GameRun ToHome(string admin = null)
+        internal static GameRun ToHome(string admin = null, bool loginBonus = false)
         {
             var run = new GameRun(withServer: true).Start();
-            run.Server.Admin("{\"data\":{\"player\":{\"tutorial_progress\":0,\"user_name\":\"Tester\"" + (admin ?? "") + "}}}");
+            var today = loginBonus ? "" : ",\"last_login_day\":" + System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() / 86400;
+            run.Server.Admin("{\"data\":{\"player\":{\"tutorial_progress\":0,\"user_name\":\"Tester\"" + today + (admin ?? "") + "}}}");
             bool done = false;
             UserApi.GateOpen().SelectMany(_ => UserApi.UserEntry()).SelectMany(_ => UserApi.UserLogin()).SelectMany(_ => UserApi.UserInfo())
                 .SelectMany(_ => UserApi.LoadAsObservableCachedResources()).Subscribe(_ => done = true);
@@ -70,6 +72,10 @@ namespace Game.Tests
         {
             using (var run = ToHome())
             {
+                // Home opens with the pick-up news, which hold the back key until they are closed.
+                const string News = Custom + "pickUpNewsPopupPrefab(Clone)/closeButton";
+                Assert.True(EngineHost.RunUntil(() => Host.Buttons().Contains(News), 30f));
+                while (Host.Buttons().Contains(News)) run.Do("click " + News);
                 run.Do(Side);
                 run.Do(Entry + "Gacha/button");
                 Assert.Equal(new[] { "Menu", "Gacha" }, Host.Scenes().ToArray());

@@ -20,7 +20,7 @@ namespace Game.Tests
             var judged = new ValdeNor.DanceBattle.Score.EvaluateData();
             judged.EvaluateDict[ValdeNor.DanceBattle.Note.EvaluateType.Miss] = 5;
             var data = played == 0 ? null : new ValdeNor.DanceBattle.ResultData("First Step", played, ValdeNor.DanceBattle.MusicDifficulty.Hard, ValdeNor.DanceBattle.RivalLevel.Beginner,
-                new ValdeNor.DanceBattle.Score.ScoreData(true, 650000, 400000, 120, judged), null, "field_001", new System.Collections.Generic.Dictionary<int, int>(), null, Scenes.Menu, new[] { scene });
+                new ValdeNor.DanceBattle.Score.ScoreData(true, 650000, 400000, 120, judged), null, "field_001", new System.Collections.Generic.Dictionary<int, int> { [1] = 0 }, null, Scenes.Menu, new[] { scene });
             var run = new GameRun(withServer: true);
             run.Server.Admin(admin);
             run.Start();
@@ -39,7 +39,9 @@ namespace Game.Tests
             using (var run = LoginTo(Scenes.TeamSelect))
             {
                 Assert.Equal("2", Host.Find("TeamSelect/autoTicketCount").GetComponent<UnityEngine.UI.Text>().text);
-                Assert.False(string.IsNullOrEmpty(Host.Find("TeamSelect/teamName").GetComponent<UnityEngine.UI.Text>().text));
+                Assert.Contains("TeamSelect/teamName: Merry Panic", Host.Texts());
+                run.Do("click TeamSelect/rightButton");
+                Assert.Contains("TeamSelect/teamName: Etoile", Host.Texts());
                 run.Do("click TeamSelect/useAutoTicketButton");
                 Assert.True(Host.Find("TeamSelect/checkMarkImage").activeSelf);
                 run.Do("click TeamSelect/decideButton");
@@ -71,7 +73,7 @@ namespace Game.Tests
         [Fact]
         public void MusicSelectListsTheSongsAndDecideSendsDancePlayThenDanceBattle()
         {
-            using (var run = LoginTo(Scenes.TeamSelect))
+            using (var run = LoginTo(Scenes.TeamSelect, "{\"data\":{\"player\":{\"tutorial_progress\":0}}}"))
             {
                 run.Do("click TeamSelect/decideButton");
                 Assert.Equal("First Step", Host.Find("MusicSelect/musicScrollList/itemBase0/worksName").GetComponent<UnityEngine.UI.Text>().text);
@@ -81,16 +83,31 @@ namespace Game.Tests
                 run.Do("click MusicSelect/transitButton");
                 Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("DanceBattle"), 30f), "no DanceBattle");
                 Assert.Equal(103, run.Server.Player.playing); // the first song's Hard level
+                Assert.Equal(103, Assert.IsType<ValdeNor.Menu.WorksSelectData>(Object.FindObjectOfType<ValdeNor.DanceBattle.DanceBattleMain>().SceneData).MusicMasterID);
                 Assert.Equal(ValdeNor.DanceBattle.MusicDifficulty.Hard, VELBEVEX.JsonSaveData<ValdeNor.SaveData.PlayDanceSaveData>.Load().Difficulty);
                 Assert.Equal(1, run.Server.Player.boosts); // the adrenaline boost starts on while one remains
+                Assert.True(EngineHost.RunUntil(() => ValdeNor.DanceBattle.DanceBattleUtility.DanceBattle.ElapsedTime >= 1f, 60f), "no Dance");
+                UnityEngine.EventSystems.PointerInput.Click(Host.Find("DanceBattle/pauseButton"));
+                EngineHost.RunFor(2f);
+                UnityEngine.EventSystems.PointerInput.Click(Host.Find("defaultDialogPrefs(Clone)/buttonYes")); // retire
+                Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("TeamSelect"), 30f), "no TeamSelect");
+                run.Host.WaitIdle();
+                run.Do("click TeamSelect/decideButton");
+                Assert.Equal("3", Host.Find("MusicSelect/musicScrollList/itemBase0/musicLevel").GetComponent<UnityEngine.UI.Text>().text); // Hard comes back
             }
         }
     
         [Fact]
-        public void MusicSelectPreviewsTheSongAndTheBoostToggledOffIsNotUsed()
+        public void MusicSelectPreviewsTheSongAndTheBoostToggledOffIsNotUsedButTheItemPickedIs()
         {
             using (var run = LoginTo(Scenes.TeamSelect))
             {
+                const string Items = "popupAnimatorCustomPrefab(Clone)/popupAnim/itemSelectPopupPrefab(Clone)/";
+                run.Do("click TeamSelect/itemButton");
+                Assert.Contains(Items + "itemContentsParent/itemContent(Clone)/nameText: Towel", Host.Texts());
+                run.Do("click " + Items + "itemContentsParent/itemContent(Clone)");
+                run.Do("click " + Items + "decideButton");
+                Assert.DoesNotContain(Items + "decideButton", Host.Buttons());
                 run.Do("click TeamSelect/decideButton");
                 Assert.Equal("BGM_SHICYOU_DANCE_001", SceneLoader.CurrentBGM);
                 Assert.Equal(CriAtomExPlayback.Status.Playing, CRI.Adx2.SoundManager.GetStatus(SceneLoader.CurrentBGMInfo));
@@ -99,6 +116,7 @@ namespace Game.Tests
                 run.Do("click MusicSelect/transitButton");
                 Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("DanceBattle"), 30f), "no DanceBattle");
                 Assert.Equal(0, run.Server.Player.boosts);
+                Assert.Equal(1, run.Server.Player.items[51]); // the Towel picked in team select is used
             }
         }
 
@@ -131,6 +149,19 @@ namespace Game.Tests
                     Assert.Contains(seen, t => t.EndsWith(shown));
                 Assert.Contains("TeamSelect", Host.Scenes());
                 Assert.Equal(2, run.Server.Player.rank);
+            }
+        }
+
+        [Fact]
+        public void ResultOfAPlayThatOpensAShortStoryGoesToTheStoryThenTeamSelect()
+        {
+            using (var run = LoginTo(Scenes.DanceBattleResult, "{\"data\":{\"player\":{\"playing\":101}}}", 101))
+            {
+                for (int i = 0; i < 20 && !Host.Scenes().Contains("Story"); i++)
+                    run.Do("click " + (Host.Buttons().FirstOrDefault(b => b.StartsWith("popupAnimatorCustomPrefab")) ?? "DanceBattleResult/transitMenuTopButton"));
+                Assert.True(EngineHost.RunUntil(() => Host.Find("Story/scenarioPlayer/view/messageText").GetComponent<UnityEngine.UI.Text>().text == "What a stage! Let's dance again.", 10f), "no short story");
+                run.Do("click Story/scenarioPlayer/screenButton");
+                Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("TeamSelect"), 30f), "no TeamSelect");
             }
         }
 

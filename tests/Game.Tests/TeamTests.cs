@@ -37,11 +37,18 @@ namespace Game.Tests
         private static string Text(string path) => Host.Find(path).GetComponent<Text>().text;
 
         [Fact]
-        public void TeamFormationSwitchesTeamAndMarksTheFavouriteOnTheServer()
+        public void TeamFormationSwapsMembersByDragSwitchesTeamAndMarksTheFavouriteOnTheServer()
         {
             using (var run = Open(Scenes.TeamFormation))
             {
                 Assert.Equal("Merry Panic", Text("TeamFormation/teamName"));
+                var slots = UnityEngine.Object.FindObjectsOfType<Game.UIEventTrigger.UIEventTrigger>().Where(t => t.DropAction != null).OrderBy(t => t.MyNumber).ToArray();
+                var list = run.Server.Player.teams[0]["dancer_list"];
+                int first = (int)list[0]["card_id"], second = (int)list[1]["card_id"];
+                PointerInput.Drag(slots[0].gameObject, slots[1].gameObject);
+                run.Host.WaitIdle();
+                Assert.Equal(new[] { second, first }, new[] { (int)list[0]["card_id"], (int)list[1]["card_id"] });
+                Assert.Equal(first, TeamManager.Instance.CurrentTeam.DancerDataList[1].CardID);
                 run.Do("click TeamFormation/rightBtton");
                 Assert.Equal("Etoile", Text("TeamFormation/teamName"));
                 run.Do("click TeamFormation/favoriteButton");
@@ -54,9 +61,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TeamFormationPicksAKillerTrickRenamesAppliesTheRecommendationAndSwitchesTheIllustration()
+        public void TeamFormationPicksAKillerTrickAndACostumeRenamesAppliesTheRecommendationAndSwitchesTheIllustration()
         {
-            using (var run = Open(Scenes.TeamFormation, null, p => { p.killer_tricks.Add(12); p.cards[102] = new GameServer.Card { illust = true }; }))
+            using (var run = Open(Scenes.TeamFormation, null, p => { p.killer_tricks.Add(12); p.costumes.Add(12); p.cards[102] = new GameServer.Card { illust = true }; }))
             {
                 var team = run.Server.Player.teams[0];
                 run.Do("click " + Host.Buttons().First(b => b.EndsWith("killerTrickItem/killerTrickItemButton")));
@@ -64,6 +71,12 @@ namespace Game.Tests
                 run.Host.WaitIdle();
                 Assert.Equal(12, (int)team["dancer_list"][0]["killer_trick_id"]);
                 Assert.Contains(Host.Texts(), t => t.EndsWith("killerTrickName: Sunrise Spin"));
+                run.Do("click " + Host.Buttons().First(b => b.EndsWith("statusView/changeCostumeButton")));
+                PointerInput.Click(UnityEngine.Object.FindObjectsOfType<ValdeNor.Dancer.CostumeContent>().First(c => c.costumeData?.CostumeID == 12).GetComponentsInChildren<Button>().First(b => b.name == "wearButton").gameObject);
+                run.Host.WaitIdle();
+                Assert.Equal(12, (int)team["dancer_list"][0]["costume_id"]);
+                run.Do("click Menu/commonActionsControl/prevButton");
+                Assert.Contains(Host.Texts(), t => t.EndsWith("costumeNameText: Sunrise Coat"));
                 Func<string, string> named = name => Host.PathOf(Host.AllObjects().First(g => g.name == name && g.activeInHierarchy));
                 run.Do("click TeamFormation/teamNameButton");
                 run.Do("type " + named("teamNameInput"));
@@ -138,6 +151,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TrainingPreviewsTheLevelAndStatsAndStopsAtTheMaximumLevel()
+        {
+            using (var run = Open(Scenes.CardDetails, new ValdeNor.Menu.CardDetailsData(101, Scenes.Home), p => { p.cards[101].level = 29; p.items[31] = 10; }))
+            {
+                run.Do("click CardDetails/levelupButton");
+                var book = UnityEngine.Object.FindObjectsOfType<ValdeNor.Dialog.CardLevelUpItemContent>().First(i => i.gameObject.activeInHierarchy && i.ItemID == 31);
+                for (int i = 0; i < 10; i++) PointerInput.Click(book.GetComponentsInChildren<Button>().First(b => b.name == "itemButton").gameObject);
+                EngineHost.RunFor(0.5f);
+                Assert.Equal(6, book.UseItemCount);
+                Assert.Contains(">30<", Text("CardDetails/cardLevel"));
+                Assert.Contains("(189)", Text("CardDetails/afterActive"));
+                run.Do("click CardDetails/training/decideButton");
+                Assert.Equal(30, run.Server.Player.cards[101].level);
+                Assert.Equal(4, run.Server.Player.items[31]);
+            }
+        }
+
+        [Fact]
         public void SkillTreeOpensPanelsForTheirCostOffersTheShopWhenStarsAreShortAndJumpsToTheStory()
         {
             using (var run = Open(Scenes.SkillTree, new ValdeNor.Menu.SkillTreeSceneData(102, Scenes.CardDetails), p => p.cards[102] = new GameServer.Card { level = 15 }))
@@ -172,7 +203,7 @@ namespace Game.Tests
         [Fact]
         public void SkillTreeBulkOpenOpensThePathBeforeThePanelAndRefusesWithoutStars()
         {
-            using (var run = Open(Scenes.TeamFormation, null, p => p.cards[101].level = 10))
+            using (var run = Open(Scenes.TeamFormation, null, p => p.cards[101].level = 15))
             {
                 var card = run.Server.Player.cards[101];
                 int stars = run.Server.Player.free_star_value, code = 0;
@@ -182,11 +213,14 @@ namespace Game.Tests
                 Assert.Equal(new[] { 1, 2 }, card.panels);
                 Assert.Equal(stars - 30, run.Server.Player.free_star_value);
                 run.Server.Player.free_star_value = 0;
-                code = 0;
-                new VELBEVEX.Network.CardSkillTreeBulkOpen(101, 5, false).OnRequestAsObservable<VELBEVEX.Network.CardSkillTreeBulkOpen>().Subscribe(_ => code = -1, e => code = ((VELBEVEX.Network.NetworkException)e).ErrorCode);
-                Assert.True(EngineHost.RunUntil(() => code != 0, 30f));
-                Assert.Equal(1403, code);
+                Func<int> bulk5 = () => { code = 0; new VELBEVEX.Network.CardSkillTreeBulkOpen(101, 5, false).OnRequestAsObservable<VELBEVEX.Network.CardSkillTreeBulkOpen>().Subscribe(_ => code = -1, e => code = ((VELBEVEX.Network.NetworkException)e).ErrorCode); EngineHost.RunUntil(() => code != 0, 30f); return code; };
+                Assert.Equal(1403, bulk5());
                 Assert.Equal(new[] { 1, 2 }, card.panels);
+                run.Server.Player.free_star_value = 60;
+                Assert.Equal(-1, bulk5());
+                // The card has no killer trick of its own: its tree has no killer-trick panel, the story panel (5, 40 stars) follows 4 (20).
+                Assert.Equal(new[] { 1, 2, 4, 5 }, card.panels);
+                Assert.Equal(0, run.Server.Player.free_star_value);
             }
         }
     }

@@ -12,14 +12,12 @@ using ValdeNor.UI;
 using VELBEVEX.Network;
 using Xunit;
 using UserApi = ValdeNor.User.User;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
     public class TitleTests
     {
-        private const string Dialog = "defaultDialogPrefs(Clone)/", Custom = "popupAnimatorCustomPrefab(Clone)/popupAnim/", Next = "DownloadManager/downloadUI/nextButton";
-        private const string Agreement = Custom + "titleAgreementPopupPrefab(Clone)/", Name = Custom + "resistUserNamePopupPref(Clone)/";
-
         private static string SizeTitle { get { return Dialog + "title: " + LocalizeTextManager.GetText(TextType.Download.DownloadSizeTitle); } }
 
         /// <summary>Runs the game until cond holds, pressing each of the buttons named whenever it is on offer.</summary>

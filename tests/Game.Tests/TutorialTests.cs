@@ -8,26 +8,27 @@ using UnityEngine.UI;
 using VELBEVEX.Network;
 using Xunit;
 using UserApi = ValdeNor.User.User;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
     /// <summary>The first play (issue 18) on the server stand-in, from Title.</summary>
     public class TutorialTests
     {
-        private const string Dialog = "defaultDialogPrefs(Clone)/", Custom = "popupAnimatorCustomPrefab(Clone)/popupAnim/", Next = "DownloadManager/downloadUI/nextButton";
-        private const string Agreement = Custom + "titleAgreementPopupPrefab(Clone)/", Name = Custom + "resistUserNamePopupPref(Clone)/", Navi = Custom + "firstTransitPopup(Clone)/";
+        private const string Navi = Custom + "firstTransitPopup(Clone)/";
         private const string Screen = "Story/scenarioPlayer/screenButton", Message = "Story/scenarioPlayer/view/messageText", Caption = "TutorialManager/view/canvas/captionPanelPrefab(Clone)/";
 
         private static string Text(string path) => Host.Find(path).GetComponent<Text>().text;
 
-        /// <summary>Runs the game until cond holds, pressing each of the buttons named whenever it is on offer.</summary>
+        /// <summary>Runs the game until cond holds (60 s at most), pressing each button whose path ends as named whenever it is on offer and its popup still, every quarter second.</summary>
         private static bool Until(Func<bool> cond, params string[] press)
         {
-            return EngineHost.RunUntil(() =>
+            for (int i = 0; i < 60 && !cond(); i++)
             {
-                foreach (var path in press.Where(p => Host.Buttons().Contains(p))) PointerInput.Click(Host.Find(path));
-                return cond();
-            }, 60f);
+                foreach (var path in Host.Buttons().Where(b => press.Any(p => b.EndsWith(p)) && Host.Find(b).GetComponentsInParent<ValdeNor.UI.PopupAnimator>().All(a => !a.IsPlaying)).ToList()) PointerInput.Click(Host.Find(path));
+                EngineHost.RunFor(0.25f);
+            }
+            return cond();
         }
 
         /// <summary>
@@ -100,6 +101,46 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A start at the progress the team pick saved (4) resumes the opening story after the team; its
+        /// battle is the guided dance, which pauses at each step until its tap and then resumes. Skipping
+        /// the practice goes to the killer trick lesson (46 s), whose steps save progress 8 and pause at
+        /// 50.5 s on the center dancer's killer trick icon, brought forward for its tap.
+        /// </summary>
+        [Fact]
+        public void ResumedAfterTheTeamTheGuidedDancePausesAtEachStepUntilItsTap()
+        {
+            using (var run = Start("Story", 4))
+            {
+                Assert.Equal("Let's see them dance. Follow the guide.", Text(Message));
+                Assert.True(Until(() => Host.Buttons().Contains(Caption + "button"), Screen));
+                Assert.Equal("Tutorial step 1_0.", Text(Caption + "messageText"));
+                Lines(run, 9);
+                Assert.True(EngineHost.RunUntil(() => Host.Buttons().Contains(Navi + "closeButton"), 10f));
+                var dance = ValdeNor.DanceBattle.DanceBattleUtility.DanceBattle;
+                var paused = dance.ElapsedTime;
+                run.Do("click " + Navi + "closeButton");
+                EngineHost.RunFor(2);
+                Assert.Equal(6, run.Server.Player.tutorial_progress);
+                Assert.Equal(paused, dance.ElapsedTime);
+                run.Do("click " + Caption + "cancelButton");
+                Assert.Equal("Tutorial step 16_0.", Text(Caption + "messageText"));
+                paused = dance.ElapsedTime;
+                Assert.True(paused >= 46);
+                EngineHost.RunFor(2);
+                Assert.Equal(paused, dance.ElapsedTime);
+                Lines(run, 1);
+                EngineHost.RunFor(2);
+                Assert.True(dance.ElapsedTime > paused + 1);
+                Assert.True(Until(() => dance.ElapsedTime >= 50.5f && Game.Require.DontDestroy<ValdeNor.Tutorial.TutorialManager>.Instance.IsPauseDance, Caption + "button", Navi + "closeButton"));
+                Assert.Equal(8, run.Server.Player.tutorial_progress);
+                paused = dance.ElapsedTime;
+                EngineHost.RunFor(1);
+                Assert.Equal(paused, dance.ElapsedTime);
+                Assert.True(Until(() => Host.Buttons().Contains("TutorialManager/view/uiRoot/CenterIcon")));
+            }
+        }
+
+        /// <summary>
         /// A start at the progress the battle leaves (9) resumes at the tutorial gacha; the draw, the
         /// reward card and the First download follow, and the tutorial ends at Home.
         /// </summary>
@@ -111,7 +152,7 @@ namespace Game.Tests
             {
                 Assert.Equal("Tutorial step 30_0.", Text(Caption + "messageText"));
                 Lines(run, 3);
-                run.Do("click Gacha/gachaTopController/gachaContentParent/gachaContent(Clone)/gachaButtonStarParent/gachaButton(Clone)/gachaButton");
+                run.Do("click TutorialManager/view/uiRoot/GachaButton/gachaButton");
                 run.Do("click " + Custom + "gachaConfirmationPopupPrefab(Clone)/okButton");
                 Assert.Equal(10, run.Server.Player.tutorial_progress);
                 Assert.True(Until(() => Host.Scenes().Contains("GachaResult"), "GachaProduction/skipButton"));

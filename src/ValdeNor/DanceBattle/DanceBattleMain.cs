@@ -871,7 +871,7 @@ namespace ValdeNor.DanceBattle
                         playerController.ActivateControll<ActorFacialAction>(false);
                         playerController.PlayKillerTrick(RivalKillerTrick, () =>
                         {
-                            ChangeState(DanceBattleState.AfterRivalKillerTrick);
+                            if (CurrentState == DanceBattleState.RivalKillerTrick) ChangeState(DanceBattleState.AfterRivalKillerTrick);
 
                             playerController.ActivateControll<ActorFacialAction>(true);
                             PlayVoiceForKillerTrickEnd(TeamID.Rival);

@@ -372,7 +372,7 @@ namespace ValdeNor.Dancer
         {
             if (isChangeCostume)
             {
-                if (roomType == DressingRoomType.DressingRoom)
+                if (roomType == DressingRoomType.ChangeCostume)
                 {
                     var team = new TeamCostume(SingletonMonoBehaviour<TeamManager>.Instance.CurrentTeamID,
                         SingletonMonoBehaviour<TeamManager>.Instance.CurrentTeam.SelectDancerIndex + 1, costumeID);

@@ -287,6 +287,8 @@ namespace ValdeNor.Gacha
         {
             GachaButton gachaButton = Instantiate(this.gachaButton, gachaButtonStarParent);
             gachaButton.Set(data, gachaID, gachaType, bonus, gachaTitle);
+            // The scene's button carried the tutorial's "GachaButton" mark, which the tutorial highlights.
+            if (!User.User.IsTutorialEnd) { gachaButton.name = "GachaButton"; gachaButton.gameObject.AddComponent<Tutorial.TutorialUI>(); }
             gachaButtonList.Add(gachaButton);
         }
 

@@ -445,6 +445,7 @@ namespace ValdeNor.Menu
             };
 
             scenarioPlayer = base.GetComponent<ScenarioPlayer>();
+            scenarioPlayer.Scenario3d = view3d;
 			
 			ScenarioActorAnimationData.LoadAsObservable().Subscribe(__asset =>
 			{
@@ -678,9 +679,9 @@ namespace ValdeNor.Menu
             }
 
             // Holds the tap lock until the forced pickup news is closed. When a login voice was
-            // started, it also waits while that playback's status reads Removed. Only after that
+            // started, it also waits until that playback's status reads Removed. Only after that
             // does the centre character's home voice play.
-            while (isForcedDisplayNews || (playInfo != null && SoundManager.GetStatus(playInfo) == CriAtomExPlayback.Status.Removed))
+            while (isForcedDisplayNews || (playInfo != null && SoundManager.GetStatus(playInfo) != CriAtomExPlayback.Status.Removed))
             {
                 yield return null;
             }

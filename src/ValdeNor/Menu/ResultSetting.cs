@@ -154,7 +154,7 @@ namespace ValdeNor.Menu
             // The template stays hidden so the copies start hidden and OnRewardAnim can reveal
             // them one by one.
             itemContent.gameObject.SetActive(false);
-            foreach (var item in bridgeData.GetItemArray)
+            foreach (var item in bridgeData.GetItemArray ?? new RewardData[0])
             {
                 var content = Instantiate(itemContent, itemContentParent);
                 content.SetItemContent(item.ItemID, item.ItemType, item.AddCount, item.ItemName, new Vector2(64, 64));

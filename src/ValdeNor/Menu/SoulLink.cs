@@ -27,9 +27,9 @@ namespace ValdeNor.Menu
 		#region 変数
 
 		[SerializeField]
-		private Text[] characterNames = null;
+		private Text[] characterNames = new Text[2];
 		[SerializeField]
-		private Image[] faceImages = null;
+		private Image[] faceImages = new Image[2];
 		[SerializeField]
 		private Button presentButton = null;
 		[SerializeField]
@@ -67,7 +67,7 @@ namespace ValdeNor.Menu
 		[SerializeField]
 		private Button replaceButton = null;
         [SerializeField]
-        private SoulLinkSetting[] soulLinkSettings = null;
+        private SoulLinkSetting[] soulLinkSettings = new SoulLinkSetting[2];
         [SerializeField]
         private Text totalSoulLinkLevelText = null;
 
@@ -124,11 +124,18 @@ namespace ValdeNor.Menu
 
 
         /// <summary>
-        /// 初期化: the dancer of SoulLinkSceneData in slot 0, then InitSoulLink
+        /// 初期化: the dancer of SoulLinkSceneData in slot 0, the presents held, the buttons the scene joined, then InitSoulLink
         /// </summary>
         public override void Init(System.Action initEndEvent = null)
         {
             if (SceneData is SoulLinkSceneData) this.charactersID[0] = (int)((SoulLinkSceneData)SceneData).CharacterID;
+            new UserInfo().OnRequestAsObservable<UserInfo>().Subscribe(x => SetItem(x.ResponseData.ItemList.Where(i => i.ItemType == (int)ItemType.SoulLink).ToArray())).AddTo(this);
+            presentButton.OnClickAsObservable().Subscribe(_ => ChangeSelectType(isLeftSelect ? SelectType.LeftPresent : SelectType.RightPresent)).AddTo(this);
+            dancerChangeButton.OnClickAsObservable().Subscribe(_ => ShowMemberSelectPopup()).AddTo(this);
+            tapTrigger.OnClickAsObservable().Subscribe(_ => ChangeSelectType(SelectType.None)).AddTo(this);
+            skipTrigger.OnClickAsObservable().Subscribe(_ => Skip()).AddTo(this);
+            rewardListButton.OnClickAsObservable().Subscribe(_ => ShowRewardPopup()).AddTo(this);
+            replaceButton.OnClickAsObservable().Subscribe(_ => CharacterPosChange()).AddTo(this);
             InitSoulLink(() => base.Init(initEndEvent));
         }
 

@@ -11,6 +11,7 @@ using Game.Require;
 using VELBEVEX.AssetBundle;
 using ValdeNor.Database;
 using ValdeNor.DanceBattle;
+using ValdeNor.DanceBattle.KillerTrick;
 using ValdeNor.Story;
 
 namespace ValdeNor.Scenario
@@ -76,6 +77,12 @@ namespace ValdeNor.Scenario
         /// （ダンスバトル後の再開など）
         /// </summary>
         public int FastForwardIndex { get; set; }
+
+        /// <summary>3Dの表示。シーンが自分の Scenario3d を渡す</summary>
+        public Scenario3d Scenario3d { set { scenario3d = value; } }
+
+        /// <summary>チュートリアルの途中から: サーバーに保存された進行度まで済んだチェックポイント行の次</summary>
+        private int checkPointIndex;
 
         /// <summary>自動モードか</summary>
         public bool IsAuto { get; private set; }
@@ -310,9 +317,14 @@ namespace ValdeNor.Scenario
 
             int messageCount = 0;
             int voiceCount = 0;
+            checkPointIndex = 0;
             foreach (var param in data.param)
             {
                 commands.Add(CreateCommand(param));
+                if ((CommandId)param.Command == CommandId.TutorialCheckPoint && !User.User.IsTutorialEnd && ArgInt(param, 0) <= DontDestroy<Tutorial.TutorialManager>.Instance.Progress)
+                {
+                    checkPointIndex = commands.Count;
+                }
                 if ((CommandId)param.Command == CommandId.ShowMessage)
                 {
                     messageCount++;
@@ -335,7 +347,7 @@ namespace ValdeNor.Scenario
             danceBattleData = null;
 
             // Resuming: the lines before the resume index only set the state they leave behind.
-            int startIndex = Mathf.Clamp(FastForwardIndex, 0, commands.Count);
+            int startIndex = Mathf.Clamp(Mathf.Max(FastForwardIndex, checkPointIndex), 0, commands.Count);
             if (startIndex > 0)
             {
                 yield return FastForwardRange(0, startIndex);
@@ -719,6 +731,9 @@ namespace ValdeNor.Scenario
                 .Do(text =>
                 {
                     var data = JsonUtility.FromJson<DanceBattleData>(text.text);
+                    data.Initialize();
+                    // The deck's killer tricks, which the battle file lists (a menu deck registers them from the character master).
+                    foreach (var kt in JsonUtility.FromJson<StoryPlayerKillerTrickList>(text.text).KillerTricks) KillerTrickMaster.SetPlayerKillerTrick((CommonEnums.CharacterID)kt.CharacterID, new DancerKillerTrick(kt.KillerTrickID, kt.KillerTrickName, kt.IsLong, kt.IsTrio, data.PlayerTeamDeck.Actors[data.PlayerTeamDeck.GetCharacterIndex((CommonEnums.CharacterID)kt.CharacterID)].CardData.Attribute));
                     var reward = sceneData != null ? sceneData.Reward : null;
                     danceBattleData = new StoryDanceBattleData(data, scenarioId, resumeIndex, reward,
                         winTeam, (int)playerKillerTrickChara, (int)rivalKillerTrickChara);
@@ -871,15 +886,15 @@ namespace ValdeNor.Scenario
                 case CommandId.ShowWindow:
                     return new ActionCommand(p => { if (view != null) view.Display(); return Observable.ReturnUnit(); });
 
-                // チュートリアル（入力を伴うので飛ばさない）
+                // チュートリアル（入力を伴うので飛ばさない。済んだ入力は早送りで何もしない）
                 case CommandId.TutorialNameInput:
-                    return new ActionCommand(p => DontDestroy<Tutorial.TutorialManager>.Instance.NameInput());
+                    return new ActionCommand(p => DontDestroy<Tutorial.TutorialManager>.Instance.NameInput(), p => Observable.ReturnUnit());
                 case CommandId.TutorialNaviDialog:
                     return new ActionCommand(p => DontDestroy<Tutorial.TutorialManager>.Instance.NaviDialog(arg0, ArgBool(param, 1, true)));
                 case CommandId.TutorialConfirmDialog:
                     return new ActionCommand(p => DontDestroy<Tutorial.TutorialManager>.Instance.ConfirmDialog(arg0, param.GetArg(1), param.GetArg(2), NullIfEmpty(param.GetArg(3))));
                 case CommandId.TutorialTeamSelect:
-                    return new ActionCommand(p => DontDestroy<Tutorial.TutorialManager>.Instance.TeamSelect());
+                    return new ActionCommand(p => DontDestroy<Tutorial.TutorialManager>.Instance.TeamSelect(), p => Observable.ReturnUnit());
                 case CommandId.TutorialFocusUI:
                     return new ActionCommand(p => DontDestroy<Tutorial.TutorialManager>.Instance.FocusUI(new[] { arg0, NullIfEmpty(param.GetArg(1)) }, ArgBool(param, 2, true)));
                 case CommandId.TutorialCheckPoint:

@@ -509,8 +509,8 @@ namespace ValdeNor.Tutorial
 			return AssetLoader.LoadAsObservable<ScenarioData>(
 				"Scenario/Tutorial/tu001_002"
 				)
-				// ダウンロードしたバンドルになければアプリ内の Resources から読む
-				.Catch((AssetBundleException ex) => Observable.Return(Resources.Load<ScenarioData>("Scenario/Tutorial/tu001_002")))
+				// ダウンロードしたバンドルになければアプリ内の Resources から読む（バンドルと同じく次のフレームで）
+				.Catch((AssetBundleException ex) => Observable.NextFrame().Select(_ => Resources.Load<ScenarioData>("Scenario/Tutorial/tu001_002")))
 				.Do(res => scenarioData = res)
 				.AsUnitObservable();
 		}

@@ -67,6 +67,12 @@ namespace ValdeNor.UI
             return this;
         }
 
+        /// <summary>The OK button, as the scene joined it.</summary>
+        protected override void InitializeUI()
+        {
+            okButton.OnClickAsObservable().Subscribe(CloseAction).AddTo(this);
+        }
+
         /// <summary>
         /// ポップアップを閉じる
         /// </summary>

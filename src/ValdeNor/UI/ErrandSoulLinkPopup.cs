@@ -35,7 +35,7 @@ namespace ValdeNor.UI
 		/// 絆設定
 		/// </summary>
 		[SerializeField]
-		SoulLinkSetting[] soulLinkSettings=null;
+		SoulLinkSetting[] soulLinkSettings=new SoulLinkSetting[2];
 		/// <summary>
 		/// 絆Lv上昇演出
 		/// </summary>
@@ -338,6 +338,13 @@ namespace ValdeNor.UI
 			this.CreateExpTable();
 			this.SoulLinkStatusUpdate();
 			return this;
+		}
+
+		/// <summary>The screen button, as the scene joined it, and the soul-link scene, which starts as the popup opens.</summary>
+		protected override void InitializeUI()
+		{
+			screenButton.OnClickAsObservable().Subscribe(OnSoulLinkAnimSkip).AddTo(this);
+			StartCoroutine(SoulLinkAnim());
 		}
 
 		/// <summary>

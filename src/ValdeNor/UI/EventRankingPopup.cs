@@ -203,7 +203,7 @@ namespace ValdeNor.UI
                 RankingSwitchingCell cell = Instantiate(switchingCell);
                 cell.transform.SetParent(switchingContent, false);
                 cell.gameObject.SetActive(true);
-                cell.Initialize(this, i, "No." + i, false);
+                cell.Initialize(this, i, "No." + i, isfirst);
                 if (isfirst)
                 {
                     isfirst = false;
@@ -217,6 +217,14 @@ namespace ValdeNor.UI
         /// </summary>
         public void SetRankingData()
         {
+            // The player's own row, from the server's ranking answer and the player's data.
+            new VELBEVEX.Network.EventRankingRewardList().OnRequestAsObservable<VELBEVEX.Network.EventRankingRewardList>().Subscribe(nwData =>
+            {
+                rankingArray = new[] { new RankingData(nwData.ResponseData.RankOrder, User.UserMaster.UserData.UserName, nwData.ResponseData.EventPoint, User.UserMaster.UserData.Rank, User.UserMaster.UserData.TitleID) };
+                maxCellNumber = rankingArray.Length > infiniteScroll.instantateItemCount ? infiniteScroll.instantateItemCount : rankingArray.Length;
+                infiniteScroll.SetScrollRange(rankingArray.Length);
+                infiniteScroll.Initialize(SetRankingItem, rankingArray.Length);
+            }).AddTo(this);
         }
         
         /// <summary>
@@ -226,6 +234,7 @@ namespace ValdeNor.UI
         public IObservable<Unit> Initialize()
         {
             Subject<Unit> closSubject = new Subject<Unit>();
+            SetSwitchingCells();
 
             // Emits once when every initially shown cell has loaded its title icon; if no data was
             // set, maxCellNumber stays 0 and this never emits.
@@ -238,6 +247,15 @@ namespace ValdeNor.UI
                     closSubject.OnCompleted();
                 }).AddTo(this);
             return closSubject.AsObservable();
+        }
+
+        /// <summary>The buttons, as the scene joined them.</summary>
+        protected override void InitializeUI()
+        {
+            closeButton.OnClickAsObservable().Subscribe(OnCloseButtonClick).AddTo(this);
+            eventPointButton.OnClickAsObservable().Subscribe(OnEventPointButtonClick).AddTo(this);
+            rankingRewardButton.OnClickAsObservable().Subscribe(OnRankingRewardButtonClick).AddTo(this);
+            borderRankingButton.OnClickAsObservable().Subscribe(OnBorderRankingButtonClick).AddTo(this);
         }
 
         /// <summary>

@@ -258,6 +258,14 @@ namespace ValdeNor.UI
             return closSubject.AsObservable();
         }
 
+        /// <summary>The buttons, as the scene joined them.</summary>
+        protected override void InitializeUI()
+        {
+            closeButton.OnClickAsObservable().Subscribe(OnCloseButtonClick).AddTo(this);
+            pointRewardButton.OnClickAsObservable().Subscribe(OnPointRewardButtonClick).AddTo(this);
+            rankingButton.OnClickAsObservable().Subscribe(OnRankingButtonClick).AddTo(this);
+        }
+
         /// <summary>
         /// 閉じるボタン押下時の処理
         /// </summary>

@@ -45,6 +45,9 @@ namespace ValdeNor.UI
         /// <param name="selectIDs">現在編成されているアイテムIDセットの配列</param>
         public void Initialize(ItemData[] itemDataArray, int[] selectIDs, Dictionary<int, Sprite> iconDict, Action<int[]> callBack)
         {
+            // The scene file joined the two buttons to their handlers.
+            decideButton.OnClickAsObservable().Subscribe(OnClickDecide).AddTo(gameObject);
+            closeButton.OnClickAsObservable().Subscribe(OnClickClose).AddTo(gameObject);
             for (int i = 0; i < itemDataArray.Length; i++)
             {
                 var _item = Instantiate(itemContent, itemContentsParent.transform);

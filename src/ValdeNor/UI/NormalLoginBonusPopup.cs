@@ -91,6 +91,12 @@ namespace ValdeNor.UI
         private IObservable<Unit> CreateCells()
         {
             normalLoginCell.SetActive(false);
+            // The scene held the calendar's six week rows: they are made beside the cell template.
+            while (contentList.Count < totalCalenderNums / 7)
+            {
+                contentList.Add(new GameObject("content" + contentList.Count).transform);
+                contentList[contentList.Count - 1].SetParent(normalLoginCell.transform.parent, false);
+            }
             int endCount = 0;
 
             // The grid starts from the first day of the month named by YearMonth, read as year
@@ -168,6 +174,7 @@ namespace ValdeNor.UI
         public IObservable<Unit> Initialize(NormalLoginBonusData data)
         {
             this.data = data;
+            screenButton.OnClickAsObservable().Subscribe(OpenStampAnimation).AddTo(this);
 
             return CreateCells()
                 .ContinueWith(_ =>

@@ -19,6 +19,7 @@ namespace ValdeNor.UI
             this.popup = popup;
             rankId = id;
             rankText.text = rank;
+            rankToggle.onValueChanged.AddListener(OnSwitching);
             rankToggle.isOn = isActive;
         }
 

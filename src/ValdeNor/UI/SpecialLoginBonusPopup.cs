@@ -221,6 +221,7 @@ namespace ValdeNor.UI
         public IObservable<Unit> Initialize(SpecialLoginBonusData data)
         {
             this.data = data;
+            screenButton.OnClickAsObservable().Subscribe(OpenStampAnimation).AddTo(this);
 
             return SetSpecialLoginCells()
                 .ContinueWith(_ =>

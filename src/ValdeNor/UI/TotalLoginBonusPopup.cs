@@ -31,6 +31,7 @@ namespace ValdeNor.UI
             {
                 itemIcon = ItemManager.Instance.CreateItemImage(itemId, itemIconParent, itemType: itemType);
             }
+            closeButton.OnClickAsObservable().Subscribe(ClosePopup).AddTo(this);
 
             return this;
         }

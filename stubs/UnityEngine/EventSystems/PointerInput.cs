@@ -134,6 +134,32 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>
+        /// Moves the pressed pointer onto the object: the first move begins the drag of the object that
+        /// took the potential drag (it is no longer a click), each move is a drag event. Does nothing without a press.
+        /// </summary>
+        public static void PointerMove(GameObject target)
+        {
+            var data = pressData;
+            if (data == null) return;
+            var position = ScreenPosition(target);
+            data.delta = position - data.position;
+            data.position = position;
+            data.pointerCurrentRaycast = new RaycastResult { gameObject = target, screenPosition = position };
+            if (data.pointerDrag == null) return;
+            if (!data.dragging) { data.dragging = true; data.eligibleForClick = false; ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler); }
+            ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+        }
+
+        /// <summary>Presses the object, holds it for the seconds, moves onto the other object and releases there: a drag and drop.</summary>
+        public static void Drag(GameObject from, GameObject to, float hold = 1f)
+        {
+            PointerDown(from);
+            EngineHost.RunFor(hold);
+            PointerMove(to);
+            PointerUp(to);
+        }
+
+        /// <summary>
         /// Types into the input field on the object (or its first one below it): the text replaces the
         /// field's text (onValueChanged), then editing ends (onEndEdit). False if there is no field.
         /// </summary>

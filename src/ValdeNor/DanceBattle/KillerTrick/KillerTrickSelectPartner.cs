@@ -26,13 +26,13 @@ namespace ValdeNor.DanceBattle.KillerTrick
         [SerializeField] private Animator animator;
 
         /// <summary>選ばれた画像(invoker)</summary>
-        [SerializeField] private KillerTrickSpriteSetter[] faces;
+        [SerializeField] private KillerTrickSpriteSetter[] faces = new KillerTrickSpriteSetter[3];
 
         /// <summary>キラートリック名前</summary>
         [SerializeField] private Text killerTrickName;
 
         /// <summary>相手画像</summary>
-        [SerializeField] private KillerTrickSpriteSetter[] rivalFaces;
+        [SerializeField] private KillerTrickSpriteSetter[] rivalFaces = new KillerTrickSpriteSetter[3];
 
         /// <summary>Player属性アイコン</summary>
         [SerializeField] private Image playerAttrIcon;
@@ -47,16 +47,16 @@ namespace ValdeNor.DanceBattle.KillerTrick
         [SerializeField] private Image rivalAttrBG;
 
         /// <summary>属性アイコン画像</summary>
-        [SerializeField] private Sprite[] attrIconSprites;
+        [SerializeField] private Sprite[] attrIconSprites = new Sprite[3];
 
         /// <summary>属性背景画像</summary>
-        [SerializeField] private Sprite[] attrBGSprites;
+        [SerializeField] private Sprite[] attrBGSprites = new Sprite[3];
 
         /// <summary>カウント数字</summary>
         [SerializeField] private Image countImage;
 
         /// <summary>カウント数字画像</summary>
-        [SerializeField] private Sprite[] countSprites;
+        [SerializeField] private Sprite[] countSprites = new Sprite[killerTrickSelectTime];
 
         /// <summary>選択したキラートリックID</summary>
         private int selectKillerTrickID = -1;

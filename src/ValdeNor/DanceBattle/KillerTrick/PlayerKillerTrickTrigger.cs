@@ -16,7 +16,7 @@ namespace ValdeNor.DanceBattle.KillerTrick
 
         /// <summary>ダンサーごとのキラトリアイコン(デッキの並び順。タップ用のButtonを同じオブジェクトに持つ)</summary>
         [SerializeField]
-        private TriggerAnimController[] icons = null;
+        private TriggerAnimController[] icons = new TriggerAnimController[3];
 
         /// <summary>相手が考える時間(相手が予約キラトリで割り込める時間、バトルの経過時間で秒)</summary>
         [SerializeField]

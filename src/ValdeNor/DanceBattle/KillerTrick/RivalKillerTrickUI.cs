@@ -54,7 +54,7 @@ namespace ValdeNor.DanceBattle.KillerTrick
 		private NumberSpriteController combo = null;
 
 		[SerializeField]
-		private Sprite[] sprites = null;
+		private Sprite[] sprites = new Sprite[1];
 
 		private State prevState = State.Idle;
 

@@ -30,7 +30,7 @@ namespace ValdeNor.DanceBattle.KillerTrick
 
 		/// <summary>背景画像</summary>
 		[SerializeField]
-		private Texture[] backgroundSprites = null;
+		private Texture[] backgroundSprites = new Texture[3];
 
 		/// <summary>アニメコントローラパラメータ</summary>
 		private string matchStateFlag = "AudienceTypeMatch";

@@ -24,6 +24,18 @@ namespace ValdeNor.DanceBattle.UI
         [SerializeField]
         KillerTrickTrigger[] killerTrickTriggers;
 
+        // The scene held a killer trick trigger a team on the battle UI, in TeamID order.
+        void Awake()
+        {
+            killerTrickTriggers = killerTrickTriggers.Length > 0 ? killerTrickTriggers : new KillerTrickTrigger[] { GetComponentInChildren<PlayerKillerTrickTrigger>(), GetComponentInChildren<RivalKillerTrickTrigger>() };
+            // The scene carried the tutorial's marks on the center dancer's killer trick icon and the two partner faces to pick.
+            foreach (var (mark, id) in User.User.IsTutorialEnd ? new (Component, string)[0] : new (Component, string)[] { (GetComponentsInChildren<TriggerAnimController>(true)[1], "CenterIcon"), (GetComponentsInChildren<KillerTrickSpriteSetter>(true)[1], "offset2"), (GetComponentsInChildren<KillerTrickSpriteSetter>(true)[2], "offset3") })
+            {
+                mark.name = id;
+                mark.gameObject.AddComponent<Tutorial.TutorialUI>();
+            }
+        }
+
         public void Init()
         {
             var timeRate = 0f;
