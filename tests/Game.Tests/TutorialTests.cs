@@ -104,7 +104,8 @@ namespace Game.Tests
         /// A start at the progress the team pick saved (4) resumes the opening story after the team; its
         /// battle is the guided dance, which pauses at each step until its tap and then resumes. Skipping
         /// the practice goes to the killer trick lesson (46 s), whose steps save progress 8 and pause at
-        /// 50.5 s on the center dancer's killer trick icon, brought forward for its tap.
+        /// 50.5 s on the center dancer's killer trick icon, brought forward for its tap; the tap lets the
+        /// dance go on to the partner pick, the ending saves progress 9 and the gacha follows.
         /// </summary>
         [Fact]
         public void ResumedAfterTheTeamTheGuidedDancePausesAtEachStepUntilItsTap()
@@ -137,6 +138,11 @@ namespace Game.Tests
                 EngineHost.RunFor(1);
                 Assert.Equal(paused, dance.ElapsedTime);
                 Assert.True(Until(() => Host.Buttons().Contains("TutorialManager/view/uiRoot/CenterIcon")));
+                run.Do("click TutorialManager/view/uiRoot/CenterIcon");
+                // The partner, the lines at 70 s, the ending and its reward dialog; then the gacha follows.
+                for (int i = 0; i < 8 && !Until(() => Host.Scenes().Contains("Gacha"), "offset2/button", Caption + "button", "/buttonYes", Navi + "closeButton"); i++) { }
+                Assert.Equal(9, run.Server.Player.tutorial_progress);
+                Assert.Contains("Gacha", Host.Scenes());
             }
         }
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -126,7 +127,8 @@ namespace ValdeNor.DanceBattle.KillerTrick
                         canKillerTrick = UseTap;
                     }
                 })
-                .ContinueWith(_ => battle.ElapsedTimeRP)
+                // Each frame, so that a tap counts while the tutorial holds the dance paused.
+                .ContinueWith(_ => this.UpdateAsObservable().Select(__ => battle.ElapsedTime))
                 .TakeWhile(_t => ktLimitTime > _t && !disableKillerTrick)
                 .Subscribe(_t =>
                 {
@@ -220,6 +222,12 @@ namespace ValdeNor.DanceBattle.KillerTrick
             }
 
             var killerTrickID = battle.StageData.PlayerTeamDeck.Actors.First(actor => actor.Index == generatorIndex).KillerTrickID;
+
+            // The tutorial's tap on the icon it focused lets the held dance go on.
+            if (!User.User.IsTutorialEnd && Game.Require.DontDestroy<Tutorial.TutorialManager>.Instance.IsPauseDance)
+            {
+                Game.Require.DontDestroy<Tutorial.TutorialManager>.Instance.ResumeDance(false);
+            }
 
             if (DanceBattleMain.IsDancing)
             {
