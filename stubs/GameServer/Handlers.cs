@@ -65,7 +65,8 @@ namespace GameServer
 
         private object TutorialEnd(JsonObject r, Player p)
         {
-            if (!string.IsNullOrEmpty((string)r["user_name"])) p.user_name = Name(r, "user_name", 1101);
+            // The client sends a placeholder name here; the name given at the name entry stays.
+            if (string.IsNullOrEmpty(p.user_name) && !string.IsNullOrEmpty((string)r["user_name"])) p.user_name = Name(r, "user_name", 1101);
             return p.tutorial_progress = 0;
         }
 
@@ -486,6 +487,7 @@ namespace GameServer
         {
             var (music, level) = Level(I(r, "music_master_id"));
             var team = Team(p, I(r, "team_id"));
+            var characters = team["dancer_list"].AsArray().Select(d => (int)Find("cards", "card_id", (int)d["card_id"])["character_id"]).ToList();
             foreach (var id in Ints(r["use_item_ids"])) if (Count(p, id) < 1) throw Fail(3, 1401, "The item is not held.");
             SpendStamina(p, (int)level["behavior_cost"]);
             foreach (var id in Ints(r["use_item_ids"])) Take(p, id, 1);
@@ -493,9 +495,12 @@ namespace GameServer
             if ((bool?)r["is_boost"] == true) p.boosts++;
             return new
             {
-                music_id = music["music_info"]["music_id"], field_name = music["field_name"], demo_level = music["demo_level"], music_attribute_list = music["music_attribute_list"],
+                music_id = music["music_info"]["music_id"], field_name = music["field_name"], music_attribute_list = music["music_attribute_list"],
+                // The opening and ending show the team's own dancers, in the team's order.
+                demo_level = music["demo_level"].DeepClone().AsObject().With("demo_character_list", string.Join(",", characters)),
                 select_dancer_list = team["dancer_list"].AsArray().Select(d => CardData(p, (int)d["card_id"]).With("skill_info", Skill(Find("cards", "card_id", (int)d["card_id"])))),
-                rival_team_info = data["rival"], auto_play_info = data["auto_play"],
+                // A rival never shares a character with the team (the result keys costumes by character).
+                rival_team_info = data["rival"]["dancer_list"].AsArray().Any(x => characters.Contains((int)x["character_id"])) ? data["alternate_rival"] : data["rival"], auto_play_info = data["auto_play"],
             };
         }
 

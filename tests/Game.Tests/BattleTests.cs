@@ -28,10 +28,10 @@ namespace Game.Tests
         /// Logs in, picks the first song in music select (auto-play ticket or not) and starts its battle; the rival's
         /// killer trick only where asked (a 13 s song has no room for it: its window closes 28 s before the end).
         /// </summary>
-        private static GameRun StartBattle(bool autoPlay, List<DanceBattleState> states = null, string musics = null, bool rivalTrick = false)
+        private static GameRun StartBattle(bool autoPlay, List<DanceBattleState> states = null, string musics = null, bool rivalTrick = false, int team = 1)
         {
             var run = new GameRun(withServer: true).Start();
-            run.Server.Admin("{\"data\":{\"player\":{\"tutorial_progress\":0},\"rival\":{\"is_use\":" + (rivalTrick ? "true" : "false") + "}" + (musics == null ? "" : ",\"musics\":" + musics) + "}}");
+            run.Server.Admin("{\"data\":{\"player\":{\"tutorial_progress\":0,\"favorite_team_id\":" + team + "},\"rival\":{\"is_use\":" + (rivalTrick ? "true" : "false") + "}" + (musics == null ? "" : ",\"musics\":" + musics) + "}}");
             bool done = false;
             UserApi.GateOpen().SelectMany(_ => UserApi.UserEntry()).SelectMany(_ => UserApi.UserLogin()).SelectMany(_ => UserApi.UserInfo()).Subscribe(_ => done = true);
             Assert.True(EngineHost.RunUntil(() => done, 60f), "no login");
@@ -74,6 +74,16 @@ namespace Game.Tests
             EngineHost.Step();
             if (releaseAt > 0f) EngineHost.RunUntil(() => Elapsed >= releaseAt, 30f);
             PointerInput.PointerUp(target);
+        }
+
+        /// <summary>The second team, of the first rival's characters, opens with its own dancers and meets the other rival.</summary>
+        [Fact]
+        public void TheSecondTeamDancesAgainstARivalOfOtherCharacters()
+        {
+            using (StartBattle(autoPlay: true, team: 2))
+            {
+                Assert.Equal(new[] { 4, 5, 6, 1, 2, 3 }, Result().characterCostumeIDDict.Keys);
+            }
         }
 
         [Fact]

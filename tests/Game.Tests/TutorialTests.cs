@@ -156,6 +156,7 @@ namespace Game.Tests
             const string reward = Custom + "tutorialCompleteRewardPrefab(Clone)/";
             using (var run = Start("Gacha", 9))
             {
+                run.Server.Player.user_name = "Coach";
                 Assert.Equal("Tutorial step 30_0.", Text(Caption + "messageText"));
                 Lines(run, 3);
                 run.Do("click TutorialManager/view/uiRoot/GachaButton/gachaButton");
@@ -173,6 +174,7 @@ namespace Game.Tests
                 Lines(run, 2);
                 Assert.True(Until(() => Host.Scenes().Contains("Home"), Dialog + "buttonYes", Next));
                 Assert.Equal(0, run.Server.Player.tutorial_progress);
+                Assert.Equal("Coach", run.Server.Player.user_name);
                 Assert.True(UserApi.IsTutorialEnd);
             }
         }
