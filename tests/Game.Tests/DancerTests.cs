@@ -61,24 +61,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SoulLinkPresentRaisesThePairsPointsAndOneNotHeldIsRefused()
+        public void SoulLinkPresentsTwiceRaiseThePairsLevelAndOneNotHeldIsRefused()
         {
-            using (var run = TeamTests.Open(Scenes.DancerDetails, new ValdeNor.Menu.DancerDetailsSceneData(CommonEnums.CharacterID.Sora, Scenes.DancerTop)))
+            using (var run = TeamTests.Open(Scenes.DancerDetails, new ValdeNor.Menu.DancerDetailsSceneData(CommonEnums.CharacterID.Akira, Scenes.DancerTop), p => p.items[61] = 0))
             {
                 var p = run.Server.Player;
                 int code = 0, stars = p.free_star_value;
                 run.Do("click DancerDetails/soulLinkButton");
                 Assert.Equal("2", Text("SoulLink/totalSoulLinkLevelText"));
-                run.Do("click SoulLink/presentButton");
-                PointerInput.Click(Object.FindObjectsOfType<ValdeNor.Item.ItemContent>().First(c => c.ItemData?.ItemID == 61).gameObject);
-                run.Do("click defaultDialogPrefs(Clone)/buttonYes");
+                foreach (var level in new[] { "1", "2" })
+                {
+                    run.Do("click SoulLink/presentButton");
+                    run.Do("click SoulLink/soulLinkPresentList/contentParent/contentItem(Clone)");
+                    run.Do("click defaultDialogPrefs(Clone)/buttonYes");
+                    Assert.Equal(level, Text("SoulLink/soulLinkSettings1/targetLevelText0"));
+                }
                 Assert.Equal("3", Text("SoulLink/totalSoulLinkLevelText"));
-                Assert.Equal("2", Text("SoulLink/soulLinkSettings1/targetLevelText0"));
                 Assert.Equal(100, p.soul_links.Values.Sum());
                 Assert.Equal(stars + 20, p.free_star_value);
                 run.Do("click SoulLink/rewardListButton");
                 Assert.Equal(new[] { true, false, false }, Object.FindObjectsOfType<ValdeNor.UI.SoulLinkRewardCell>().Where(c => c.name.EndsWith("(Clone)")).Select(c => c.transform.Find("doneImageObj").gameObject.activeSelf));
-                new DancerUseSoulLinkItem(1, 2, 61).OnRequestAsObservable<DancerUseSoulLinkItem>().Subscribe(_ => code = -1, e => code = ((NetworkException)e).ErrorCode);
+                new DancerUseSoulLinkItem(5, 1, 61).OnRequestAsObservable<DancerUseSoulLinkItem>().Subscribe(_ => code = -1, e => code = ((NetworkException)e).ErrorCode);
                 Assert.True(EngineHost.RunUntil(() => code != 0, 30f));
                 Assert.Equal(1401, code);
                 Assert.Equal(100, p.soul_links.Values.Sum());

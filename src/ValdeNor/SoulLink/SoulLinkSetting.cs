@@ -58,7 +58,18 @@ namespace ValdeNor.SoulLink
             CharaID = charaID;
             TargetsSoulLink = targetsSoulLink;
             // The scene held a gauge and a level text a target; where none were set they are made here, as children.
-            if (targetFillImages.Length == 0) { targetFillImages = new Image[targetsSoulLink.Length]; targetLevelText = new Text[targetsSoulLink.Length]; for (int i = 0; i < targetsSoulLink.Length; i++) { (targetFillImages[i] = new GameObject("targetFillImage" + i).AddComponent<Image>()).transform.SetParent(transform, false); (targetLevelText[i] = new GameObject("targetLevelText" + i).AddComponent<Text>()).transform.SetParent(transform, false); } }
+            if (targetFillImages.Length == 0)
+            {
+                targetFillImages = new Image[targetsSoulLink.Length];
+                targetLevelText = new Text[targetsSoulLink.Length];
+                for (int i = 0; i < targetsSoulLink.Length; i++)
+                {
+                    targetFillImages[i] = new GameObject("targetFillImage" + i).AddComponent<Image>();
+                    targetFillImages[i].transform.SetParent(transform, false);
+                    targetLevelText[i] = new GameObject("targetLevelText" + i).AddComponent<Text>();
+                    targetLevelText[i].transform.SetParent(transform, false);
+                }
+            }
             CharacterManager.Instance.LoadCharaIcon(charaID, charaIcon);
             for (int i = 0; i < targetFillImages.Length; i++)
             {
