@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using GooglePlayGames;
 using Player;
 using UniRx;
 using UnityEngine;
@@ -113,6 +114,46 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void NewGameAfterCacheClearDownloadsToTheNameEntry()
+        {
+            using (var run = new GameRun(withServer: true).Start())
+            {
+                run.Do("click Title/cacheClearButton");
+                run.Do("click " + Dialog + "buttonYes");
+                run.Do("click " + Dialog + "buttonYes");
+                Assert.True(Until(() => Host.Buttons().Contains(Agreement + "termsOfServiceButton"), "Title/startButton"));
+                run.Do("click " + Agreement + "agreeToggle");
+                Assert.True(Until(() => Host.Buttons().Contains(Name + "decideButton"), Agreement + "startButton", "Title/firstInheritanceButton", Dialog + "buttonYes", Next));
+            }
+        }
+
+        [Fact]
+        public void GooglePlayLinkedInTheSideMenuRestoresTheUserFromTitle()
+        {
+            Environment.SetEnvironmentVariable(PlayGamesPlatform.SignInVariable, "1");
+            try
+            {
+                var first = MenuTests.ToHome();
+                first.Do("click Menu/commonActionsControl/sideMenuButton");
+                first.Do("click Menu/content/buttonBase/transfer/button");
+                first.Do("click " + Custom + "TransferSettingPopup(Clone)/byPlatformButton");
+                Assert.True(Until(() => first.Server.Player.platform_code != null));
+                using (var run = new GameRun(server: first.Server).Start())
+                {
+                    run.Do("click Title/inheritanceButton");
+                    run.Do("click " + Custom + "transferPlayPopupPref(Clone)/byPlatformButton");
+                    Assert.True(Until(() => Host.Scenes().Contains("Home"), "Title/startButton", Dialog + "buttonYes", Next));
+                    run.Host.WaitIdle();
+                    Assert.Contains("Menu/userBaseInfo/userName: Tester", Host.Texts());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(PlayGamesPlatform.SignInVariable, null);
+            }
+        }
+
+        [Fact]
         public void TransferGetsTheUrlAndACodeRestoresTheUserOnANewDevice()
         {
             var first = KnownDevice();
@@ -152,7 +193,7 @@ namespace Game.Tests
                 UserApi.GateOpen().ContinueWith(_ => UserApi.UserEntry()).Subscribe();
                 Assert.True(EngineHost.RunUntil(() => NetworkManager.IsEntry, 30f));
                 run.Server.Admin("{\"player\":{\"tutorial_progress\":0}}");
-                // No screen of src opens it yet: it is set up here as a menu would.
+                // Set up here as the side menu's transfer entry does.
                 var setting = (TransferSettingPopup)PopupManager.Instance.CreateCustomDialog(Resources.Load<TransferSettingPopup>("transferSettingPopupPref")).Popup;
                 setting.Init(() => setting.Open());
                 var button = Custom + "transferSettingPopupPref(Clone)/byGarvetraIDButton";

@@ -128,6 +128,7 @@ namespace ValdeNor.Download
         public void Download(DownloadType dlType, Action onCompleted, Action onCanceled = null)
         {
             InitDownload();
+            Init(); // Clear Cache and a cancel release the manifest: load it again
             downloadType = dlType;
             this.onCompleted = onCompleted;
             this.onCanceled = onCanceled;

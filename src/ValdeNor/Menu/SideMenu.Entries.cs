@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using ValdeNor.Transfer;
 using ValdeNor.UI;
 using Scenes = SceneManage.Scene.Scenes;
 
@@ -31,6 +32,7 @@ namespace ValdeNor.Menu
             Entry<PopupSideMenuCustom>("changeTitle", "menu", menu, "sideMenuEvent", PopupSideMenuEvent.ChangeTitle, "popupPrefab", Resources.Load<TitleListPopup>("UI/TitleListPopup"));
             Entry<PopupSideMenuCustom>("policy", "menu", menu, "sideMenuEvent", PopupSideMenuEvent.Policy, "popupPrefab", Resources.Load<VariousTermsPopup>("UI/VariousTermsPopup"));
             Entry<PopupSideMenuCustom>("inquiry", "menu", menu, "sideMenuEvent", PopupSideMenuEvent.Inquiry, "popupPrefab", Resources.Load<InquiryPopup>("UI/InquiryPopup"));
+            Entry<PopupSideMenu>("transfer", "popupPrefab", Resources.Load<TransferSettingPopup>("UI/TransferSettingPopup"));
             Entry<PopupSideMenu>("option", "popupPrefab", Resources.Load<OptionPopup>("UI/OptionPopup"));
             Entry<TransitSideMenu>("Title", "sceneType", Scenes.Title);
         }
