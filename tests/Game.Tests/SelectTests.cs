@@ -51,6 +51,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TeamSelectTotalsTheFirstTeamsCards()
+        {
+            using (var run = LoginTo(Scenes.TeamSelect))
+            {
+                var texts = Host.Texts();
+                Assert.Contains("TeamSelect/leftField/dancer2/elegantText: 130", texts);
+                Assert.Contains("TeamSelect/totalActiveText: 250", texts); // 120 + 70 + 60
+                Assert.Contains("TeamSelect/totalStylishText: 270", texts); // 80 + 120 + 70
+                Assert.Contains("TeamSelect/totalElegantText: 260", texts); // 60 + 70 + 130
+            }
+        }
+
+        [Fact]
         public void TeamSelectWithoutAnAutoTicketLeadsToTheShop()
         {
             using (var run = LoginTo(Scenes.TeamSelect, "{\"data\":{\"player\":{\"items\":{\"51\":2}}}}"))

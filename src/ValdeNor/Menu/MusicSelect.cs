@@ -179,6 +179,18 @@ namespace ValdeNor.Menu
                 autoOptionGameObject.SetActive(false);
 			}
 
+            // The scene held a label a difficulty the button cycles (Easy, Normal, Hard); where none were set they are made here.
+            if (difficultyTexts.Length == 0)
+            {
+                difficultyTexts = new Text[ValdeNor.DanceBattle.MusicDifficulty.Hard.GetHashCode() + 1];
+                for (int i = 0; i < difficultyTexts.Length; i++)
+                {
+                    difficultyTexts[i] = new GameObject("difficultyText" + i).AddComponent<Text>();
+                    difficultyTexts[i].transform.SetParent(difficultyButton.transform, false);
+                    difficultyTexts[i].text = ((ValdeNor.DanceBattle.MusicDifficulty)i).ToString().ToUpper();
+                }
+            }
+
             RequestMusicList(initEndEvent);
         }
 

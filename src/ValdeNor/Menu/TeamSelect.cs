@@ -27,7 +27,7 @@ namespace ValdeNor.Menu
     /// <summary>
     /// チーム選択画面
     /// </summary>
-    public class TeamSelect : MenuChildScene
+    public partial class TeamSelect : MenuChildScene
     {
         #region Field
 
@@ -316,9 +316,10 @@ namespace ValdeNor.Menu
             this.ObserveEveryValueChanged(x => x.direction).Where(d => d != 0).Subscribe(_ => { ChangeDeck(); SetTeam(); }).AddTo(this);
             this.ObserveEveryValueChanged(_ => IsUseAutoTicket()).Subscribe(SetCheckMark).AddTo(this);
 
-            // The scene file held the carousel dots and item icons that the arrays are sized for.
+            // The scene file held the carousel dots and item icons that the arrays are sized for, and the dancers.
             for (int i = 0; i < carousels.Length; i++) carousels[i] = carousels[i] ?? new GameObject("carousel" + i).AddComponent<Image>();
             for (int i = 0; i < itemIcons.Length; i++) itemIcons[i] = itemIcons[i] ?? new GameObject("itemIcon" + i).AddComponent<Image>();
+            BuildDancers();
 
             // The decks come from TeamManager; the current one is shown first.
             this.teamArray = Enumerable.Range(1, TeamManager.Instance.TeamLimitNum).Select(TeamManager.Instance.GetTeam).ToArray();
