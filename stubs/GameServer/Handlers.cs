@@ -133,10 +133,10 @@ namespace GameServer
 
         private object PlayerRecoveryActionValue(JsonObject r, Player p)
         {
-            var n = Math.Max(1, I(r, "item_count"));
-            Take(p, RecoveryItem, n);
+            // item_count is the count the client holds; a request uses one item.
+            Take(p, RecoveryItem, 1);
             Stamina(p);
-            p.action_value += n * (int)Item(RecoveryItem)["item_effect_value"];
+            p.action_value += (int)Item(RecoveryItem)["item_effect_value"];
             return PlayerActionValueInfo(r, p);
         }
 

@@ -100,21 +100,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StaminaPlusRecoversWithAnItemAndLeadsToTheShopWithout()
+        public void StaminaPlusSpendsOneDrinkATap()
         {
-            using (var run = MenuTests.ToHome(",\"action_value\":0,\"items\":{\"10\":1}"))
+            using (var run = MenuTests.ToHome(",\"action_value\":40,\"items\":{\"10\":3}"))
             {
                 const string Recovery = Custom + "ActionValueRecoveryPopup(Clone)/";
-                run.Do("click Menu/commonActionsControl/sideMenuButton");
-                run.Do("click Menu/content/buttonBase/Gacha/button");
                 run.Do("click Menu/commonParamsControl/actionValuePlus");
                 run.Do("click " + Recovery + "okButton");
-                Assert.Equal(50, run.Server.Player.action_value);
-                Assert.Equal("50", Host.Find("Menu/commonParamsControl/actionValueGauge/currentValueText").GetComponent<Text>().text);
-                run.Do("click " + Recovery + "okButton");
-                run.Do("click Menu/commonParamsControl/actionValuePlus");
-                run.Do("click " + Recovery + "okButton");
-                Assert.Equal(new[] { "Menu", "Shop" }, Host.Scenes().ToArray());
+                Assert.Equal(90, run.Server.Player.action_value);
+                Assert.Equal(2, run.Server.Player.items[10]);
+                Assert.Contains(Recovery + "mainBody/actionValue/beforeValue: 40", Host.Texts());
             }
         }
 

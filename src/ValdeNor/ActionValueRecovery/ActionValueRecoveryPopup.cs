@@ -92,8 +92,8 @@ namespace ValdeNor.ActionValueRecovery
 
 		private void Recovery()
 		{
-			// A failed request falls through to the onError callback, which is UIBodyForPlay, so
-			// the result screen is built on error too, using the old values.
+			// UIBodyForPlay is the completion callback: the result screen follows the answer, and a
+			// refused request only logs its error.
 			new PlayerRecoveryActionValue(itemCount).OnRequestAsObservable().Subscribe(delegate(PlayerRecoveryActionValue _data)
 			{
 				ItemData recoveryItem = _data.ResponseData.RecoveryItem;

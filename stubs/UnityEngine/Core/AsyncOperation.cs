@@ -30,7 +30,9 @@ namespace UnityEngine
             isDone = true;
             var handlers = completedHandlers;
             completedHandlers = null;
-            handlers?.Invoke(this);
+            // As in Unity, a handler's exception is logged and the frame goes on.
+            try { handlers?.Invoke(this); }
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 }

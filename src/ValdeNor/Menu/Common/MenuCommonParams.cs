@@ -252,7 +252,7 @@ namespace ValdeNor.Menu.Common
 		/// </summary>
 		void OnClickActionValuePlus(Unit _)
 		{
-			this.CreateRecoveryActionValueInfo(false, null, null);
+			this.CreateRecoveryActionValueInfo(true, null, null);
 		}
 
 		/// <summary>
