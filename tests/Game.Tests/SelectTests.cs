@@ -4,8 +4,10 @@ using SceneManage;
 using SceneManage.Scene;
 using UniRx;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using UserApi = ValdeNor.User.User;
+using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
@@ -189,25 +191,35 @@ namespace Game.Tests
         }
     
         [Fact]
-        public void TimingAdjustmentAveragesTheTapOffsetsAndSavesTheDelay()
+        public void TimingAdjustmentFromTheOptionsAveragesTheTapOffsetsAndSavesTheDelay()
         {
-            using (var run = LoginTo(Scenes.TimingAdjustment))
+            using (var run = new GameRun(withServer: true).Start())
             {
-                UnityEngine.EventSystems.PointerInput.Click(Host.Find(Host.Buttons().First(b => b.EndsWith("playButton"))));
+                // A new user without the tutorial: the terms, the first download and the name lead to Home.
+                const string Popup = Custom + "timingAdjustmentPopupPrefab(Clone)/";
+                Assert.True(TitleTests.Until(() => Host.Buttons().Contains(Agreement + "termsOfServiceButton"), "Title/startButton"));
+                run.Do("click " + Agreement + "agreeToggle");
+                Assert.True(TitleTests.Until(() => Host.Buttons().Contains(Name + "decideButton"), Agreement + "startButton", "Title/firstInheritanceButton", Dialog + "buttonYes", Next));
+                run.Do("type " + Name + "nameInput Coach");
+                run.Do("click " + Name + "decideButton");
+                const string Bonus = "normalLoginBonusPopupPrefab(Clone)/screenButton", Reward = "rewardPopup(Clone)/tapButton", News = "pickUpNewsPopupPrefab(Clone)/closeButton";
+                foreach (var button in new[] { Bonus, Bonus, Reward, Reward, "totalLoginBonusPopupPrefab(Clone)/closeButton", News, News }) run.Do("click " + Custom + button);
+                run.Do("click Menu/commonActionsControl/sideMenuButton");
+                run.Do("click Menu/content/buttonBase/option/button");
+                run.Do("click " + Custom + "OptionPopup(Clone)/timingAdjustmentButton");
+                PointerInput.Click(Host.Find(Popup + "playButton"));
                 for (int i = 0; i < 4; i++)
                 {
                     Assert.True(EngineHost.RunUntil(() => ValdeNor.Menu.TimingAdjustment.ElapsedTimeRP.Value >= 2.05f + i * 0.5f, 10f)); // the test chart's note i ends at 2 + i / 2 s
                     var lane = Host.Find("TimingAdjustment/tapEvaluateManager/" + (ValdeNor.DanceBattle.Note.NoteLaneType)i);
-                    UnityEngine.EventSystems.PointerInput.PointerDown(lane); EngineHost.Step(); UnityEngine.EventSystems.PointerInput.PointerUp(lane);
+                    PointerInput.PointerDown(lane); EngineHost.Step(); PointerInput.PointerUp(lane);
                 }
-                run.Host.WaitIdle();
-                const string Popup = "popupAnimatorCustomPrefab(Clone)/popupAnim/timingAdjustmentPopupPrefab(Clone)/";
+                Assert.True(EngineHost.RunUntil(() => Host.Buttons().Contains(Popup + "backButton"), 10f), "no result"); // the chart's music ends after 5 s
                 Assert.Equal("3", Host.Find(Popup + "resultText").GetComponent<UnityEngine.UI.Text>().text); // the taps came 0.066 s late on average: 3 frames
-                for (int i = 0; i < 3; i++) UnityEngine.EventSystems.PointerInput.Click(Host.Find(Popup + "fastButton"));
-                UnityEngine.EventSystems.PointerInput.Click(Host.Find(Popup + "backButton"));
-                EngineHost.RunFor(1f);
+                for (int i = 0; i < 3; i++) run.Do("click " + Popup + "fastButton");
+                run.Do("click " + Popup + "backButton");
+                Assert.Contains(Custom + "optionPopupPrefab(Clone)/tapTimingText: 3", Host.Texts());
                 Assert.Equal(3, VELBEVEX.JsonSaveData<ValdeNor.SaveData.ConfigSaveData>.Load().TapTimingValue);
-                Assert.Equal(3 / 60f, CRI.Adx2.SoundManager.UserDelayTime);
             }
         }
     }

@@ -22,7 +22,7 @@ namespace Game.Tests
         private static string SizeTitle { get { return Dialog + "title: " + LocalizeTextManager.GetText(TextType.Download.DownloadSizeTitle); } }
 
         /// <summary>Runs the game until cond holds, pressing each of the buttons named whenever it is on offer.</summary>
-        private static bool Until(Func<bool> cond, params string[] press)
+        internal static bool Until(Func<bool> cond, params string[] press)
         {
             return EngineHost.RunUntil(() =>
             {
