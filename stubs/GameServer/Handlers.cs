@@ -458,7 +458,7 @@ namespace GameServer
                 soul_link_reward_list = AddSoulLink(p, a, b, value),
                 pleasure_rating = value >= 100 ? 3 : value >= 50 ? 2 : 1,
                 soul_link_item_list = A("items").Where(i => (int)i["item_type"] == 7).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"]))),
-                character_soul_link = TargetSoulLink(p, a, b),
+                character_soul_link = TargetSoulLink(p, a, b, value),
                 killer_trick_result_list = new object[0],
             };
         }
@@ -530,7 +530,7 @@ namespace GameServer
             }).ToList();
             var charas = team.Select(Chara).ToList();
             var soulRewards = charas.SelectMany(a => charas.Where(b => a < b).SelectMany(b => AddSoulLink(p, a, b, Rule("dance_soul_link_exp")))).ToList();
-            var links = charas.Select(a => new { character_id = a, target_soul_link_list = charas.Where(b => b != a).Select(b => TargetSoulLink(p, a, b)).ToList() }).ToList();
+            var links = charas.Select(a => new { character_id = a, target_soul_link_list = charas.Where(b => b != a).Select(b => TargetSoulLink(p, a, b, Rule("dance_soul_link_exp"))).ToList() }).ToList();
             var items = (win ? level["rewards"]?.AsArray().Select(x => Grant(p, x)).ToList() : null) ?? new List<JsonObject>();
             var before = p.event_point;
             if (EventOn) p.event_point += score / Math.Max(1, Rule("event_point_divisor"));
@@ -770,14 +770,15 @@ namespace GameServer
             {
                 var e = Find("errands", "errand_id", p.errand_id);
                 int a = p.errand_characters[0], b = p.errand_characters[1];
-                var soul = AddSoulLink(p, a, b, (int?)e["soul_link_exp"] ?? 0);
+                int gain = (int?)e["soul_link_exp"] ?? 0;
+                var soul = AddSoulLink(p, a, b, gain);
                 result = new
                 {
                     success_type = 1,
                     reward_list = e["rewards"]?.AsArray().Select(x => Grant(p, x)).ToList(),
                     soul_link_reward_list = soul,
                     killer_trick_result_list = new object[0],
-                    soul_link_result_list = new[] { new { character_id = a, target_soul_link_info = TargetSoulLink(p, a, b) }, new { character_id = b, target_soul_link_info = TargetSoulLink(p, b, a) } },
+                    soul_link_result_list = new[] { new { character_id = a, target_soul_link_info = TargetSoulLink(p, a, b, gain) }, new { character_id = b, target_soul_link_info = TargetSoulLink(p, b, a, gain) } },
                 };
                 p.errand_id = 0;
             }

@@ -214,8 +214,8 @@ namespace GameServer
 
         private static int SoulExp(Player p, int a, int b) => p.soul_links.GetValueOrDefault(SoulKey(a, b));
 
-        /// <summary>1, plus one for each total of soul_link_table reached.</summary>
-        private int SoulLevel(Player p, int a, int b) => 1 + Ints(data["soul_link_table"]).Count(t => SoulExp(p, a, b) >= t);
+        /// <summary>1, plus one for each total of soul_link_table reached (before a gain of <paramref name="gain"/>).</summary>
+        private int SoulLevel(Player p, int a, int b, int gain = 0) => 1 + Ints(data["soul_link_table"]).Count(t => SoulExp(p, a, b) - gain >= t);
 
         /// <summary>Adds a pair's experience; gives the rewards of the levels it reached.</summary>
         private List<JsonObject> AddSoulLink(Player p, int a, int b, int exp)
@@ -225,10 +225,11 @@ namespace GameServer
             return A("soul_link_rewards").Where(x => before < (int)x["level"] && (int)x["level"] <= SoulLevel(p, a, b)).Select(x => Grant(p, x)).ToList();
         }
 
-        private object TargetSoulLink(Player p, int a, int b) => new
+        /// <summary>A pair's link after a gain, with the need of each level from the one before the gain to the one after (0 past the last).</summary>
+        private object TargetSoulLink(Player p, int a, int b, int gain) => new
         {
             target_id = b, after_soul_link_level = SoulLevel(p, a, b), after_soul_link_exp = SoulExp(p, a, b),
-            soul_link_table_list = Ints(data["soul_link_table"]).Select((t, i) => new { soul_link_level = i + 1, need_exp = t }),
+            soul_link_table_list = Enumerable.Range(SoulLevel(p, a, b, gain), SoulLevel(p, a, b) - SoulLevel(p, a, b, gain) + 1).Select(l => new { soul_link_level = l, need_exp = Ints(data["soul_link_table"]).ElementAtOrDefault(l - 1) }),
         };
 
         // ---- missions

@@ -76,6 +76,7 @@ namespace Game.Tests
                     run.Do("click defaultDialogPrefs(Clone)/buttonYes");
                     Assert.Equal(level, Text("SoulLink/soulLinkSettings1/targetLevelText0"));
                 }
+                Assert.Equal(100f / 250, Host.Find("SoulLink/soulLinkSettings1/targetFillImage0").GetComponent<UnityEngine.UI.Image>().fillAmount); // the pair's 100 of level 2's need
                 Assert.Equal("3", Text("SoulLink/totalSoulLinkLevelText"));
                 Assert.Equal(100, p.soul_links.Values.Sum());
                 Assert.Equal(stars + 20, p.free_star_value);

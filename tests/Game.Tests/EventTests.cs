@@ -147,7 +147,7 @@ namespace Game.Tests
                 const string reward = Custom + "errandRewardPopupPrefab(Clone)/", soul = Custom + "errandSoulLinkPopupPrefab(Clone)/";
                 Assert.Equal("Lesson Note×1", Text(reward + "rewardText").Trim());
                 run.Do("click " + reward + "okButton");
-                Assert.True(EngineHost.RunUntil(() => Host.Find(soul + "soulLinkSettings0/targetFillImage0")?.GetComponent<Image>().fillAmount == 30f / 1000, 10f)); // the pair's 30 of the table's last need
+                Assert.True(EngineHost.RunUntil(() => Host.Find(soul + "soulLinkSettings0/targetFillImage0")?.GetComponent<Image>().fillAmount == 30f / 100, 10f)); // the pair's 30 of level 1's need
                 run.Do("click " + soul + "screenButton");
                 Assert.Null(Host.Find(soul + "screenButton"));
                 run.Do("click Menu/commonActionsControl/prevButton");
