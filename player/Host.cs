@@ -78,9 +78,22 @@ namespace Player
             return string.Join("/", parts);
         }
 
+        /// <summary>The active objects by path, the second and later ones of one path as PATH#2, PATH#3, ….</summary>
+        public static IEnumerable<KeyValuePair<string, GameObject>> ActiveObjects()
+        {
+            var seen = new Dictionary<string, int>();
+            foreach (var go in AllObjects().Where(go => go.activeInHierarchy))
+            {
+                var path = PathOf(go);
+                int n;
+                seen[path] = n = seen.TryGetValue(path, out n) ? n + 1 : 1;
+                yield return new KeyValuePair<string, GameObject>(n == 1 ? path : path + "#" + n, go);
+            }
+        }
+
         public static GameObject Find(string path)
         {
-            return AllObjects().FirstOrDefault(go => go.activeInHierarchy && PathOf(go) == path)
+            return ActiveObjects().FirstOrDefault(p => p.Key == path).Value
                 ?? AllObjects().FirstOrDefault(go => PathOf(go) == path);
         }
 
@@ -89,20 +102,22 @@ namespace Player
             for (int i = 0; i < SceneManager.sceneCount; i++) yield return SceneManager.GetSceneAt(i).name;
         }
 
-        public static IEnumerable<string> Buttons()
+        /// <summary>The buttons, toggles and sliders a user can use, by path.</summary>
+        private static IEnumerable<KeyValuePair<string, Selectable>> Controls()
         {
-            return AllObjects().Where(go => go.activeInHierarchy)
-                .Select(go => go.GetComponents<Button>().FirstOrDefault())
-                .Where(b => b != null && b.enabled && b.IsInteractable())
-                .Select(b => PathOf(b.gameObject));
+            return ActiveObjects()
+                .Select(p => new KeyValuePair<string, Selectable>(p.Key, p.Value.GetComponents<Selectable>().FirstOrDefault(c => c is Button || c is Toggle || c is Slider)))
+                .Where(p => p.Value != null && p.Value.enabled && p.Value.IsInteractable());
         }
+
+        public static IEnumerable<string> Buttons() { return Controls().Select(p => p.Key); }
 
         public static IEnumerable<string> Texts()
         {
-            return AllObjects().Where(go => go.activeInHierarchy)
-                .Select(go => go.GetComponents<Text>().FirstOrDefault())
-                .Where(t => t != null && t.enabled && !string.IsNullOrEmpty(t.text))
-                .Select(t => PathOf(t.gameObject) + ": " + t.text);
+            return ActiveObjects()
+                .Select(p => new KeyValuePair<string, Text>(p.Key, p.Value.GetComponents<Text>().FirstOrDefault()))
+                .Where(p => p.Value != null && p.Value.enabled && !string.IsNullOrEmpty(p.Value.text))
+                .Select(p => p.Key + ": " + p.Value.text);
         }
 
         /// <summary>Carries out one command line; false when the user quits.</summary>
@@ -118,7 +133,8 @@ namespace Player
                     foreach (var s in Scenes()) output.WriteLine(s);
                     break;
                 case "buttons":
-                    foreach (var b in Buttons()) output.WriteLine(b);
+                    // A slider shows its value, as texts show theirs.
+                    foreach (var b in Controls()) output.WriteLine(b.Value is Slider ? b.Key + ": " + ((Slider)b.Value).value.ToString(CultureInfo.InvariantCulture) : b.Key);
                     break;
                 case "texts":
                     foreach (var t in Texts()) output.WriteLine(t);
@@ -129,19 +145,50 @@ namespace Player
                 case "click":
                 case "tap":
                 case "type":
+                case "drag":
                     var path = parts.Length > 1 ? parts[1] : "";
                     var target = Find(path);
                     if (target == null) { output.WriteLine("no such object: " + path); break; }
                     if (parts[0] == "click") PointerInput.Click(target);
                     else if (parts[0] == "tap") { PointerInput.PointerDown(target); EngineHost.Step(); PointerInput.PointerUp(target); }
+                    else if (parts[0] == "drag") Drag(target, parts.Length > 2 ? parts[2] : "");
                     else Type(target, parts.Length > 2 ? parts[2] : "");
                     WaitIdle();
                     break;
                 default:
-                    output.WriteLine("commands: scenes, buttons, click PATH, tap PATH, type PATH TEXT, texts, wait SECONDS, quit");
+                    output.WriteLine("commands: scenes, buttons, click PATH, tap PATH, type PATH TEXT, drag PATH DX DY, texts, wait SECONDS, quit");
                     break;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Presses the object (a slider where its value stands, as a user takes its handle), moves the pointer by DX, DY
+        /// screen pixels over a few frames and releases it there.
+        /// </summary>
+        private void Drag(GameObject target, string by)
+        {
+            var d = by.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            if (d.Length != 2) { output.WriteLine("drag PATH DX DY"); return; }
+            var from = PointerInput.ScreenPosition(target);
+            var slider = target.GetComponents<Slider>().FirstOrDefault();
+            if (slider != null)
+            {
+                var rect = ((RectTransform)target.transform).rect;
+                int axis = slider.direction <= Slider.Direction.RightToLeft ? 0 : 1;
+                var at = rect.center;
+                at[axis] = rect.min[axis] + rect.size[axis] * (slider.direction == Slider.Direction.RightToLeft || slider.direction == Slider.Direction.TopToBottom ? 1f - slider.normalizedValue : slider.normalizedValue);
+                from = target.transform.TransformPoint(at);
+            }
+            const int Moves = 5;
+            PointerInput.PointerDown(target, from);
+            for (int i = 1; i <= Moves; i++)
+            {
+                EngineHost.Step();
+                PointerInput.PointerMove(target, from + new Vector2(d[0], d[1]) * i / Moves);
+            }
+            EngineHost.Step();
+            PointerInput.PointerUp(target, from + new Vector2(d[0], d[1]));
         }
 
         private void Type(GameObject target, string text)

@@ -55,7 +55,7 @@ namespace Game.Tests
             using (var run = Open(Scenes.Gacha))
             {
                 Assert.Contains(Host.Texts(), t => t.EndsWith("descriptionText: All the dancers' cards."));
-                Assert.Equal(2, Host.Buttons().Count(x => x.EndsWith("gachaButton(Clone)/gachaButton")));
+                Assert.Equal(2, Host.Buttons().Count(x => x.Contains("gachaButton(Clone)/gachaButton"))); // the second as gachaButton#2
                 run.Do("click Gacha/gachaTopController/gachaHistoryButton");
                 Assert.Contains(Host.AllObjects(), g => g.activeInHierarchy && g.name.StartsWith("gachaHistoryPopup"));
                 run.Do("click Gacha/gachaTopController/VariousTermsButton");

@@ -95,7 +95,7 @@ namespace Game.Tests
             using (var run = MenuTests.ToHome())
             {
                 run.Do("click Home/newsButton");
-                Assert.Contains(Custom + "newsPopupPrefab(Clone)/cellParent/newsCell(Clone)/newsTitle: The Winter Festival", Host.Texts());
+                Assert.Contains(Custom + "newsPopupPrefab(Clone)/cellParent/newsCell(Clone)/newsTitle#2: The Winter Festival", Host.Texts());
             }
         }
 

@@ -173,7 +173,7 @@ namespace Game.Tests
                 dir = run.DataDir;
                 run.Do(Side);
                 run.Do(Entry + "option/button");
-                Host.Find(Custom + "OptionPopup(Clone)/systemBGMSlider").GetComponent<Slider>().value = 0.5f;
+                run.Do("drag " + Custom + "OptionPopup(Clone)/systemBGMSlider -50 0"); // half its 100 px length down from 1
                 run.Do("click " + Custom + "OptionPopup(Clone)/screenRotationToggle");
                 run.Do("click " + Custom + "OptionPopup(Clone)/qualityToggle1");
                 Assert.Equal(0.5f, SoundManager.GetVolume(SoundCategory.BGM));

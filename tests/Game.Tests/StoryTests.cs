@@ -57,7 +57,7 @@ namespace Game.Tests
                 }
                 run.Do("click StorySelect/view/selectContentParent/eventContent(Clone)");
                 Assert.Contains(Host.Texts(), t => t.EndsWith("titleText: The Festival Begins"));
-                Assert.Contains(Host.Texts(), t => t.EndsWith("titleText: Festival Night"));
+                Assert.Contains(Host.Texts(), t => t.EndsWith("titleText#2: Festival Night"));
             }
         }
 
@@ -119,8 +119,8 @@ namespace Game.Tests
             using (var run = Open(null, "Chapter 1: The First Stage", "A New Coach", "defaultDialogPrefs(Clone)/buttonYes", "screenButton", "menuButton", "logButton"))
             {
                 Assert.False(Host.Find("Story/scenarioPlayer/view/uis").activeSelf);
-                Assert.Equal(2, Host.Texts().Count(t => t.Contains("/logContent(Clone)/messageText: ")));
-                Assert.Contains(Host.Texts(), t => t.EndsWith("logContent(Clone)/messageText: The first stage is today."));
+                Assert.Equal(2, Host.Texts().Count(t => t.Contains("/logContent(Clone)/messageText")));
+                Assert.Contains(Host.Texts(), t => t.EndsWith("logContent(Clone)/messageText#2: The first stage is today."));
                 run.Do("click " + Host.Buttons().First(b => b.EndsWith("closeButton")));
                 Assert.True(Host.Find("Story/scenarioPlayer/view/uis").activeSelf);
             }

@@ -137,11 +137,12 @@ namespace UnityEngine.EventSystems
         /// Moves the pressed pointer onto the object: the first move begins the drag of the object that
         /// took the potential drag (it is no longer a click), each move is a drag event. Does nothing without a press.
         /// </summary>
-        public static void PointerMove(GameObject target)
+        public static void PointerMove(GameObject target) { PointerMove(target, ScreenPosition(target)); }
+
+        public static void PointerMove(GameObject target, Vector2 position)
         {
             var data = pressData;
             if (data == null) return;
-            var position = ScreenPosition(target);
             data.delta = position - data.position;
             data.position = position;
             data.pointerCurrentRaycast = new RaycastResult { gameObject = target, screenPosition = position };

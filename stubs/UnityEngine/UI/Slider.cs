@@ -1,11 +1,13 @@
 // Stand-in for UnityEngine.UI.Slider (the Unity engine is not available here): value kept between
-// minValue and maxValue (whole if wholeNumbers), raising onValueChanged on a change.
+// minValue and maxValue (whole if wholeNumbers), raising onValueChanged on a change; a press and a drag
+// set the value at the pointer's point along the track (the handle's parent) as Unity's slider does.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Slider : Selectable
+    public class Slider : Selectable, IDragHandler
     {
         public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
 
@@ -46,6 +48,41 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
+
+        private int axis { get { return m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft ? 0 : 1; } }
+        private bool reverseValue { get { return m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom; } }
+        // Without the scene's handle and fill (placeholders have none) the slider's own rect is the track.
+        private RectTransform clickRect { get { return (m_HandleRect != null ? m_HandleRect.parent : m_FillRect != null ? m_FillRect.parent : transform) as RectTransform; } }
+
+        private bool MayDrag(PointerEventData eventData)
+        {
+            return IsActive() && IsInteractable() && eventData.button == PointerEventData.InputButton.Left;
+        }
+
+        /// <summary>The value goes to the point pressed along the track.</summary>
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            if (!MayDrag(eventData)) return;
+            base.OnPointerDown(eventData);
+            UpdateDrag(eventData);
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!MayDrag(eventData)) return;
+            UpdateDrag(eventData);
+        }
+
+        private void UpdateDrag(PointerEventData eventData)
+        {
+            var container = clickRect;
+            if (container == null || container.rect.size[axis] <= 0) return;
+            Vector2 localCursor;
+            if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(container, eventData.position, null, out localCursor)) return;
+            localCursor -= container.rect.position;
+            float val = Mathf.Clamp01(localCursor[axis] / container.rect.size[axis]);
+            normalizedValue = reverseValue ? 1f - val : val;
+        }
 
         private float ClampValue(float input)
         {
