@@ -119,7 +119,7 @@ namespace Game.Tests
             {
                 run.Do("click TeamSelect/decideButton");
                 run.Do("drag MusicSelect/musicScrollList -200 0");
-                run.Do("click MusicSelect/musicScrollList/itemBase0"); // a WorksItem takes the decide tap only as the first target; the transit plays the scroll's target
+                run.Do("click MusicSelect/musicScrollList/itemBase1"); // the song turned to the centre is the target
                 run.Do("click MusicSelect/transitButton");
                 Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("DanceBattle"), 30f), "no DanceBattle");
                 Assert.Equal(202, run.Server.Player.playing); // Starlight Parade, Normal

@@ -35,7 +35,7 @@ namespace ValdeNor.UI
 		/// <summary>送りが終わって中央の項目が決まった時に呼ばれる</summary>
 		public Action<List<Transform>> OnCompleteSequence { get; set; }
 
-		/// <summary>Initializeで項目が並んだ時に通知する</summary>
+		/// <summary>Initializeで項目が並んだ時と、送りが止まって中央の項目が決まった時に通知する</summary>
 		public IObservable<List<Transform>> OnStartAsObservable()
 		{
 			return onStart.AsObservable();
@@ -106,6 +106,7 @@ namespace ValdeNor.UI
 				targetIndex = (targetIndex + step + itemList.Count) % itemList.Count;
 				Layout();
 			}
+			onStart.OnNext(itemList);
 			OnCompleteSequence?.Invoke(itemList);
 		}
 
