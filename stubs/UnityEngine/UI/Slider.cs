@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UI.Slider (the Unity engine is not available here): value kept between
 // minValue and maxValue (whole if wholeNumbers), raising onValueChanged on a change; a press and a drag
-// set the value at the pointer's point along the track (the handle's parent) as Unity's slider does.
+// set the value at the pointer's point along the slider's rect.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -49,39 +49,30 @@ namespace UnityEngine.UI
 
         public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
-        private int axis { get { return m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft ? 0 : 1; } }
-        private bool reverseValue { get { return m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom; } }
-        // Without the scene's handle and fill (placeholders have none) the slider's own rect is the track.
-        private RectTransform clickRect { get { return (m_HandleRect != null ? m_HandleRect.parent : m_FillRect != null ? m_FillRect.parent : transform) as RectTransform; } }
-
-        private bool MayDrag(PointerEventData eventData)
-        {
-            return IsActive() && IsInteractable() && eventData.button == PointerEventData.InputButton.Left;
-        }
-
-        /// <summary>The value goes to the point pressed along the track.</summary>
+        /// <summary>A press puts the value at the pointer's point along the track, the slider's own rect.</summary>
         public override void OnPointerDown(PointerEventData eventData)
         {
-            if (!MayDrag(eventData)) return;
+            if (!IsActive() || !IsInteractable()) return;
             base.OnPointerDown(eventData);
-            UpdateDrag(eventData);
+            FollowPointer(eventData.position);
         }
 
+        /// <summary>A drag moves the value with the pointer along the track.</summary>
         public virtual void OnDrag(PointerEventData eventData)
         {
-            if (!MayDrag(eventData)) return;
-            UpdateDrag(eventData);
+            if (IsActive() && IsInteractable()) FollowPointer(eventData.position);
         }
 
-        private void UpdateDrag(PointerEventData eventData)
+        private void FollowPointer(Vector2 screenPoint)
         {
-            var container = clickRect;
-            if (container == null || container.rect.size[axis] <= 0) return;
-            Vector2 localCursor;
-            if (!RectTransformUtility.ScreenPointToLocalPointInRectangle(container, eventData.position, null, out localCursor)) return;
-            localCursor -= container.rect.position;
-            float val = Mathf.Clamp01(localCursor[axis] / container.rect.size[axis]);
-            normalizedValue = reverseValue ? 1f - val : val;
+            var track = transform as RectTransform;
+            Vector2 local;
+            if (track == null || !RectTransformUtility.ScreenPointToLocalPointInRectangle(track, screenPoint, null, out local)) return;
+            bool horizontal = m_Direction == Direction.LeftToRight || m_Direction == Direction.RightToLeft;
+            float length = horizontal ? track.rect.width : track.rect.height;
+            if (length <= 0f) return;
+            float along = Mathf.Clamp01((horizontal ? local.x - track.rect.xMin : local.y - track.rect.yMin) / length);
+            normalizedValue = m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom ? 1f - along : along;
         }
 
         private float ClampValue(float input)
