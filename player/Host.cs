@@ -26,6 +26,7 @@ namespace Player
         private const float IdleSeconds = 6f;
         private const float MaxWaitSeconds = 120f;
         private readonly TextWriter output;
+        private bool chained;
 
         public Host(TextWriter output) { this.output = output; }
 
@@ -123,6 +124,16 @@ namespace Player
         /// <summary>Carries out one command line; false when the user quits.</summary>
         public bool Execute(string line)
         {
+            // Commands joined by ';' follow one another without the idle wait, as input timed to the game
+            // (a tap on a note) needs; the wait comes after the last.
+            var steps = line.Split(';');
+            if (steps.Length > 1)
+            {
+                chained = true;
+                try { foreach (var step in steps.Take(steps.Length - 1)) Execute(step); }
+                finally { chained = false; }
+                return Execute(steps[steps.Length - 1]);
+            }
             var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return true;
             switch (parts[0])
@@ -153,10 +164,10 @@ namespace Player
                     else if (parts[0] == "tap") { PointerInput.PointerDown(target); EngineHost.Step(); PointerInput.PointerUp(target); }
                     else if (parts[0] == "drag") Drag(target, parts.Length > 2 ? parts[2] : "");
                     else Type(target, parts.Length > 2 ? parts[2] : "");
-                    WaitIdle();
+                    if (!chained) WaitIdle();
                     break;
                 default:
-                    output.WriteLine("commands: scenes, buttons, click PATH, tap PATH, type PATH TEXT, drag PATH DX DY, texts, wait SECONDS, quit");
+                    output.WriteLine("commands: scenes, buttons, click PATH, tap PATH, type PATH TEXT, drag PATH DX DY, texts, wait SECONDS, quit; several joined by ; run without the idle wait between");
                     break;
             }
             return true;

@@ -221,19 +221,14 @@ namespace Game.Tests
                 run.Do("click Menu/commonActionsControl/sideMenuButton");
                 run.Do("click Menu/content/buttonBase/option/button");
                 run.Do("click " + Custom + "OptionPopup(Clone)/timingAdjustmentButton");
-                PointerInput.Click(Host.Find(Popup + "playButton"));
-                for (int i = 0; i < 4; i++)
-                {
-                    Assert.True(EngineHost.RunUntil(() => ValdeNor.Menu.TimingAdjustment.ElapsedTimeRP.Value >= 2.05f + i * 0.5f, 10f)); // the test chart's note i ends at 2 + i / 2 s
-                    var lane = Host.Find("TimingAdjustment/tapEvaluateManager/" + (ValdeNor.DanceBattle.Note.NoteLaneType)i);
-                    PointerInput.PointerDown(lane); EngineHost.Step(); PointerInput.PointerUp(lane);
-                }
+                // The taps on one line, timed to the chart: it starts about 1 s after play, its notes end 2 s in and every half second.
+                run.Do("click " + Popup + "playButton; wait 3.1; " + string.Join("; wait 0.5; ", new[] { "Left", "LeftCenter", "RightCenter", "Right" }.Select(lane => "tap TimingAdjustment/tapEvaluateManager/" + lane)));
                 Assert.True(EngineHost.RunUntil(() => Host.Buttons().Contains(Popup + "backButton"), 10f), "no result"); // the chart's music ends after 5 s
-                Assert.Equal("3", Host.Find(Popup + "resultText").GetComponent<UnityEngine.UI.Text>().text); // the taps came 0.066 s late on average: 3 frames
-                for (int i = 0; i < 3; i++) run.Do("click " + Popup + "fastButton");
+                Assert.Equal("7", Host.Find(Popup + "resultText").GetComponent<UnityEngine.UI.Text>().text); // the taps came 7 frames late on average
+                for (int i = 0; i < 7; i++) run.Do("click " + Popup + "fastButton");
                 run.Do("click " + Popup + "backButton");
-                Assert.Contains(Custom + "optionPopupPrefab(Clone)/tapTimingText: 3", Host.Texts());
-                Assert.Equal(3, VELBEVEX.JsonSaveData<ValdeNor.SaveData.ConfigSaveData>.Load().TapTimingValue);
+                Assert.Contains(Custom + "optionPopupPrefab(Clone)/tapTimingText: 7", Host.Texts());
+                Assert.Equal(7, VELBEVEX.JsonSaveData<ValdeNor.SaveData.ConfigSaveData>.Load().TapTimingValue);
             }
         }
     }
