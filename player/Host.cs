@@ -60,8 +60,13 @@ namespace Player
             }
         }
 
-        // Digits are left out of the texts: a clock counting down on screen is no work going on.
-        private string Snapshot() { return EngineHost.PendingWork + "|" + string.Join(",", Scenes()) + "|" + string.Join(",", Buttons()) + "|" + System.Text.RegularExpressions.Regex.Replace(string.Join(",", Texts()), "[0-9]", ""); }
+        // Digits are left out of the texts: a clock counting down on screen is no work going on. Run every frame, it
+        // builds the paths of the shown objects alone, without the numbering.
+        private string Snapshot()
+        {
+            var shown = AllObjects().Where(go => go.activeInHierarchy && (ControlOf(go) != null || TextOf(go) != null));
+            return EngineHost.PendingWork + "|" + string.Join(",", Scenes()) + "|" + string.Join(",", shown.Select(go => PathOf(go) + (ControlOf(go) != null ? "!" : "") + ": " + System.Text.RegularExpressions.Regex.Replace(TextOf(go)?.text ?? "", "[0-9]", "")));
+        }
 
         public static IEnumerable<GameObject> AllObjects()
         {
@@ -103,12 +108,25 @@ namespace Player
             for (int i = 0; i < SceneManager.sceneCount; i++) yield return SceneManager.GetSceneAt(i).name;
         }
 
+        /// <summary>The button, toggle or slider of the object that a user can use, if any.</summary>
+        private static Selectable ControlOf(GameObject go)
+        {
+            var control = go.GetComponents<Selectable>().FirstOrDefault(c => c is Button || c is Toggle || c is Slider);
+            return control != null && control.enabled && control.IsInteractable() ? control : null;
+        }
+
+        private static Text TextOf(GameObject go)
+        {
+            var text = go.GetComponents<Text>().FirstOrDefault();
+            return text != null && text.enabled && !string.IsNullOrEmpty(text.text) ? text : null;
+        }
+
         /// <summary>The buttons, toggles and sliders a user can use, by path.</summary>
         private static IEnumerable<KeyValuePair<string, Selectable>> Controls()
         {
             return ActiveObjects()
-                .Select(p => new KeyValuePair<string, Selectable>(p.Key, p.Value.GetComponents<Selectable>().FirstOrDefault(c => c is Button || c is Toggle || c is Slider)))
-                .Where(p => p.Value != null && p.Value.enabled && p.Value.IsInteractable());
+                .Select(p => new KeyValuePair<string, Selectable>(p.Key, ControlOf(p.Value)))
+                .Where(p => p.Value != null);
         }
 
         public static IEnumerable<string> Buttons() { return Controls().Select(p => p.Key); }
@@ -116,8 +134,8 @@ namespace Player
         public static IEnumerable<string> Texts()
         {
             return ActiveObjects()
-                .Select(p => new KeyValuePair<string, Text>(p.Key, p.Value.GetComponents<Text>().FirstOrDefault()))
-                .Where(p => p.Value != null && p.Value.enabled && !string.IsNullOrEmpty(p.Value.text))
+                .Select(p => new KeyValuePair<string, Text>(p.Key, TextOf(p.Value)))
+                .Where(p => p.Value != null)
                 .Select(p => p.Key + ": " + p.Value.text);
         }
 
