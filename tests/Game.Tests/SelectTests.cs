@@ -204,13 +204,26 @@ namespace Game.Tests
             }
         }
     
+        private const string Popup = Custom + "timingAdjustmentPopupPrefab(Clone)/";
+
+        /// <summary>Opens the timing adjustment from the side menu's options and taps its chart's four notes 7 frames late.</summary>
+        private static void TapTheTimingChart(GameRun run)
+        {
+            run.Do("click Menu/commonActionsControl/sideMenuButton");
+            run.Do("click Menu/content/buttonBase/option/button");
+            run.Do("click " + Custom + "OptionPopup(Clone)/timingAdjustmentButton");
+            // The taps on one line, timed to the chart: it starts about 1 s after play, its notes end 2 s in and every half second.
+            run.Do("click " + Popup + "playButton; wait 3.1; " + string.Join("; wait 0.5; ", new[] { "Left", "LeftCenter", "RightCenter", "Right" }.Select(lane => "tap TimingAdjustment/tapEvaluateManager/" + lane)));
+            Assert.True(EngineHost.RunUntil(() => Host.Buttons().Contains(Popup + "backButton"), 10f), "no result"); // the chart's music ends after 5 s
+            Assert.Equal("7", Host.Find(Popup + "resultText").GetComponent<UnityEngine.UI.Text>().text); // the taps came 7 frames late on average
+        }
+
         [Fact]
         public void TimingAdjustmentFromTheOptionsAveragesTheTapOffsetsAndSavesTheDelay()
         {
             using (var run = new GameRun(withServer: true).Start())
             {
                 // A new user without the tutorial: the terms, the first download and the name lead to Home.
-                const string Popup = Custom + "timingAdjustmentPopupPrefab(Clone)/";
                 Assert.True(TitleTests.Until(() => Host.Buttons().Contains(Agreement + "termsOfServiceButton"), "Title/startButton"));
                 run.Do("click " + Agreement + "agreeToggle");
                 Assert.True(TitleTests.Until(() => Host.Buttons().Contains(Name + "decideButton"), Agreement + "startButton", "Title/firstInheritanceButton", Dialog + "buttonYes", Next));
@@ -218,17 +231,30 @@ namespace Game.Tests
                 run.Do("click " + Name + "decideButton");
                 const string Bonus = "normalLoginBonusPopupPrefab(Clone)/screenButton", Reward = "rewardPopup(Clone)/tapButton", News = "pickUpNewsPopupPrefab(Clone)/closeButton";
                 foreach (var button in new[] { Bonus, Bonus, Reward, Reward, "totalLoginBonusPopupPrefab(Clone)/closeButton", News, News }) run.Do("click " + Custom + button);
-                run.Do("click Menu/commonActionsControl/sideMenuButton");
-                run.Do("click Menu/content/buttonBase/option/button");
-                run.Do("click " + Custom + "OptionPopup(Clone)/timingAdjustmentButton");
-                // The taps on one line, timed to the chart: it starts about 1 s after play, its notes end 2 s in and every half second.
-                run.Do("click " + Popup + "playButton; wait 3.1; " + string.Join("; wait 0.5; ", new[] { "Left", "LeftCenter", "RightCenter", "Right" }.Select(lane => "tap TimingAdjustment/tapEvaluateManager/" + lane)));
-                Assert.True(EngineHost.RunUntil(() => Host.Buttons().Contains(Popup + "backButton"), 10f), "no result"); // the chart's music ends after 5 s
-                Assert.Equal("7", Host.Find(Popup + "resultText").GetComponent<UnityEngine.UI.Text>().text); // the taps came 7 frames late on average
+                TapTheTimingChart(run);
                 for (int i = 0; i < 7; i++) run.Do("click " + Popup + "fastButton");
                 run.Do("click " + Popup + "backButton");
                 Assert.Contains(Custom + "optionPopupPrefab(Clone)/tapTimingText: 7", Host.Texts());
                 Assert.Equal(7, VELBEVEX.JsonSaveData<ValdeNor.SaveData.ConfigSaveData>.Load().TapTimingValue);
+            }
+        }
+
+        /// <summary>A dance leaves its notes shown and its note sound manager gone; the timing adjustment's judged taps sound through its own.</summary>
+        [Fact]
+        public void TimingAdjustmentAfterADanceShowsTheResult()
+        {
+            using (var run = LoginTo(Scenes.TeamSelect, "{\"data\":{\"player\":{\"tutorial_progress\":0}}}"))
+            {
+                run.Do("click TeamSelect/useAutoTicketButton");
+                run.Do("click TeamSelect/decideButton");
+                run.Do("click MusicSelect/musicScrollList/itemBase0");
+                run.Do("click MusicSelect/transitButton");
+                Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("DanceBattleResult"), 120f), "no result of the dance");
+                run.Host.WaitIdle();
+                // The result's count-ups and level-up popups, each tapped on, back to TeamSelect.
+                for (int i = 0; i < 12 && !Host.Scenes().Contains("TeamSelect"); i++) run.Do("click " + (Host.Buttons().Contains(Custom + "resultPopup(Clone)/tapButton") ? Custom + "resultPopup(Clone)/tapButton" : "DanceBattleResult/transitMenuTopButton"));
+                Assert.Contains("TeamSelect", Host.Scenes());
+                TapTheTimingChart(run);
             }
         }
     }

@@ -186,6 +186,9 @@ namespace ValdeNor.Menu
             // changed it.
             defaultUserDelayTime = CRI.Adx2.SoundManager.UserDelayTime;
 
+            // The scene held the note sound manager.
+            if (FindObjectOfType<NoteSoundManager>() == null) gameObject.AddComponent<NoteSoundManager>();
+
             // The pause button leaves at once: the music stops, the note stream ends, and the
             // value from the last confirmed popup is saved.
             pauseButton
