@@ -224,9 +224,7 @@ namespace Game.Tests
             using (var run = new GameRun(withServer: true).Start())
             {
                 // A new user without the tutorial: the terms, the first download and the name lead to Home.
-                Assert.True(TitleTests.Until(() => Host.Buttons().Contains(Agreement + "termsOfServiceButton"), "Title/startButton"));
-                run.Do("click " + Agreement + "agreeToggle");
-                Assert.True(TitleTests.Until(() => Host.Buttons().Contains(Name + "decideButton"), Agreement + "startButton", "Title/firstInheritanceButton", Dialog + "buttonYes", Next));
+                TitleTests.ToNameEntry(run);
                 run.Do("type " + Name + "nameInput Coach");
                 run.Do("click " + Name + "decideButton");
                 const string Bonus = "normalLoginBonusPopupPrefab(Clone)/screenButton", Reward = "rewardPopup(Clone)/tapButton", News = "pickUpNewsPopupPrefab(Clone)/closeButton";

@@ -22,13 +22,21 @@ namespace Game.Tests
         private static string SizeTitle { get { return Dialog + "title: " + LocalizeTextManager.GetText(TextType.Download.DownloadSizeTitle); } }
 
         /// <summary>Runs the game until cond holds, pressing each of the buttons named whenever it is on offer.</summary>
-        internal static bool Until(Func<bool> cond, params string[] press)
+        private static bool Until(Func<bool> cond, params string[] press)
         {
             return EngineHost.RunUntil(() =>
             {
                 foreach (var path in press.Where(p => Host.Buttons().Contains(p))) PointerInput.Click(Host.Find(path));
                 return cond();
             }, 60f);
+        }
+
+        /// <summary>A new user's way from Title: the terms agreed, New Game without the tutorial and the first download, to the name entry.</summary>
+        internal static void ToNameEntry(GameRun run)
+        {
+            Assert.True(Until(() => Host.Buttons().Contains(Agreement + "termsOfServiceButton"), "Title/startButton"));
+            run.Do("click " + Agreement + "agreeToggle");
+            Assert.True(Until(() => Host.Buttons().Contains(Name + "decideButton"), Agreement + "startButton", "Title/firstInheritanceButton", Dialog + "buttonYes", Next));
         }
 
         /// <summary>A device with an entry whose user is past the tutorial (the known device).</summary>
@@ -121,9 +129,7 @@ namespace Game.Tests
                 run.Do("click Title/cacheClearButton");
                 run.Do("click " + Dialog + "buttonYes");
                 run.Do("click " + Dialog + "buttonYes");
-                Assert.True(Until(() => Host.Buttons().Contains(Agreement + "termsOfServiceButton"), "Title/startButton"));
-                run.Do("click " + Agreement + "agreeToggle");
-                Assert.True(Until(() => Host.Buttons().Contains(Name + "decideButton"), Agreement + "startButton", "Title/firstInheritanceButton", Dialog + "buttonYes", Next));
+                ToNameEntry(run);
             }
         }
 

@@ -182,7 +182,7 @@ namespace ValdeNor.Menu
             // The scene held a label a difficulty the button cycles (Easy, Normal, Hard); where none were set they are made here.
             if (difficultyTexts.Length == 0)
             {
-                difficultyTexts = new Text[ValdeNor.DanceBattle.MusicDifficulty.Hard.GetHashCode() + 1];
+                difficultyTexts = new Text[(int)ValdeNor.DanceBattle.MusicDifficulty.Hard + 1];
                 for (int i = 0; i < difficultyTexts.Length; i++)
                 {
                     difficultyTexts[i] = new GameObject("difficultyText" + i).AddComponent<Text>();
