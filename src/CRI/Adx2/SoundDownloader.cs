@@ -160,9 +160,9 @@ namespace CRI.Adx2
         }
         else
         {
-          // info is non-null in this branch only when the download check passed, so this guards
-          // against an entry without a sheet name.
-          if (info.sheetName != null)
+          // info is null here when the sheet has no save entry, so both a missing entry and an
+          // entry without a sheet name are skipped.
+          if (info != null && info.sheetName != null)
           {
             loader.Bind(sheetName);
           }
@@ -312,11 +312,12 @@ namespace CRI.Adx2
       catch (Exception e)
       {
         DummyDownloadFailedException(e);
-        Debug.Log(e.Message + " | " + unityInstaller.error);
+        Debug.Log(e.Message + " | " + (unityInstaller != null ? unityInstaller.error : null));
 
         // Any failure drops the whole queue; the other waiting items never get their end events.
         queList.RemoveAll(que => que != null);
         queList.Clear();
+        queCount = 0;
 
         if (unityInstaller != null)
         {
@@ -390,10 +391,11 @@ namespace CRI.Adx2
             var index = item.FilePath.LastIndexOf('/');
             var sheetName = item.FilePath.Substring(index + 1);
             loader.Bind(sheetName);
+            RequestEnd(ErrorStatus.None, item.EndEvent);
           }
           else
           {
-            // With binding the end event is not called here; completion is left to the loader.
+            // Without binding the end event is called right away.
             RequestEnd(ErrorStatus.None, item.EndEvent);
           }
         }
@@ -601,11 +603,10 @@ namespace CRI.Adx2
     public void InitLoad(ErrorStatus status)
     {
       string jsonStr = null;
-      // Reading sits outside the try, so a missing list file throws here and initEndEvent is never
-      // called.
-      jsonStr = File.ReadAllText(GetLocalSavePath(soundListPath));
       try
       {
+        // A missing list file is caught below, so initEndEvent is still called.
+        jsonStr = File.ReadAllText(GetLocalSavePath(soundListPath));
         var jsonDict = MiniJSON_IAB.Json.Deserialize(jsonStr) as Dictionary<string, object>;
         if (jsonDict != null)
         {
