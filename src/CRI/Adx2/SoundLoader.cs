@@ -245,6 +245,10 @@ namespace CRI.Adx2
 			else
 			{
 				m_isLoading = false;
+				if (endEvent != null)
+				{
+					endEvent(ErrorStatus.None);
+				}
 			}
 		}
 
