@@ -968,12 +968,14 @@ Debug.Log("error");
 							else
 							{
 								// With a fade-in, the volume is set to 0 and pushed to the
-								// playback before resuming. The ramp then runs to 1.0 regardless
-								// of the source or category volume.
-								SetVolume(0,1.0f,0.0f);
+								// playback before resuming. The ramp then runs back to the
+								// prepared source and category volume.
+								float targetVolume = m_playerVolume;
+								m_playerVolume = 0f;
+								m_player.SetVolume( m_playerVolume );
 								m_player.Update( m_playback );
 								m_playback.Resume(CriAtomEx.ResumeMode.PreparedPlayback);
-								StartCoroutine(VolumeUpdate(1.0f,fadeTime));
+								StartCoroutine(VolumeUpdate(targetVolume,fadeTime));
 							}
 							return false;
 
@@ -1030,16 +1032,16 @@ Debug.Log("error");
 
 				if(fadeTime==-1f)
 				{
-					m_player.SetFadeOutTime(-1);
-					m_player.Stop(false);
+					m_source.player.SetFadeOutTime(-1);
+					m_source.player.Stop(false);
 					m_isPlayToTheLast = false;
 				}
 				else
 				{
-					m_player.SetFadeOutTime((int)(fadeTime*1000));
+					m_source.player.SetFadeOutTime((int)(fadeTime*1000));
 					// A fade time of 0 stops at once, and any other value fades over the given
 					// seconds.
-					m_player.Stop(fadeTime==0f? true : false);
+					m_source.player.Stop(fadeTime==0f? true : false);
 					m_isPlayToTheLast = false;
 				}
 			}
@@ -1599,6 +1601,10 @@ Debug.Log("error");
 			}
 
 			SoundCategory category = GetSoundCategory(cueSheetName);
+			if(category == SoundCategory.Max)
+			{
+				return;
+			}
 
 			category = TranslateSoundCategory(category);
 
@@ -1767,7 +1773,7 @@ Debug.Log("error");
 
 		public static void SetAisac(SoundCategory category,string cueName,string controlName,float value ,float time = 0.0f )
 		{
-			BGMPlayer player = (BGMPlayer)GetPlayer(category,cueName);
+			ISoundPlayer player = GetPlayer(category,cueName);
 
 			if(player==null)
 			{
@@ -1867,6 +1873,10 @@ Debug.Log("error");
 			}
 
 			ISoundPlayer player = GetPlayer(info);
+			if(player==null)
+			{
+				return;
+			}
 
 			if(info.category == SoundCategory.BGM)
 			{
@@ -1979,6 +1989,12 @@ Debug.Log("error");
 
 		void OnDestroy()
 		{
+			// A second instance that removed itself in Awake leaves the running manager untouched.
+			if(Instance != this)
+			{
+				return;
+			}
+
 			// Passing 0 stops every player immediately, without fading. It does nothing if
 			// initialization never finished.
 			Stop(0f);
@@ -2124,8 +2140,12 @@ Debug.Log("error");
 			if(result == null)
 			{
 				// When no player is free, the first player in the list is reused whatever it is
-				// doing. Its next Play replaces what it was playing.
+				// doing. A BGM player is stopped first so its next Play starts the new cue.
 				result = Instance.players[(int)category][0];
+				if(category == SoundCategory.BGM)
+				{
+					result.ForceStop(-1f);
+				}
 			}
 
 			return result;
@@ -2340,7 +2360,7 @@ Debug.Log("error");
 			SoundCategory category = GetSoundCategory(cueSheetName);
 
 			// 再生が終了するまで待機
-			yield return new WaitWhile(() => {return IsPlaying(category, cueSheetName);});
+			yield return new WaitWhile(() => {return category != SoundCategory.Max && IsPlaying(category, cueSheetName);});
 
 			// 再生終了後にアンロード
 			Instance.m_loader.UnBind(cueSheetName);
@@ -2379,26 +2399,29 @@ Debug.Log("error");
 		{
 			SoundDownloadSaveData saveData = SoundDownloadSaveData.Load();
 			SoundDataInfo info = saveData.Get(sheetName);
-			// The flag is set before anything else, so IsDownloading reports true even for sheets
-			// that need no download.
+			// The flag is set before anything else. A sheet that needs no download clears it again
+			// before returning.
 			Instance.m_isDownloading = true;
 
 			if(null != Instance.m_downloader.GetDownloadPath(sheetName))
 			{
 				// When the sheet has a download path but no saved record, the callback fires now.
-				// Execution still continues to the unload and download steps below.
+				// Execution then returns without the unload and download steps below.
 				if(null == info)
 				{
+					Instance.m_isDownloading = false;
 					if(null != endEvent)
 					{
 						endEvent(SoundDownloader.ErrorStatus.None);
 					}
+					return;
 				}
 				else
 				{
 					// 最新データだった場合はバインドを行いコールバックを戻す
 					if(Instance.m_downloader.IsDownloaded(info.path) && Instance.m_downloader.IsLatest(info.sheetName))
 					{
+						Instance.m_isDownloading = false;
 						if(!isBind)
 						{
 							if(null != endEvent)
@@ -2418,6 +2441,7 @@ Debug.Log("error");
 								endEvent(SoundDownloader.ErrorStatus.None);
 							}
 						}
+						return;
 					}
 				}
 			}
