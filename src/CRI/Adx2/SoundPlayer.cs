@@ -220,10 +220,11 @@ namespace CRI.Adx2
 		/// <param name="time">時間</param>
 		public void SetAisac(string controlName, float value, float time = 0.0f)
 		{
-			// Only zero sets the control at once, and such a set does not update m_aisacValue.
+			// Only zero sets the control at once, and such a set also updates m_aisacValue.
 			if (time == 0.0f)
 			{
 				m_source.SetAisacControl(controlName, value);
+				m_aisacValue = value;
 			}
 			else
 			{
@@ -426,7 +427,7 @@ namespace CRI.Adx2
 		{
 			float endTime = Time.fixedUnscaledTime + time;
 			float timeRate = 0.0f;
-			// Starts from the last faded value, not from the control's current value.
+			// Starts from the last set or faded value, not from the control's current value.
 			float startValue = m_aisacValue;
 			float diffValue = value - m_aisacValue;
 
