@@ -426,13 +426,13 @@ namespace Game.UIEventTrigger
             float heightDiv2 = canvasRectTransform.rect.height * 0.5f;
 
             // Both copies go to the same point, so the drag object and sprite copy stay together.
-            draggingObject.transform.position = new Vector2(
+            draggingObject.transform.position = canvasRectTransform.TransformPoint(new Vector2(
                 eventData.position.x * canvasWidthScale - widthDiv2,
-                eventData.position.y * canvasHeightScale - heightDiv2);
+                eventData.position.y * canvasHeightScale - heightDiv2));
 
-            cloneObject.transform.position = new Vector2(
+            cloneObject.transform.position = canvasRectTransform.TransformPoint(new Vector2(
                 eventData.position.x * canvasWidthScale - widthDiv2,
-                eventData.position.y * canvasHeightScale - heightDiv2);
+                eventData.position.y * canvasHeightScale - heightDiv2));
         }
 
         //
