@@ -26,6 +26,7 @@ public class PopupManager : Game.Require.DontDestroy<PopupManager>
 	private List<SkillTreeRewardData> skillTreeRewardList = new List<SkillTreeRewardData>();
 	private List<IEnumerator> popupList = new List<IEnumerator>();
 	private List<IEnumerator> PopupList => popupList;
+	private bool isPlayingPopups;
 
 	public RewardPopup RewardPopup => rewardPopup;
 
@@ -117,9 +118,8 @@ public class PopupManager : Game.Require.DontDestroy<PopupManager>
 		// The list popup is always queued last, even when no reward qualifies for its own popup.
 		popupList.Add(OpenRewardListPopup(rewards));
 
-		// Each call starts a new coroutine over the shared popupList. Overlapping calls can
-		// therefore play the same enumerators twice or change the list while it is being
-		// enumerated.
+		// Each call plays the shared popupList. If it is already being shown, the new entries
+		// join the running queue.
 		PopupListPlay();
 	}
 	public IEnumerator IEOpenRewardPopup(RewardData reward, string getText = "", System.Action onEnded = null)
@@ -323,18 +323,26 @@ public class PopupManager : Game.Require.DontDestroy<PopupManager>
 	// 保持する ポップアップ
 	public void PopupListPlay()
 	{
+		if (isPlayingPopups)
+		{
+			return;
+		}
 		StartCoroutine(OpenRewardsPopup());
 	}
 
 	// ポップアップのリストで来た順に表示
 	private IEnumerator OpenRewardsPopup()
 	{
-		foreach (var popup in popupList)
+		isPlayingPopups = true;
+		while (popupList.Count > 0)
 		{
+			var popup = popupList[0];
+			popupList.RemoveAt(0);
 			// Yielding an IEnumerator inside a Unity coroutine runs it as a nested routine, so
 			// popups are shown strictly one after another.
 			yield return popup;
 		}
+		isPlayingPopups = false;
 		popupList.Clear();
 		if (endAction != null)
 		{
