@@ -212,10 +212,11 @@ public class Scenario3d : MonoBehaviour
                     .Subscribe(_ =>
                     {
                         // 構築した Actor を保持（処理効率の向上を図るため）
-                        if (!actors.ContainsKey(charaId))
+                        if (actors.ContainsKey(charaId) && actors[charaId] != actorComponent)
                         {
-                            actors.Add(charaId, actorComponent);
+                            Destroy(actors[charaId].gameObject);
                         }
+                        actors[charaId] = actorComponent;
 
                         // TargetObject を設定
                         var lookAtTarget = new GameObject("LookAtTarget");
@@ -258,11 +259,10 @@ public class Scenario3d : MonoBehaviour
                         // 初期姿勢決定
                         actorComponent.HeadLook.LockOn = true;
                         var transform = go.transform;
-                        transform.eulerAngles = new Vector3(0, 180, 0); // 初期向きをカメラに向けておく
-                        // The initial euler of 180 matches the +180 offset, so the stored rotateY
-                        // of 180 corresponds to a raw yaw of 360 and not to a scenario rotation of
-                        // 0.
-                        state.rotateY = 180f;
+                        transform.eulerAngles = new Vector3(0, (rotationY ?? 0f) + 180f, 0); // 初期向きをカメラに向けておく
+                        // The initial euler includes the +180 offset, so the stored rotateY is the
+                        // scenario rotation, 0 when none is given.
+                        state.rotateY = rotationY ?? 0f;
 
                         postAction();
                         ret.OnNext(Unit.Default);
