@@ -176,7 +176,7 @@ namespace SceneManage
                 }
                 scene = new Scene.SceneData(prevScene);
             }
-            else if (sideMenuLastAccessSceneName == SceneManager.GetSceneAt(1).name)
+            else if (SceneManager.sceneCount > 1 && sideMenuLastAccessSceneName == SceneManager.GetSceneAt(1).name)
             {
                 // リムーブが動かないのでその場合はmainSceneをロードする
                 Scene.Scenes prevScene = Scene.Scenes.None;
@@ -480,7 +480,7 @@ namespace SceneManage
                     // With no data, the first add scene becomes the history entry and the rest
                     // become its add scenes, e.g. [A, B, C] gives SceneData(A, [B, C]) and [A]
                     // gives SceneData(A).
-                    if (sceneData == null && addScenes != null)
+                    if (sceneData == null && addScenes != null && addScenes.Length > 0)
                     {
                         if (addScenes.Length > 1)
                         {
