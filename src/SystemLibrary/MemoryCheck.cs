@@ -25,7 +25,7 @@ namespace SystemLibrary
 		public static long GetSerializedSize(object objGraph)
 		{
 			long retVal = 0;
-			object graph = new object();
+			object graph = objGraph;
 			using (Stream memory = new MemoryStream())
 			{
 				var formatter = new BinaryFormatter();
