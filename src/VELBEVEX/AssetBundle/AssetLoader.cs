@@ -183,7 +183,7 @@ namespace VELBEVEX.AssetBundle
 			// 通常loaderの場合
 			return assetNames
 				.Select((assetName, i) => // それぞれのassetを取得
-			        LoadAsObservable<T>(assetBundleName, assetName)
+			        LoadAsObservable<T>(assetBundleName, assetName, isAutoUnload, retryHandlingEvent)
 			        .Select(obj => new KeyValuePair<T, int>(obj, i))) // i番目のKeyValueにして、
 				.Merge() // Mergeすると(値, 要求順番) が完了順で取得できる
 				.ToList() // 全て揃うまでListで受け取ってから
