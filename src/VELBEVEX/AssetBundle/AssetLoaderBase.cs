@@ -68,11 +68,11 @@ namespace VELBEVEX.AssetBundle
 					var names = this.assetBundleManifest.GetAllAssetBundles();
 					this.hashDict.Clear();
 					foreach(var name in names) {
-						// Bundle names are expected to carry a "_suffix"; a name without '_' gives
-						// idx -1 and Remove throws. Example: "ui_abc123" maps key "ui" to
+						// Bundle names are expected to carry a "_suffix"; a name without '_' is
+						// used as its own key. Example: "ui_abc123" maps key "ui" to
 						// "ui_abc123".
 						var idx = name.LastIndexOf('_');
-						var newName = name.Remove(idx);
+						var newName = idx < 0 ? name : name.Remove(idx);
 						// On duplicate keys the first name listed by the manifest wins.
 						if(!this.hashDict.ContainsKey(newName)) this.hashDict[newName] = name;
 					}
@@ -101,6 +101,7 @@ namespace VELBEVEX.AssetBundle
 
 		public virtual void UnloadScene(string assetBundleName, string sceneName, bool isUnloadScene, Action completedEvent) {
 			if(isUnloadScene) {
+				if(AssetBundleConfig.IsAppendHashName && hashDict.ContainsKey(assetBundleName)) assetBundleName = hashDict[assetBundleName];
 				SceneManager.UnloadSceneAsync(sceneName)
 					.AsAsyncOperationObservable()
 					.First(o => null == o || o.isDone)
