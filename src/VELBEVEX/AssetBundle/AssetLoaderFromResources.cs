@@ -59,6 +59,9 @@ namespace VELBEVEX.AssetBundle
 					if(completedEvent != null) completedEvent();
 				});
 			}
+			else {
+				if(completedEvent != null) completedEvent();
+			}
 		}
 		
 		public override CachedAssetBundleData Download(string assetBundleName, Action completedEvent, Action<AssetBundleException> errorEvent = null, RetryHandlingDelegate retryHandlingEvent = null) {
