@@ -10,7 +10,7 @@ namespace VELBEVEX
 			Spec spec = Spec.Medium;
 
             //端末判定
-            spec = CheckGpu(SystemInfo.graphicsDeviceName, BasicConfig.Instance.AndroidGpuList);
+            spec = CheckGpu(SystemInfo.graphicsDeviceName, BasicConfig.Instance != null ? BasicConfig.Instance.AndroidGpuList : null);
 
 			return spec;
 		}
