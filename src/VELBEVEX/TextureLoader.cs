@@ -77,9 +77,18 @@ namespace VELBEVEX
                         //暗号文の上位16バイトは暗号生成時のIVで残りは暗号文
 
                         var encryptIvKey = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(fileName));
-                        // The decrypted bytes come from this PlayerPrefs string, not from the file
-                        // opened above; the file is only checked for existence and opened.
+                        // The decrypted bytes come from this PlayerPrefs string; the file opened
+                        // above is read directly only when no such string was stored.
                         var encryptString = PlayerPrefs.GetString(encryptIvKey, null);
+                        if (string.IsNullOrEmpty(encryptString))
+                        {
+                            var plainTexture = GetTexture(reader.ReadBytes((int)stream.Length));
+                            if (completeEvent != null)
+                            {
+                                completeEvent(plainTexture);
+                            }
+                            return;
+                        }
                         var encrypt = Convert.FromBase64String(encryptString);
                         var currentIV = new byte[BlockByteSize];
                         // The stored string must hold at least BlockByteSize bytes, or this length
@@ -125,9 +134,8 @@ namespace VELBEVEX
                     .First(_ => req.isDone)
                     .Subscribe(_ =>
                             {
-                                // Only network errors are checked here, so an HTTP error response
-                                // still takes the save path with whatever body was returned.
-                                if (!req.isNetworkError)
+                                // Network and HTTP errors both skip the save path.
+                                if (!req.isNetworkError && !req.isHttpError)
                                 {
                                     //セーブ
                                     var directory = Path.GetDirectoryName(localPath);
