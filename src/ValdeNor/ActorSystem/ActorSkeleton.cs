@@ -46,7 +46,7 @@ namespace ValdeNor.ActorSystem
         {
             GameObject go = new GameObject(name);
             // OR-ing keeps any flags already set on the new object.
-            go.hideFlags |= HideFlags.Foldout;
+            go.hideFlags |= HideFlags.None;
             // A null parent leaves the object at the scene root on layer 0.
             go.layer = parent ? parent.gameObject.layer : 0;
             Transform t = go.transform;
@@ -172,7 +172,10 @@ namespace ValdeNor.ActorSystem
             Transform t;
             if (boneMap.TryGetValue(boneName, out t))
             {
-                DestroyImmediate(t.gameObject);
+                if (t != null)
+                {
+                    DestroyImmediate(t.gameObject);
+                }
                 boneMap.Remove(boneName);
             }
         }
