@@ -66,8 +66,8 @@ namespace ValdeNor.ActorSystem.Build
         }
 
         /// <summary>
-        /// Unlike Build, this path always adds the lip sync controller, whatever lipSyncEnabled
-        /// says, and does not check whether its context loaded.
+        /// Like Build, this path adds the lip sync controller only when lipSyncEnabled is set
+        /// and its context loaded.
         /// </summary>
         public override IEnumerator yBuildAsync(ActorContext.Option option = null)
         {
@@ -113,8 +113,11 @@ namespace ValdeNor.ActorSystem.Build
                 .ContinueWith(src =>
                 {
                     // 口パク
-                    var lipsyncController = work.skeleton.gameObject.AddComponent<ActorLipSyncController>();
-                    lipsyncController.Setup(src.LipsyncContext, work.renderers, src.ActorFacialController);
+                    if (lipSyncEnabled && src.LipsyncContext)
+                    {
+                        var lipsyncController = work.skeleton.gameObject.AddComponent<ActorLipSyncController>();
+                        lipsyncController.Setup(src.LipsyncContext, work.renderers, src.ActorFacialController);
+                    }
                     return Observable.ReturnUnit();
                 }).ToYieldInstruction();
         }
