@@ -77,6 +77,10 @@ namespace ValdeNor.ActorSystem.FacialModule
         {
             this.param = param;
             closeWeights = GetCloseWeights();
+            if ( isAutoBlink && isActiveAndEnabled )
+            {
+                SetAutoBlink();
+            }
         }
 
         public FacialPartID BlinkPartId
@@ -101,16 +105,20 @@ namespace ValdeNor.ActorSystem.FacialModule
 
         public void Blink()
         {
+            bool wasBlinking = IsBlinking;
             StopBlink();
             if ( blinkPartId == FacialPartID.None || dontBlink ) return;
-            blinkCoroutine = StartCoroutine( yBlink() );
+            blinkCoroutine = StartCoroutine( yBlink( wasBlinking ) );
         }
 
-        IEnumerator yBlink()
+        IEnumerator yBlink( bool keepOpenWeights )
         {
-            // The open pose is captured when the blink starts, so changes made during the blink
-            // are overwritten on reopening.
-            openWeights = GetOpenWeights();
+            // The open pose is captured when a blink starts from open eyes, so changes made during
+            // the blink are overwritten on reopening.
+            if ( !keepOpenWeights || openWeights == null )
+            {
+                openWeights = GetOpenWeights();
+            }
 
             // Parts are fetched again each frame, so parts added mid-blink also get blended.
             foreach ( var part in facialController.GetParts( blinkPartId ) )
@@ -227,6 +235,7 @@ namespace ValdeNor.ActorSystem.FacialModule
             }
             // Random.Range on floats includes both ends; each blink schedules the next one, so the
             // chain runs until cancelled.
+            if ( param == null ) return;
             Invoke( "AutoBlink", UnityEngine.Random.Range( param.autoBlinkIntervalMin, param.autoBlinkIntervalMax ) );
         }
 
