@@ -223,12 +223,17 @@ namespace ValdeNor.ActorSystem.FacialModule
         }
 
         /// <summary>
-        /// Only the first Mouth part changes, and currPresetId is left as it was. There is no null
-        /// check on the preset, unlike SetPreset.
+        /// Only the first Mouth part changes, and currPresetId is left as it was. An unknown
+        /// preset ID logs a warning and changes nothing, as in SetPreset.
         /// </summary>
         public void ResetPreset (int presetId, float interpTime = 0.0f)
         {
             var p = preset[presetId];
+            if (p == null)
+            {
+                Debug.LogWarningFormat("FacialMasterNot found. faceType:{0}", presetId);
+                return;
+            }
             for (int i = 0, n = partList.Count; i < n; ++i)
             {
                 var a = partList[i];
