@@ -29,10 +29,10 @@ namespace ValdeNor.ActorSystem.FacialModule
 
         public FacialPartID PartId { get { return partId; } }
         /// <summary>
-        /// None matches every part; otherwise the ids are tested as bit flags, so a combined id
+        /// Any matches every part; otherwise the ids are tested as bit flags, so a combined id
         /// matches each of its parts.
         /// </summary>
-        public bool Is( FacialPartID partId ) { return ( partId == FacialPartID.None ) ? true : ( ( this.partId & partId ) != 0 ); }
+        public bool Is( FacialPartID partId ) { return ( partId == FacialPartID.Any ) ? true : ( ( this.partId & partId ) != 0 ); }
 
         public bool Contains( string targetName )
         {
