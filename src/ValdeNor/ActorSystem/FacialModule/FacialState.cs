@@ -18,7 +18,7 @@ namespace ValdeNor.ActorSystem.FacialModule
             {
                 // A missing name reads as weight 0, so an absent entry means fully off rather than
                 // left alone.
-                int idx = Array.FindIndex( targets, i => i.name == targetName );
+                int idx = targets == null ? -1 : Array.FindIndex( targets, i => i.name == targetName );
                 if ( idx >= 0 )
                 {
                     return targets[idx];
