@@ -109,7 +109,7 @@ namespace ValdeNor.ActorSystem.HeadLookModule
         public static IObservable<ActorHeadLookController> CreateAsync(GameObject owner, ActorSkeleton skeleton, ActorRenderers renderers, int charaId, bool eyeOnly = false, Vector3? lookAtTargetOffset = null)
         {
             // Emits only once loading finishes; a failed load never signals the subject.
-            var ret = new Subject<ActorHeadLookController>();
+            var ret = new ReplaySubject<ActorHeadLookController>();
             var This = owner.GetComponent<ActorHeadLookController>();
             if (This == null)
             {
@@ -148,7 +148,7 @@ namespace ValdeNor.ActorSystem.HeadLookModule
         //パスの関係上、charaIdを直接指定できる
         private IObservable<Unit> SetupAsync(ActorSkeleton skeleton, ActorRenderers renderers, int charaId, bool eyeOnly = false, Vector3? lookAtTargetOffset = null)
         {
-            var subject = new Subject<Unit>();
+            var subject = new ReplaySubject<Unit>();
 
             var loadContextObs = context == null
                 ? AssetLoader
@@ -210,8 +210,11 @@ namespace ValdeNor.ActorSystem.HeadLookModule
 
         private void SetupHeadLook(ActorSkeleton skeleton, bool eyeOnly, Vector3 targetOffset)
         {
-            // Adds a new HeadLookController each call, so repeated setup stacks components.
-            headlook = gameObject.AddComponent<HeadLookController>();
+            // Adds a HeadLookController on first setup; later setups reuse it.
+            if (headlook == null)
+            {
+                headlook = gameObject.AddComponent<HeadLookController>();
+            }
             headlook.targetOffset = targetOffset;
             if (!skeleton.TryGetValue(context.rootBoneName, out headlook.rootNode))
             {
