@@ -37,9 +37,11 @@ namespace ValdeNor.ActorSystem.IKModule
             // Rebuilds parts from serialized contexts when the component is loaded with data.
             if(contextList != null)
             {
-                for(var i=0; i<contextList.Count; i++)
+                var loaded = new List<ActorIKContext>(contextList);
+                contextList.Clear();
+                for(var i=0; i<loaded.Count; i++)
                 {
-                    CreateIKController(contextList[i]);
+                    CreateIKController(loaded[i]);
                 }
             }
         }
@@ -63,7 +65,10 @@ namespace ValdeNor.ActorSystem.IKModule
             for(var i=0; i<context.parts.Length; i++)
             {
                 var part = ActorIKPart.Create(ref context.parts[i], skeleton);
-                parts.Add(part);
+                if (part != null)
+                {
+                    parts.Add(part);
+                }
             }
         }
 
