@@ -116,6 +116,11 @@ namespace ValdeNor.ActorSystem.IKModule
             // The terminal bone is sampled after animation, so the control point blends from the
             // animated pose toward the target. For example, weight 0.25 puts it a quarter of the
             // way.
+            if (!controlPoint)
+            {
+                return;
+            }
+
             animateNativePosition = TerminalBone.position;
             controlPoint.position = Vector3.Lerp(animateNativePosition, target.position, weight);
         }
