@@ -286,7 +286,7 @@ namespace ValdeNor.ActorSystem.InteractModule
             childLocalSize.y *= 1.0F / scale.y;
             childLocalSize.z *= 1.0F / scale.z;
 
-            return scaleRoot.localToWorldMatrix * childLocalSize;
+            return scaleRoot.localToWorldMatrix.MultiplyPoint3x4(childLocalSize);
         }
 
         /// <summary>
