@@ -127,7 +127,7 @@ namespace ValdeNor.ActorSystem.ShadingModule
                 }
             }
 
-            var scale = GetOutlineScale();
+            var scale = GetOutlineScale() * outlineScale;
 
             foreach (var material in renderers.Materials)
             {
@@ -148,7 +148,7 @@ namespace ValdeNor.ActorSystem.ShadingModule
             // The bone origin and the bone's up direction are projected to clip space and the z is
             // dropped. The length of the gap is the on-screen size of one unit.
             Vector2 origin = matrix.MultiplyPoint(new Vector3(0.0f, 0.0f, 0.0f));
-            Vector2 up = matrix.MultiplyPoint(bone.transform.up);
+            Vector2 up = matrix.MultiplyPoint(new Vector3(0.0f, 1.0f, 0.0f));
 
             // The outline scale is the inverse of the screen size, so a smaller projected actor
             // gets thicker outlines. For example, a length of 0.5 gives 2, within the clamp range.
