@@ -22,10 +22,14 @@ namespace ValdeNor.Card
         public CardData GetCardData(int cardID)
         {
             var cardData = new CardData();
-            cardData.SetCardData(cardList.Find(x => x.CardID == cardID));
-            if (cardData == null)
+            var source = cardList.Find(x => x.CardID == cardID);
+            if (source == null)
             {
                 Debug.LogErrorFormat("見つかりませんでした  {0}", cardID);
+            }
+            else
+            {
+                cardData.SetCardData(source);
             }
 
             return cardData;
@@ -72,6 +76,7 @@ namespace ValdeNor.Card
             // Descending by total stats: a card with 300 comes before one with 250. Subtracting is
             // enough while the totals stay within int range.
             array.Sort((a, b) => b.GetAllParams() - a.GetAllParams());
+            count = Math.Min(count, array.Count);
             var retCards = new CardData[count];
             for (var i = 0; i < count; i++)
             {
