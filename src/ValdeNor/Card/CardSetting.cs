@@ -51,6 +51,11 @@ namespace ValdeNor.Card
             // Art loaded through SetCard is written back to the shared manager or team data, so
             // later cards can reuse it.
             isCacheCardData = true;
+            if (differentResourceData != null)
+                differentResourceData.Release();
+            differentResourceData = null;
+            illustSprite = null;
+            changedIllustSprite = null;
 
             this.isTeamCardData = isTeamCardData;
             isIllustChanged = isTeamCardData ? CardData.IsTeamIllustChanged : CardData.IsIllustChanged;
@@ -58,6 +63,7 @@ namespace ValdeNor.Card
             cardImage.color = Color.clear;
             if (cardTapAction != null)
             {
+                cardButton.enabled = true;
                 cardButton.interactable = true;
                 tapAction = cardTapAction;
             }
