@@ -133,11 +133,10 @@ namespace ValdeNor.Cutscene
 				size = 2;
 			}
 			this.controller = controller;
-			// An empty array is replaced by one zero entry, yet a size of 1 or 2 would still index
-			// past it.
+			// An empty array is replaced by three zero entries, one for each size slot.
 			if(correctPositions == null || correctPositions.Length == 0)
 			{
-				correctPositions = new Vector3[] { Vector3.zero };
+				correctPositions = new Vector3[] { Vector3.zero, Vector3.zero, Vector3.zero };
 			}
 		}
 
