@@ -31,12 +31,12 @@ namespace ValdeNor.Cutscene
 
         protected override void OnTerminate(ActorFacialController facial)
         {
-            // Applies the begin state when terminated while inactive but still playing, so
+            // Applies the end state when terminated while inactive but still playing, so
             // skipping on the first frame does not leave the face in its pre-action state.
             if (facial && !activeSelf && IsPlaying)
             {
                 // 1fめでスキップした場合開始前のステートで終了してしまうので、継続フラグが立っていたら終了時のステートを適用する
-                facial.SetState(GetBeganState(facial));
+                facial.SetState(GetEndState(facial));
             }
 
             base.OnTerminate(facial);
