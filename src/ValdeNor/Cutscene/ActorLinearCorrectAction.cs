@@ -33,7 +33,7 @@ namespace ValdeNor.Cutscene
 		};
 
 		/// <summary>
-		/// Stays null when targetActorIndex is negative, so Clear must not run without a matching
+		/// Stays null when targetActorIndex is negative, so Clear does nothing without a matching
 		/// Set.
 		/// </summary>
 		private ActorInteractController controller;
@@ -169,6 +169,11 @@ namespace ValdeNor.Cutscene
 		/// </summary>
 		private void Clear(ActorInteractController controller)
 		{
+			if (this.controller == null)
+			{
+				return;
+			}
+
 			this.controller.InitCorrect();
 			this.controller = null;
 		}
