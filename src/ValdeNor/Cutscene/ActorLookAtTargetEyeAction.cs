@@ -52,6 +52,7 @@ namespace ValdeNor.Cutscene
 
         protected override void OnReverseEnter(ActorHeadLookController headLook)
         {
+            prevState = headLook.GetEyeDirectionState();
             headLook.ManualControl = false;
             SetTarget(headLook);
         }
@@ -98,9 +99,11 @@ namespace ValdeNor.Cutscene
                 go.hideFlags = HideFlags.DontSave;
 
                 target = go.transform;
-                // The target is parented to an instantiated copy of this action's object, and
-                // ClearTarget destroys only the target, not that copy.
-                target.SetParent(Object.Instantiate(this).transform);   // 移動しないよう親を作る
+                // The target is parented to an empty temporary object, and ClearTarget destroys
+                // that parent together with the target.
+                var parent = new GameObject(name + "_LookAtTargetRoot");
+                parent.hideFlags = HideFlags.DontSave;
+                target.SetParent(parent.transform);   // 移動しないよう親を作る
             }
             headLook.LookTarget = target;
         }
@@ -116,7 +119,7 @@ namespace ValdeNor.Cutscene
 
             if (target)
             {
-                GameObject.DestroyImmediate(target.gameObject);
+                GameObject.DestroyImmediate(target.parent ? target.parent.gameObject : target.gameObject);
                 target = null;
             }
         }
