@@ -19,7 +19,11 @@ namespace ValdeNor.Cutscene
                 CameraGroup group = parent as CameraGroup;
                 if (group)
                 {
-                    cameraCache = group.GetCamera().Body;
+                    var groupCamera = group.GetCamera();
+                    if (groupCamera != null)
+                    {
+                        cameraCache = groupCamera.Body;
+                    }
                 }
             }
             base.OnInitialize();
