@@ -83,7 +83,7 @@ namespace ValdeNor.Cutscene
                     float timeScale = action.timeScale;
                     float upperTime = action.duration;
                     float lowTime = 1.0f / timeScale * upperTime;
-                    float reducedTime = Mathf.Min(runningTime / lowTime, upperTime) + Mathf.Max(0.0f, runningTime - lowTime);
+                    float reducedTime = Mathf.Min(runningTime * timeScale, upperTime) + Mathf.Max(0.0f, runningTime - lowTime);
                     // Time is shifted before the next action is checked, so later actions are
                     // compared against the already-adjusted time.
                     time = time + (reducedTime - runningTime);
@@ -131,7 +131,7 @@ namespace ValdeNor.Cutscene
                     float lowTime = 1.0f / timeScale * upperTime;
                     // Same scaling as GetEffectedTimeByHead, applied to the time from the inverted
                     // point to the action's end.
-                    float reducedTime = Mathf.Min(runningTime / lowTime, upperTime) + Mathf.Max(0.0f, runningTime - lowTime);
+                    float reducedTime = Mathf.Min(runningTime * timeScale, upperTime) + Mathf.Max(0.0f, runningTime - lowTime);
 
                     // 実際の時間ではどれだけ逆の作用をさせたいか
                     // 反転させた時間を基準にしていて、差分が逆に作用させたい分なので、反転した時間に差分を足してその時間がreducedTime相当になるように調整する
