@@ -91,8 +91,8 @@ namespace ValdeNor.Cutscene
                 else if (actorIndex == -2)
                 {
                     var cam = player.GetCamera().Body;
-                    trans.localPosition = cam.transform.position + cam.transform.localRotation * position;
-                    trans.localRotation = cam.transform.rotation * Quaternion.Euler(rotate);
+                    trans.position = cam.transform.position + cam.transform.rotation * position;
+                    trans.rotation = cam.transform.rotation * Quaternion.Euler(rotate);
                 }
                 // Negative indices other than -1 and -2, or -1 with no locator instance, report
                 // success and keep the prefab's placement.
@@ -127,7 +127,7 @@ namespace ValdeNor.Cutscene
                     else
                     {
                         // モデルからのワールド座標指定
-                        trans.position = trans.localToWorldMatrix * position;
+                        trans.position = bone.localToWorldMatrix.MultiplyPoint3x4(position);
                         trans.rotation = Quaternion.Euler(trans.rotation.eulerAngles + rotate);
                     }
                     return true;
