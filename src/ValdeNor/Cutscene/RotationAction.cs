@@ -79,7 +79,10 @@ namespace ValdeNor.Cutscene
 					trans.rotation = Vector3.Lerp(m_rotation, m_endRotation, m_singleCurve.Evaluate(p));
 					break;
 				case AnimationCurveType.Multi:
-					trans.rotation = Vector3.Lerp(m_rotation, m_endRotation, m_multiCurveX.Evaluate(p));
+					trans.rotation = new Vector3(
+						Mathf.Lerp(m_rotation.x, m_endRotation.x, m_multiCurveX.Evaluate(p)),
+						Mathf.Lerp(m_rotation.y, m_endRotation.y, m_multiCurveY.Evaluate(p)),
+						Mathf.Lerp(m_rotation.z, m_endRotation.z, m_multiCurveZ.Evaluate(p)));
 					break;
 			}
 		}
