@@ -173,13 +173,18 @@ namespace ValdeNor.Cutscene
         }
 
         /// <summary>
-        /// Snaps to the end of the base curve, not the end of the last division section. With
-        /// divisions, the final pose can therefore differ from where the last section stops.
+        /// Snaps to the end of the last division section, or to the end of the base curve when
+        /// there are no divisions.
         /// </summary>
         protected override void OnExit(ITransformEntity trans)
         {
             if (m_bezier != null)
             {
+                if (m_divisionList != null && m_divisionList.Count > 0)
+                {
+                    SecondBezierDivisionData ds = m_divisionList[m_divisionList.Count - 1];
+                    m_bezier.Initialize(ds.Position1, ds.Position2, ds.Position3);
+                }
                 trans.position = m_bezier.GetPointAtTime(1f);
                 m_bezier = null;
             }
