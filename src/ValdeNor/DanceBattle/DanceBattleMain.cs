@@ -1032,12 +1032,14 @@ namespace ValdeNor.DanceBattle
             dialog = Require.DontDestroy<PopupManager>.Instance.CreateDefaultDialog();
             if (User.User.IsTutorialEnd)
             {
-                // In the ending demo, the game resumes at once without showing a dialog. The
-                // dialog instance created above has already been assigned, though.
+                // In the ending demo, the game resumes on the next frame, after the caller has
+                // paused, without showing a dialog. The dialog instance created above is left
+                // unopened and the field is cleared.
                 if (CurrentState == DanceBattleState.EndingDemo)
                 {
                     //roulette didn't work unless waited until the demo was done
-                    OnResume();
+                    dialog = null;
+                    Observable.NextFrame().Subscribe(_ => OnResume()).AddTo(gameObject);
                     return;
                 }
                 string title = String.Empty;
