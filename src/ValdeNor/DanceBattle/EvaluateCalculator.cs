@@ -408,9 +408,10 @@ namespace ValdeNor.DanceBattle
                         if (time > 0.4f)
                         {
                             // Float subtraction can leave a tiny positive remainder, which costs
-                            // one extra step and pushes the score slightly past the held amount.
-                            temp -= rate;
-                            scoreData.Score += rate;
+                            // one extra step; each step is capped at the amount still held.
+                            float step = Mathf.Min(rate, temp);
+                            temp -= step;
+                            scoreData.Score += step;
 
                             time = 0f;
                             startTime = DanceBattleUtility.DanceBattle.ElapsedTime;
