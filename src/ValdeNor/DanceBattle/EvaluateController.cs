@@ -548,7 +548,7 @@ namespace ValdeNor.DanceBattle
 
                     if (removeLongNoteEndIdx >= 0 && targetList.Count > removeLongNoteEndIdx)
                     {
-                        if (targetList[removeLongNoteEndIdx] != null && targetList[removeLongNoteEndIdx].NoteData.NoteType == NoteType.LongEnd)
+                        if (targetList[removeLongNoteEndIdx] != null && targetList[removeLongNoteEndIdx].NoteData != null && targetList[removeLongNoteEndIdx].NoteData.NoteType == NoteType.LongEnd)
                         {
                             targetList[removeLongNoteEndIdx].ReceiveEvaluate(EvaluateType.Miss);
                             targetList[removeLongNoteEndIdx] = null;
@@ -567,9 +567,9 @@ namespace ValdeNor.DanceBattle
                 prevNoteType = NoteType.None;
             }
 
-            // This dereferences tapEffect without the null check used elsewhere, so a null
-            // tapEffect throws here.
-            tapEffect.PlayEffect(prevState, prevNote);
+            // Like the other uses, this skips the effect when no tapEffect was given.
+            if (tapEffect != null)
+                tapEffect.PlayEffect(prevState, prevNote);
         }
 
         /// <summary>
