@@ -569,6 +569,7 @@ namespace ValdeNor.DanceBattle
                             this.evaluateManager.UpdateProgress(elapsedTime);
                         }
 
+                        overWrite = false;
                         this.IsLockFieldAttribute = false;
                     }
                     else if (this.IsLockFieldAttribute && 
@@ -938,7 +939,7 @@ namespace ValdeNor.DanceBattle
 
                     PlayerCurrentNoteIndex = i + 1;
                 }
-            });
+            }).AddTo(this.gameObject);
         }
 
         public void ShowPlayerIcons(bool defaultShow)
@@ -1162,7 +1163,7 @@ namespace ValdeNor.DanceBattle
                     
                     RivalCurrentNoteIndex = i + 1;
                 }
-            });
+            }).AddTo(this.gameObject);
         }
 
         public void SetRivalKillerTrick()
