@@ -65,7 +65,7 @@ namespace ValdeNor.DanceBattle
                         // effect itself, so the separate effect hook is only set otherwise.
                         if (this.skill.TriggerData.TriggerTiming != this.skill.EffectData.EffectTiming)
                         {
-                            if (this.skill.EffectData.EffectTiming == Timing.Evaluate)
+                            if (this.skill.EffectData.EffectTiming != Timing.Evaluate)
                             {
                                 evaluateController.InEffectComboSkill = InEffectComboSkill;
                             }
