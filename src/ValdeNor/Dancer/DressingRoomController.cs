@@ -273,14 +273,16 @@ namespace ValdeNor.Dancer
             }
 
             var actorObj = new GameObject("Actor", typeof(Actor));
-            actor = actorObj.GetComponent<Actor>();
+            var newActor = actorObj.GetComponent<Actor>();
+            actor = newActor;
             // Built far off screen at 1000 up and moved to actorPosition only after the build, so
             // loading is not visible.
             actorObj.transform.SetParent(actorParent, actorCreatePosition, Quaternion.Euler(0, 180, 0), Vector3.one);
             var context = new ActorContext();
 
             return context.SetCostumeAsync(characterID, costumeID)
-                .ContinueWith(_ => actor.BuildAsyncAsObservable(context, ActorContext.Module.IK | ActorContext.Module.Interact | ActorContext.Module.Dance))
+                .ContinueWith(_ => newActor.BuildAsyncAsObservable(context, ActorContext.Module.IK | ActorContext.Module.Interact | ActorContext.Module.Dance))
+                .Where(_ => newActor == actor)
                 .Do((_) =>
                 {
                     // AlwaysAnimate keeps poses updating even while the actor is off camera at its
