@@ -93,10 +93,11 @@ namespace ValdeNor.Dancer
         /// <param name="tapAction">タップしたときのアクション</param>
         public void SetVoiceList(DancerVoiceList.ResponseBody.BasicData data, Action<VoiceContent> tapAction)
         {
-            // An empty list shows the "no voice" text; a null list leaves that text as it was, and
-            // the foreach below then throws.
-            if(data.DancerVoiceList != null)
-                notVoiceText.gameObject.SetActive(data.DancerVoiceList.Length == 0);
+            // An empty list shows the "no voice" text; a null list leaves that text as it was and
+            // adds no rows.
+            if(data.DancerVoiceList == null)
+                return;
+            notVoiceText.gameObject.SetActive(data.DancerVoiceList.Length == 0);
             // The template is switched on while cloning so the clones start active, then switched
             // off again at the end.
             contentObj.gameObject.SetActive(true);
