@@ -745,7 +745,7 @@ namespace ValdeNor.Download
             {
                 if (request.isDone)
                 {
-                    if(!request.isNetworkError)
+                    if(!request.isNetworkError && !request.isHttpError)
                     {
                         using (var fs = File.Create(localPath))
                         using (var bw = new BinaryWriter(fs))
