@@ -487,11 +487,14 @@ namespace ValdeNor.Download
                 },
                 () =>
                 {
-                    // isDone is still false only when the stall limit ended the stream, so this
-                    // branch reports Timeout.
-                    if (request.isDone)
+                    // isDone is still false when the stall limit or the object's destruction ended
+                    // the stream; only the stall limit reports Timeout.
+                    if (isOndestroyed)
                     {
-                        if (!request.isNetworkError)
+                    }
+                    else if (request.isDone)
+                    {
+                        if (!request.isNetworkError && !request.isHttpError)
                         {
                             // The body is written to localPath before endEvent, so the player
                             // finds the complete file at that path.
@@ -522,7 +525,7 @@ namespace ValdeNor.Download
                             }
                         }
                     }
-                    else
+                    else if (stopTime >= AssetBundleConfig.TimeOutSeconds)
                     {
                         endEvent(localPath, new AssetBundleException(ErrorType.Timeout));
                     }
