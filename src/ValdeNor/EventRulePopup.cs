@@ -33,14 +33,13 @@ namespace ValdeNor
                 {
                     // コンテンツの生成
                     var content = Instantiate(contentPrefab, contentParent);
+                    contentList.Add(content);
                     // 各コンテンツで初期化
                     content.Initialize(ruleSprites[i], () =>
                     {
-                        // Pages join contentList in the order their callbacks arrive. If loads
-                        // finish out of order, the page order follows load completion rather than
-                        // sprite order.
+                        // Pages join contentList in sprite order as they are created; each callback
+                        // only counts a finished load.
                         endCount++;
-                        contentList.Add(content);
 
                         // The loaded flag is raised only once the number of callbacks equals the
                         // number of sprites passed in.
@@ -72,6 +71,7 @@ namespace ValdeNor
             public IObservable<Unit> Initialize(Sprite[] ruleSprites)
             {
                 var subject = new ReplaySubject<Unit>();
+                isLoadedRuleImage = false;
 
                 // The flag is polled every frame and Take(1) ends the stream once all pages have
                 // loaded. The ReplaySubject keeps that single signal for a subscriber that arrives
