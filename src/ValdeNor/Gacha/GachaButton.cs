@@ -73,7 +73,7 @@ namespace ValdeNor.Gacha
 			InitText();
 			InitActive();
 			SetIcon();
-			SetCost();
+			SetCost(gachaInfoData.DiscountValue);
 
 			// The type name appears only when a single draw is followed by a ten-draw button;
 			// every other case shows the "one more" label.
@@ -207,9 +207,9 @@ namespace ValdeNor.Gacha
 			int sum = gachaInfoData.GachaType == GachaType.PaidOnly ? UserMaster.UserData.PaidStarValue : UserMaster.UserData.StarSum;
 			if (gachaInfoData.CostType == CostType.Star)
 			{
-				// When a discount exists, the text also turns red if the player has more than the
-				// discounted price but less than CostValue, because CostValue is always checked.
-				if (sum < gachaInfoData.CostValue || (gachaInfoData.DiscountType != DiscountType.None && sum < gachaInfoData.DiscountValue))
+				// When a discount with uses left exists, the discounted price is checked;
+				// otherwise CostValue is checked.
+				if ((gachaInfoData.DiscountType == DiscountType.None || gachaInfoData.RemainingDiscountNum == 0) ? sum < gachaInfoData.CostValue : sum < gachaInfoData.DiscountValue)
 				{
 					costText.color = notEnoughStarColor;
 				}
