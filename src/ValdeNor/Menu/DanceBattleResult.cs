@@ -280,6 +280,7 @@ namespace ValdeNor.Menu
             UserMaster.UserData.UpdateByRankUp(data.AfterRank, data.AfterRankExp, bridgeResultData.AfterMaxExp);
 
             // カード強化処理
+            if (data.AfterCardList != null)
             foreach (var cardData in data.AfterCardList)
             {
                 var _cardData = CardManager.Instance.GetCardData(cardData.CardId);
