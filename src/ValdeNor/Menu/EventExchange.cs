@@ -199,15 +199,16 @@ namespace ValdeNor.Menu
                 // With 2000 held, 20 selections at 100 each fit within one cost type.
                 possessionCounts[i] = 2000;
                 possessionItemCountTexts[i].text = possessionCounts[i].ToString();
+                int slot = i;
                 SetSprite(id, 6, possessionItemIcons[i],
                     ItemManager.Instance.GetIconSize(ItemIconSize.Small), () =>
                     {
-                        // loadedCount follows the order in which loads finish and is used as the
-                        // index for the total slots.
-                        totalCosts[loadedCount] = 0;
-                        totalPriceItemCountTexts[loadedCount].text = totalCosts[loadedCount].ToString();
+                        // loadedCount follows the order in which loads finish; the total slot
+                        // uses the loop index so it matches the cost type.
+                        totalCosts[slot] = 0;
+                        totalPriceItemCountTexts[slot].text = totalCosts[slot].ToString();
 
-                        SetSprite(id, 6, totalPriceItemIcons[loadedCount],
+                        SetSprite(id, 6, totalPriceItemIcons[slot],
                             ItemManager.Instance.GetIconSize(ItemIconSize.Small), null);
 
                         loadedCount++;
@@ -333,8 +334,16 @@ namespace ValdeNor.Menu
                 productInfoDic.Remove(productId);
             }
 
-            // Enabled whenever any product remains selected.
-            exchangeButton.interactable = (productInfoDic.Count > 0);
+            // Enabled when any product remains selected and every total is within what is held.
+            bool withinHeld = true;
+            for (int i = 0; i < possessionCounts.Length; i++)
+            {
+                if (totalCosts[i] > possessionCounts[i])
+                {
+                    withinHeld = false;
+                }
+            }
+            exchangeButton.interactable = (productInfoDic.Count > 0) && withinHeld;
         }
 
         // 交換アイテムを確認するための処理
