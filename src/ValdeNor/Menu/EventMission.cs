@@ -79,8 +79,8 @@ namespace ValdeNor.Menu
         }
 
         /// <summary>
-        /// If missionList is empty no callback ever fires, isLoadedBGImage stays false and
-        /// base.Init is never called.
+        /// If missionList is empty no callback ever fires, so isLoadedBGImage is set directly and
+        /// base.Init still runs.
         /// </summary>
         void InitMissionCells()
         {
@@ -106,6 +106,11 @@ namespace ValdeNor.Menu
                             isLoadedBGImage = true;
                         }
                 });
+            }
+
+            if (missionList.Count == 0)
+            {
+                isLoadedBGImage = true;
             }
 
             var hasReceiveCount = cellList.Any(x => x.MissionStatus == (int)MissionStatus.Receive);
