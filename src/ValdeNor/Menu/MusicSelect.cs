@@ -533,8 +533,8 @@ namespace ValdeNor.Menu
 
                 vsAnim.Set(TeamManager.Instance.CurrentTeam.DancerDataList.ToArray(), data.RivalTeamInfo.DancerList, worksList[selectItemIndex].FieldId, worksList[selectItemIndex].LocationName, worksList[selectItemIndex].MusicName, () =>
                 {
-                    // Background load errors are ignored through the handler, so only a successful
-                    // sprite triggers the transition.
+                    // Background load errors are ignored through the handler; the transition runs
+                    // with or without the sprite.
                     AssetLoader.LoadAsObservable<Sprite>(AssetPath.BgImage(worksList[selectItemIndex].FieldImageName), true, (ex, retry, critical, ignore) => ignore())
                          .Subscribe(sprite =>
                          {
@@ -543,7 +543,7 @@ namespace ValdeNor.Menu
                          },
                          ex =>
                          {
-
+                             TransitDanceBattle(transitData);
                          })
                         .AddTo(this);
                 });
