@@ -609,12 +609,13 @@ namespace ValdeNor.Menu
         /// </summary>
         private void SetSelectItem()
         {
-            // Icon slots beyond the number of selected IDs are hidden. Every selected ID must have
-            // an icon in itemIconDict, or the lookup throws.
+            // Icon slots beyond the number of selected IDs, and empty slots, are hidden. Every other
+            // selected ID must have an icon in itemIconDict, or the lookup throws.
             for (int i = 0; i < this.itemIcons.Length; i++)
             {
                 if (this.selectItemIDs != null
-                    && this.selectItemIDs.Length > i)
+                    && this.selectItemIDs.Length > i
+                    && IsValidItemID(this.selectItemIDs[i]))
                 {
                     this.itemIcons[i].enabled = true;
                     this.itemIcons[i].sprite = this.itemIconDict[this.selectItemIDs[i]];
