@@ -581,7 +581,8 @@ namespace ValdeNor.Menu
 
             // The static property is disposed and set to null, so Play creates it again when the
             // screen is next opened.
-            elapsedTimeRP.Dispose();
+            if (elapsedTimeRP != null)
+                elapsedTimeRP.Dispose();
             elapsedTimeRP = null;
 
             CRI.Adx2.SoundManager.SetSoundMode(CRI.Adx2.SoundMode.MENU);
