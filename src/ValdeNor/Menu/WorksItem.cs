@@ -101,8 +101,8 @@ namespace ValdeNor.Menu
         public bool IsInit { get { return isInit; } }
 
         /// <summary>
-        /// This becomes true only when both sprites have loaded. A cache hit or a null sprite never
-        /// calls the finished callback, so those cases do not set the flags.
+        /// This becomes true only when both sprites have loaded. A null sprite never calls the
+        /// finished callback, so that case does not set the flags.
         /// </summary>
         public bool IsLoadedRes { get { return isLoadedWorksSprite && isLoadedLocationSprite; } }
 
@@ -182,10 +182,11 @@ namespace ValdeNor.Menu
                 worksSpriteList = new Dictionary<string, Sprite>();
             }
 
-            // A cache hit assigns the sprite directly and does not invoke finished.
+            // A cache hit assigns the sprite directly and invokes finished.
             if (worksSpriteList.ContainsKey(path))
             {
                 targetImage.sprite = worksSpriteList[path];
+                finished?.Invoke();
             }
             else
             {
@@ -201,6 +202,11 @@ namespace ValdeNor.Menu
                         }
 
                         targetImage.sprite = sprite;
+
+                        if (worksSpriteList == null)
+                        {
+                            worksSpriteList = new Dictionary<string, Sprite>();
+                        }
 
                         // Checked again because another item may have cached the same path while
                         // this load was running.
