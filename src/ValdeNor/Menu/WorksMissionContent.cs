@@ -45,7 +45,7 @@ namespace ValdeNor.Menu
             description.text = data.MissionDescription;
             itemCountText.text = data.MissionReward.ItemCount.ToString();
 
-            ItemManager.Instance.CreateItemImage(data.MissionReward.ItemId, itemParent, itemSize, (ItemType)data.MissionReward.ItemType, null);
+            ItemManager.Instance.CreateItemImage(data.MissionReward.ItemId, itemParent, itemSize, (ItemType)data.MissionReward.ItemType, endAction);
         }
     }
 }
