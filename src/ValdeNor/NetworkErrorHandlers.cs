@@ -214,9 +214,9 @@ namespace ValdeNor
 				// ready; on timeout the error callback still returns to title.
 				if (result == 1)
 				{
-					(from _ in Observable.EveryUpdate().Timeout(TimeSpan.FromSeconds(3.0))
+					(from _ in Observable.EveryUpdate()
 						where listener.IsReady
-						select _).First().Subscribe(delegate
+						select _).First().Timeout(TimeSpan.FromSeconds(3.0)).Subscribe(delegate
 					{
 						listener.Open(delegate
 						{
