@@ -19,11 +19,11 @@ namespace ValdeNor.Scenario
         public FilterType filterType = FilterType.Sepia;
 
         /// <summary>
-        /// Skipping completes at once; the filter is not removed.
+        /// Skipping removes the filter as in a normal run.
         /// </summary>
         public override IObservable<Unit> FastForward(ScenarioPlayer player)
         {
-            return Observable.ReturnUnit();
+            return player.FilterCancel();
         }
 
         /// <summary>
