@@ -251,6 +251,8 @@ namespace ValdeNor.Scenario
 			{
 				if (this.autoButtonImages[i] == null) { this.autoButtonImages[i] = new GameObject("autoButtonImage" + i).AddComponent<Image>(); this.autoButtonImages[i].transform.SetParent(this.transform, false); }
 			}
+			this.rectTransform = this.GetComponent<RectTransform>();
+
 			// AddTo(this) ends these subscriptions when this object is destroyed.
 			this.menuButton.OnClickAsObservable().Subscribe(_ =>
 			{
