@@ -62,7 +62,7 @@ namespace ValdeNor.SkillTree
                 if (sprite != null){
                     // Checked again because two loads of the same item can be in flight before
                     // either finishes.
-                    if (!itemSpriteDict.ContainsKey(keyValue)){
+                    if (itemSpriteDict != null && !itemSpriteDict.ContainsKey(keyValue)){
                         itemSpriteDict.Add(keyValue, sprite);
                     }
 
@@ -108,8 +108,8 @@ namespace ValdeNor.SkillTree
         {
             treeIcons = null;
             itemSpriteDict.Clear();
-            // The dictionary is set to null, so a load callback that finishes after destroy would
-            // throw when it writes to the cache.
+            // The dictionary is set to null, so a load callback that finishes after destroy skips
+            // the cache.
             itemSpriteDict = null;
 
             base.OnDestroy();
