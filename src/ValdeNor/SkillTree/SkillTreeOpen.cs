@@ -298,14 +298,14 @@ namespace ValdeNor.SkillTree
                 }
 
                 this.stardustDict[itemId] += data.SkillTreeOpenData[i].ItemValue;
-                // Null when the user holds none of this item; the event-card branch below reads
-                // ItemCount without checking for that.
+                // Null when the user holds none of this item; the event-card branch below counts
+                // that as a shortage.
                 var item = this.itemList.FirstOrDefault(iData => iData.ItemID == itemId);
 
                 if(SkillTreeManager.Instance.IsEventCard)
                 {
                     // イベントアイテム。
-                    if( item.ItemCount < this.stardustDict[itemId])
+                    if( item == null || item.ItemCount < this.stardustDict[itemId])
                     {
                         this.isNotEnoughStardust = true;
                     }
@@ -315,9 +315,15 @@ namespace ValdeNor.SkillTree
                     // スターチェンジ可能
                     if (item.ItemEffectType != (int)ItemEffectType.StardustMulti && item.ItemCount < this.stardustDict[itemId])
                     {
-                        // Null when no rainbow item shares this ItemEffectValue, and the next
-                        // lines then use it without a check.
+                        // Null when no rainbow item shares this ItemEffectValue; the shortfall
+                        // then stays on the item itself.
                         var changeRainbowItem = this.GetStardustChangeRainbow(item);
+
+                        if (changeRainbowItem == null)
+                        {
+                            this.isNotEnoughStardust = true;
+                            continue;
+                        }
 
                         if (!this.stardustDict.ContainsKey(changeRainbowItem.ItemID))
                         {
