@@ -82,10 +82,10 @@ namespace ValdeNor.SkillTree
                 }
                 else if (i == datas.Length - 1)
                 {
-                    // If the last node does not start a new band, the final band is stretched from
+                    // If the last node does not start a new band, the current band is stretched from
                     // the last boundary to the rightmost node plus 200.
-                    this.limitBGArray[this.limitBGArray.Length - 1].anchoredPosition = new Vector2(limitPosX, 0);
-                    this.limitBGArray[this.limitBGArray.Length - 1].sizeDelta = new Vector2(contentMaxPosX - limitPosX + endLength, 0);
+                    this.limitBGArray[limitNum].anchoredPosition = new Vector2(limitPosX, 0);
+                    this.limitBGArray[limitNum].sizeDelta = new Vector2(contentMaxPosX - limitPosX + endLength, 0);
                 }
                 skillTreeNodes[i].LimitNum = limitNum;
                 if (skillTreeNodes[i].SkillTreeData.OpenType == OpenType.Open)
