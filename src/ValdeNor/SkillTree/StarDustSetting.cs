@@ -47,12 +47,12 @@ namespace ValdeNor.SkillTree
             for (int i = 0; i < itemList.Count; i++)
             {
                 itemContents[i].SetItemContent(itemList[i]);
+                int index = i;
                 SkillTreeManager.Instance.LoadDropImage(itemList[i].ItemID, itemList[i].ItemType, (sprite) =>
                 {
-                    // This callback reads the loop variable i, which the closure shares; if the
-                    // image loads after the loop has run on, i is no longer the index this
-                    // callback was made for.
-                    itemContents[i].SetSprite(itemList[i].ItemID, sprite, ItemManager.Instance.GetIconSize(ItemIconSize.Small));
+                    // This callback reads its own copy of the index, so it stays the index this
+                    // callback was made for even if the image loads after the loop has run on.
+                    itemContents[index].SetSprite(itemList[index].ItemID, sprite, ItemManager.Instance.GetIconSize(ItemIconSize.Small));
                 });
 
             }
