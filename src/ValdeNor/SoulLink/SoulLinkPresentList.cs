@@ -93,6 +93,7 @@ namespace ValdeNor.SoulLink
         public void CreateContent(ItemData itemData, Sprite icon, Action<ItemData> tapAction)
         {
             var content = Instantiate(contentItem, contentParent);
+            content.gameObject.SetActive(true);
 
             content.SetItemContent(itemData, icon, ItemManager.Instance.GetIconSize(ItemIconSize.Medium));
             content.SetInteractable(itemData.ItemCount > 0);
