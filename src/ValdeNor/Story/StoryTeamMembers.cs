@@ -121,16 +121,23 @@ namespace ValdeNor.Story
 
             StoryManager.Instance.LoadCharacterImage(charaID, (sprite) =>
             {
+                bool isCurrent = index < characterIDs.Length && (int)characterIDs[index] == charaID;
                 if (sprite == null)
                 {
-                    charactersImage[index].color = Color.clear;
+                    if (isCurrent)
+                    {
+                        charactersImage[index].color = Color.clear;
+                    }
                     return;
                 }
 
-                // The index is captured, so if the team changes before the load ends, the sprite
-                // lands in the slot for the new team.
-                charactersImage[index].sprite = sprite;
-                charactersImage[index].color = Color.white;
+                // The index is captured, so the sprite is shown only if the slot still holds this
+                // character when the load ends.
+                if (isCurrent)
+                {
+                    charactersImage[index].sprite = sprite;
+                    charactersImage[index].color = Color.white;
+                }
                 // Another load for the same character may have finished first, so the first sprite
                 // stored is kept.
                 if (!characterSpriteDict.ContainsKey(charaID))
