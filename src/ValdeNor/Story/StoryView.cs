@@ -447,7 +447,7 @@ namespace ValdeNor.Story
 
         /// <summary>
         /// Rebuilds the still gallery and shows the empty-state object when there are no stills. A
-        /// null StillNameList still reaches the foreach and throws.
+        /// null StillNameList leaves the gallery empty.
         /// </summary>
         public void CreateStillList()
         {
@@ -459,6 +459,10 @@ namespace ValdeNor.Story
 
             notStillObj.SetActive(
                 StoryManager.Instance.StillNameList == null || StoryManager.Instance.StillNameList.Count == 0);
+            if (StoryManager.Instance.StillNameList == null)
+            {
+                return;
+            }
 
             stillContent.gameObject.SetActive(true);
 
