@@ -517,7 +517,8 @@ namespace ValdeNor.TeamFormation {
 					   }, (err) => {
 						   callBack(null);
 						}, () => {
-						});
+						})
+						.AddTo(this);
 		}
 
 		//ボタン用のUI表示制御
