@@ -165,6 +165,10 @@ namespace ValdeNor.Transfer
 					SetUI();
 				}, (ex) =>
 				{
+					if(callback != null)
+					{
+						callback();
+					}
 				}, () =>
 				{
 					if(callback != null)
