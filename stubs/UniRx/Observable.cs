@@ -17,6 +17,8 @@ namespace UniRx
 
         public static IObservable<T> Return<T>(T value) { return RxObservable.Return(value); }
 
+        public static IObservable<T> Throw<T>(Exception error) { return RxObservable.Throw<T>(error); }
+
         public static IObservable<Unit> ReturnUnit() { return RxObservable.Return(Unit.Default); }
 
         /// <summary>One value (0) after dueTime of the engine's virtual time, then the end.</summary>

@@ -413,8 +413,7 @@ namespace ValdeNor.Tutorial
 						var ne = ex as NetworkException;
 						// Error 1101 at level Others shows the server message and then restarts
 						// name entry. Warning-level errors show a not-connected message and
-						// restart as well. Any other error is swallowed and the sequence completes
-						// as if it had succeeded.
+						// restart as well. Any other error is passed on to the subscriber.
 						if ((ne.ErrorLevel == ErrorLevel.Others) && (ne.ErrorCode == 1101))
 						{
 							var popup = DontDestroy<PopupManager>.Instance.CreateDefaultDialog();
@@ -435,13 +434,14 @@ namespace ValdeNor.Tutorial
 								}).AsUnitObservable();
 						}
 					}
-					return Observable.ReturnUnit().AsUnitObservable();
+					return Observable.Throw<Unit>(ex);
 				});
 		}
 
 		public IObservable<Unit> TeamSelect(bool first = true)
 		{
 			var naviList = GetNaviList("TeamSelect");
+			var confirmed = false;
 
 			var teamName = new string[] { "メリーパニック", "エトワール", "シアターベル", "三千世界", "TOXIC" };
 			
@@ -461,19 +461,22 @@ namespace ValdeNor.Tutorial
 				{
 					// Only a result of 1 accepts the choice. Any other result reopens the team
 					// dialog with first set to false.
-					return x == 1 ? Observable.ReturnUnit() : TeamSelect(false);
+					confirmed = x == 1;
+					return confirmed ? Observable.ReturnUnit() : TeamSelect(false);
 				})
 				.ContinueWith(_ =>
 				{
+					if (!confirmed) return Observable.ReturnUnit();
 					// The server and TeamManager take team IDs starting at 1, while the dialog
 					// index starts at 0. For example, index 0 ("メリーパニック") is sent as 1.
 					var tf = new TeamFavorite(SelectedTeam + 1);
-					return tf.OnRequestAsObservable();	
+					return tf.OnRequestAsObservable().AsUnitObservable();	
 				})
 				.ContinueWith(_ =>
 				{
+					if (!confirmed) return Observable.ReturnUnit();
 					var cp = new TutorialUpdateProgress(4);
-					return cp.OnRequestAsObservable();
+					return cp.OnRequestAsObservable().AsUnitObservable();
 				})
 				.Do(_ =>
 				{
@@ -1087,6 +1090,9 @@ namespace ValdeNor.Tutorial
 					},
 					ex =>
 					{
+						Debug.LogError(ex.Message);
+						DontDestroy<SceneManage.SceneLoader>.Instance.ChangeChildScenes(SceneManage.Scene.Scenes.Home, null);
+						view.HideMask();
 					})
 				.AddTo(this.gameObject);
 		}
