@@ -38,7 +38,7 @@ namespace ValdeNor.Tutorial
             DontDestroy<TutorialManager>.Instance.Register(id, this);
         }
 
-        private void OnDestory()
+        private void OnDestroy()
         {
             DontDestroy<TutorialManager>.Instance.Unregister(id);
         }
