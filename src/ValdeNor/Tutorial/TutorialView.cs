@@ -212,8 +212,8 @@ namespace ValdeNor.Tutorial
                 Vector2 localCorner;
                 // Each corner goes world to screen through the source camera, then screen to
                 // uiRoot-local through this canvas's camera, so the element stays at the same
-                // screen spot. For pivots other than top-right, the centre x is the mean of
-                // corners 0 and 3 and the centre y is the mean of corners 0 and 1.
+                // screen spot. For pivots other than top-right, the position is taken from corner 0
+                // along the bottom and left edges in proportion to the pivot.
                 var conversion = corners
                     .Select(v => RectTransformUtility.WorldToScreenPoint(cameraFrom, v))
                     .Select(v =>
@@ -234,7 +234,8 @@ namespace ValdeNor.Tutorial
                     // 上記以外は前の状態により依存する座標からPivot基盤の座標になるよう計算し反映
                     // なお、WorldCornersにて取得した各Cornerがどのような状態で取得されたものかと言うのは未確認のため、
                     // Angleの大きさによってはズレが生じる可能性があることに注意
-                    rectTransform.localPosition = new Vector3((conversion[0].x + conversion[3].x) * 0.5f, (conversion[0].y + conversion[1].y) * 0.5f, rectTransform.localPosition.z);
+                    var pivotPosition = conversion[0] + (conversion[3] - conversion[0]) * rectTransform.pivot.x + (conversion[1] - conversion[0]) * rectTransform.pivot.y;
+                    rectTransform.localPosition = new Vector3(pivotPosition.x, pivotPosition.y, rectTransform.localPosition.z);
                 }
                 // Width is the top-edge length and height is the left-edge length. For example,
                 // corners (0,0), (0,50), (100,50), (100,0) give a size of 100×50.
@@ -478,6 +479,7 @@ namespace ValdeNor.Tutorial
                 disposable = new AssetLoadDisposable();
                 observable.Subscribe(
                     res => { if (!disposable.Disposed) observer.OnNext(res); },
+                    err => { if (!disposable.Disposed) observer.OnError(err); },
                     () =>
                     {
                         if (!disposable.Disposed) observer.OnCompleted();
