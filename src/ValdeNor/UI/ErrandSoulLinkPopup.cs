@@ -168,12 +168,12 @@ namespace ValdeNor.UI
 		{
 			for (int i = 0; i < data.SoulLinkResultList.Length; i++)
 			{
-				// Every entry is stored with the need-exp of the last row of tables, which is the
-				// table built for the final result entry, not for entry i.
+				// Every entry is stored with the need-exp of the last row of the table built for
+				// entry i.
 				SoulLinkData sd = new SoulLinkData((CommonEnums.CharacterID)data.SoulLinkResultList[i].TargetSoulLinkInfo.TargetId,
 					data.SoulLinkResultList[i].TargetSoulLinkInfo.AfterSoulLinkLevel,
 					data.SoulLinkResultList[i].TargetSoulLinkInfo.AfterSoulLinkExp,
-					this.tables[this.tables.Length - 1].NeedExp);
+					this.tableList[i][this.tableList[i].Length - 1].NeedExp);
 
 				// Stored right at Initialize, before any animation, so the character data already
 				// holds the after values while the gauges still show the before values.
