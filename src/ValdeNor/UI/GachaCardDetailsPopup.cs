@@ -130,7 +130,7 @@ namespace ValdeNor.UI
 			SetData(cardInfoDataDict[currentRarity][index]);
 
 			// Arrows are shown only when the starting tab has more than one card; switching tabs
-			// does not update them.
+			// updates them for the new tab.
 			leftArrow.gameObject.SetActive(cardInfoDataDict[currentRarity].Count > 1);
 			rightArrow.gameObject.SetActive(cardInfoDataDict[currentRarity].Count > 1);
 
@@ -188,6 +188,8 @@ namespace ValdeNor.UI
 		{
 			currentRarity = tabID;
 			index = 0;
+			leftArrow.gameObject.SetActive(cardInfoDataDict[currentRarity].Count > 1);
+			rightArrow.gameObject.SetActive(cardInfoDataDict[currentRarity].Count > 1);
 
 			isChanged = false;//キャラ変更フラグをオフにする
 			SetData(cardInfoDataDict[currentRarity][index]);
