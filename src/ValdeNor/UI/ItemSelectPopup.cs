@@ -91,7 +91,7 @@ namespace ValdeNor.UI
             // true: 選択中にクリックされアイテムが選択解除された場合
             var isRemove = false;
             // 同じアイテムIDのすでに選択済のものがないかチェック
-            selectItemList.ForEach((item) =>
+            selectItemList.ToList().ForEach((item) =>
             {
                 var id = item.ItemData.ItemID;
                 if (id == content.ItemData.ItemID)
