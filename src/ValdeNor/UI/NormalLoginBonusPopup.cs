@@ -85,8 +85,8 @@ namespace ValdeNor.UI
         }
 
         /// <summary>
-        /// Emits once, after DaysInMonth item icons have reported loading. If BonusList is shorter
-        /// than the month, the empty days never call back, so the observable never fires.
+        /// Emits once, after the item icons of every day that has a BonusList entry have reported
+        /// loading. Empty days never call back, so they are not counted.
         /// </summary>
         private IObservable<Unit> CreateCells()
         {
@@ -136,7 +136,7 @@ namespace ValdeNor.UI
                         cellObj.Initialize(dayCount + 1, data.BonusList[dayCount].Reward.AddCount, data.BonusList[dayCount].GetStatus, data.BonusList[dayCount].Reward.ItemId, (ValdeNor.Item.ItemType)data.BonusList[dayCount].Reward.ItemType, () =>
                         {
                             endCount++;
-                            if (endCount == DateTime.DaysInMonth(date.Year, date.Month))
+                            if (endCount == Math.Min(DateTime.DaysInMonth(date.Year, date.Month), data.BonusList.Length))
                             {
                                 subject.OnNext(Unit.Default);
                                 subject.OnCompleted();
