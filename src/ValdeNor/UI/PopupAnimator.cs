@@ -58,10 +58,10 @@ namespace ValdeNor.UI
             this.IsPlaying = true;
 
             this.animator.SetTrigger(trigger);
-            // Offsets slowed time: at timeScale 0.5 the current speed is doubled. At timeScale 1
-            // or above, speed resets to 1.
-            this.animator.speed = (1f > Time.timeScale)
-                ? this.animator.speed * (1f / Time.timeScale)
+            // Offsets slowed time: at timeScale 0.5 the speed is set to 2. At timeScale 1
+            // or above, or at 0, speed resets to 1.
+            this.animator.speed = (0f < Time.timeScale && 1f > Time.timeScale)
+                ? 1f / Time.timeScale
                 : 1f;
             // Ends once layer 0 plays a state named exactly like the trigger to normalizedTime 1,
             // so the states must be named "Open" and "Close".
