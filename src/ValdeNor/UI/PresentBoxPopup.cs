@@ -124,7 +124,7 @@ namespace ValdeNor.UI {
 				this.SetPresentCells();
 			}, delegate(Exception ex)
 			{
-				return;
+				this.isLoadedPrensetIcon = true;
 			}, delegate()
 			{
 				// Runs after onNext on success. The error path skips it, so the count text then
@@ -349,12 +349,12 @@ namespace ValdeNor.UI {
 				}
 			}, delegate(Exception ex)
 			{
-				return;
+				this.HideBlockImage();
 			}, delegate()
 			{
 				// This runs on completion even when the request failed, so the lists are rebuilt
 				// and the blocker is hidden either way. If the onError path is taken instead, the
-				// completion callback never fires and the blocker stays up.
+				// completion callback never fires and the blocker is hidden in onError instead.
 				base.StartCoroutine(this.DisplayDialog(failedPossessionList.Count, successList));
 			}).AddTo<IDisposable>(this);
 		}
@@ -454,8 +454,8 @@ namespace ValdeNor.UI {
 		{
 			Subject<Unit> subject = new Subject<Unit>();
 			// The returned observable emits once, and then completes, when the present icons for
-			// the first visible cells have loaded. The subscription is set up before the request
-			// so that a fast response is not missed.
+			// the first visible cells have loaded, or when the present request fails. The
+			// subscription is set up before the request so that a fast response is not missed.
 			this.ObserveEveryValueChanged<PresentBoxPopup, bool>((PresentBoxPopup _) => this.isLoadedPrensetIcon, FrameCountType.Update).Where((bool _flag) => _flag).Subscribe(delegate(bool __)
 			{
 				subject.OnNext(Unit.Default);
