@@ -322,6 +322,12 @@ namespace ValdeNor.UI
 				}
 			}, ex =>
 			{
+				Game.Require.DontDestroy<PopupManager>.Instance.CreateDefaultDialog()
+												  .OpenYes(LocalizeTextManager.GetText(TextType.PresentBox.WarningTitle),
+														   LocalizeTextManager.GetText(TextType.PresentBox.NetworkError),
+														   LocalizeTextManager.GetText(TextType.Common.OK))
+												  .Subscribe((int _) => popup.HideBlockImage())
+												  .AddTo(this);
 			}, () =>
 			{
 				
