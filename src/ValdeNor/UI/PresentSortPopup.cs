@@ -264,7 +264,7 @@ namespace ValdeNor.UI
 			}).AddTo(this);
 
 			// トグルが変わるたびに確認する
-			foreach (Toggle tog in toggleTypes)
+			foreach (Toggle tog in toggleTypes.Skip(1))
 			{
 				tog.OnValueChangedAsObservable().Subscribe(x => 
 				{
