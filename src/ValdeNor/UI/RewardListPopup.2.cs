@@ -68,14 +68,15 @@ namespace ValdeNor.UI
         }
 
         /// <summary>
-        /// Merging here matches on ItemID alone, so two rewards of different types with the same ID
-        /// fold into the first row's type.
+        /// Merging here matches on ItemID and item type, so rewards of different types with the same
+        /// ID keep separate rows.
         /// </summary>
         private void CreateItemContent(int itemID, ItemType itemType, int itemNum, string itemName = "")
         {
-            // Same-ID entries merge into one row only when the item type counts up; otherwise each
-            // reward gets its own row, so duplicates of a non-counting type appear separately.
-            var content = itemContentList.FirstOrDefault(i => i.ItemData.ItemID == itemID);
+            // Same-ID, same-type entries merge into one row only when the item type counts up;
+            // otherwise each reward gets its own row, so duplicates of a non-counting type appear
+            // separately.
+            var content = itemContentList.FirstOrDefault(i => i.ItemData.ItemID == itemID && i.ItemData.ItemType == itemType);
             // 同じアイテムの場合
             if (content != null && !ItemManager.Instance.IsNotActiveItemCount(itemType))
             {
