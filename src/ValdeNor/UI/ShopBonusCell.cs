@@ -45,6 +45,12 @@ namespace ValdeNor.UI
                 ValdeNor.Item.ItemManager.Instance.LoadResourcesData(AssetPath.ItemImage(itemId),
                     (iconSprite) =>
                     {
+                        if (itemIconImage == null)
+                        {
+                            if (endAction != null) endAction();
+                            return;
+                        }
+
                         // A missing sprite still runs endAction, so a caller waiting on several
                         // cells is never left hanging.
                         if (iconSprite == null)
