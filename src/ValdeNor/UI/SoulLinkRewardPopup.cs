@@ -32,6 +32,10 @@ namespace ValdeNor.UI
                 cell.Initialize(datas[i]);
             }
 
+            okButton.OnClickAsObservable()
+                .Subscribe(OnTap)
+                .AddTo(this);
+
             return this;
         }
 
