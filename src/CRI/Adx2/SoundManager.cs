@@ -435,11 +435,12 @@ Debug.Log("error");
 
 			public void SetAisac(string controlName, float value, float time = 0.0f )
 			{
-				// An immediate AISAC set does not update m_aisacValue. A later ramp then starts
-				// from the last ramped value.
+				// An immediate AISAC set also updates m_aisacValue. A later ramp then starts
+				// from the last set or ramped value.
 				if(time==0.0f)
 				{
 					m_source.SetAisacControl(controlName,value);
+					m_aisacValue = value;
 				}
 				else
 				{
@@ -451,8 +452,8 @@ Debug.Log("error");
 			{
 				float endTime = Time.fixedUnscaledTime + time;
 				float timeRate = 0.0f;
-				// The start point is the last value reached by a ramp, not the source's current
-				// control value.
+				// The start point is the last value set or reached by a ramp, not the source's
+				// current control value.
 				float startValue = m_aisacValue;
 				float diffValue = value - m_aisacValue;
 
@@ -842,6 +843,7 @@ Debug.Log("error");
 				if(time==0.0f)
 				{
 					m_source.SetAisacControl(controlName,value);
+					m_aisacValue = value;
 				}
 				else
 				{
