@@ -163,5 +163,19 @@ namespace Game.Tests
                 Assert.Null(CriAtom.GetCueSheet("SE_NOT_THERE"));
             }
         }
+
+        [Fact]
+        public void SoundListFetchWithoutTheServerReportsTheError()
+        {
+            using (var run = new GameRun(withServer: true))
+            {
+                Title(run);
+                run.Server.Stop();
+                SoundDownloader.ErrorStatus? status = null;
+                SoundManager.InitDownload(s => status = s);
+                Assert.True(EngineHost.RunUntil(() => status != null, 10f));
+                Assert.Equal(SoundDownloader.ErrorStatus.Download, status);
+            }
+        }
     }
 }
