@@ -122,6 +122,7 @@ namespace VELBEVEX.AssetBundle
 					}
 				}
 				this.Unload(assetBundleName);
+				if(null != completedEvent) completedEvent();
 			}
 		}
 
