@@ -222,7 +222,7 @@ namespace VELBEVEX
                 .First(_ => req.isDone)
                 .Subscribe(_ =>
                         {
-                            if (!req.isNetworkError)
+                            if (!req.isNetworkError && !req.isHttpError)
                             {
                                 // The raw body is decoded through GetTexture instead of the
                                 // download handler's texture.
@@ -283,7 +283,7 @@ namespace VELBEVEX
                 .First(_ => req.isDone)
                 .Subscribe(_ =>
                         {
-                            if (!req.isNetworkError)
+                            if (!req.isNetworkError && !req.isHttpError)
                             {
                                 //セーブ
                                 var directory = Path.GetDirectoryName(localPath);
