@@ -192,6 +192,11 @@ namespace ValdeNor.Cutscene
         {
             if (m_bezier != null)
             {
+                if (m_divisionList != null && m_divisionList.Count > 0)
+                {
+                    ThirdBezierDivisionData ds = m_divisionList[m_divisionList.Count - 1];
+                    m_bezier.Initialize(ds.Position1, ds.Position2, ds.Position3, ds.Position4);
+                }
                 trans.position = m_bezier.GetPointAtTime(1f);
                 m_bezier = null;
             }
