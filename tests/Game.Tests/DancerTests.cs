@@ -60,6 +60,27 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A costume worn while the one chosen before is still being built: only the last one's dancer is built and set up.</summary>
+        [Fact]
+        public void ACostumeWornWhileTheLastIsStillBuildingIsSetUpWithoutError()
+        {
+            var errors = new System.Collections.Generic.List<System.Exception>();
+            using (var run = TeamTests.Open(Scenes.DancerDetails, new ValdeNor.Menu.DancerDetailsSceneData(CommonEnums.CharacterID.Sora, Scenes.DancerTop)))
+            {
+                run.Do("click DancerDetails/roomButton");
+                var wear = Object.FindObjectsOfType<ValdeNor.Dancer.CostumeContent>().Where(c => c.costumeData != null)
+                    .Select(c => c.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "wearButton").gameObject).ToArray();
+                EngineHost.ExceptionLogged += errors.Add;
+                PointerInput.Click(wear[1]);
+                PointerInput.Click(wear[0]);
+                run.Host.WaitIdle();
+                EngineHost.ExceptionLogged -= errors.Add;
+                Assert.Empty(errors);
+                Assert.Contains(Host.Texts(), t => t.EndsWith("costumeNameText: Team Wear"));
+                Assert.Single(Object.FindObjectsOfType<ValdeNor.ActorSystem.Actor>().Single().GetComponentsInChildren<ValdeNor.ActorSystem.ActorSkeleton>());
+            }
+        }
+
         [Fact]
         public void SoulLinkPresentsTwiceRaiseThePairsLevelAndOneNotHeldIsRefused()
         {
