@@ -104,6 +104,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MenuButtonSlidesTheMenuOpen()
+        {
+            using (var run = Open(null, "Chapter 1: The First Stage", "A New Coach", "defaultDialogPrefs(Clone)/buttonYes", "menuButton"))
+            {
+                Assert.True(EngineHost.RunUntil(() => Host.Find("Story/scenarioPlayer/view/menuBar").GetComponent<RectTransform>().anchoredPosition == new Vector2(150f, -30f), 5f), "the menu did not open");
+            }
+        }
+
+        [Fact]
         public void AutoModeAdvancesWithoutTaps()
         {
             using (var run = Open(null, "Chapter 1: The First Stage", "A New Coach", "defaultDialogPrefs(Clone)/buttonYes", "menuButton"))
