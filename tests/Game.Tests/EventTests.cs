@@ -102,6 +102,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EventMissionWithoutMissionsStillOpens()
+        {
+            using (var run = MenuTests.ToHome(",\"read\":[9001]"))
+            {
+                run.Server.Admin("{\"data\":{\"missions\":[]}}");
+                run.Do("click Home/eventButton");
+                run.Do("click EventTop/eventMissionButton");
+                Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ValdeNor.Menu.EventMission>().IsInitEnd, 10f), "the mission screen did not finish");
+            }
+        }
+
+        [Fact]
         public void MissionsListEachTabAndReceiveOneThenAll()
         {
             using (var run = MenuTests.ToHome())
