@@ -113,6 +113,18 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void MusicSelectStartsTheBattleWhenTheBackgroundFailsToLoad()
+        {
+            using (var run = LoginTo(Scenes.TeamSelect, "{\"data\":{\"server\":{\"errors\":{\"resource/android/bgimages/field_001_bd115f9b\":1}}}}"))
+            {
+                run.Do("click TeamSelect/decideButton");
+                run.Do("click MusicSelect/musicScrollList/itemBase0");
+                run.Do("click MusicSelect/transitButton");
+                Assert.True(EngineHost.RunUntil(() => Host.Scenes().Contains("DanceBattle"), 30f), "no DanceBattle");
+            }
+        }
+
+        [Fact]
         public void MusicSelectTurnedByADragPlaysTheSecondSong()
         {
             using (var run = LoginTo(Scenes.TeamSelect))
