@@ -103,6 +103,8 @@ namespace Game.Tests
                 Assert.Equal(stars + 20, p.free_star_value);
                 run.Do("click SoulLink/rewardListButton");
                 Assert.Equal(new[] { true, false, false }, Object.FindObjectsOfType<ValdeNor.UI.SoulLinkRewardCell>().Where(c => c.name.EndsWith("(Clone)")).Select(c => c.transform.Find("doneImageObj").gameObject.activeSelf));
+                run.Do("click " + GameRun.Custom + "soulLinkRewardPopupPrefab(Clone)/okButton");
+                Assert.Empty(Object.FindObjectsOfType<ValdeNor.UI.SoulLinkRewardPopup>());
                 new DancerUseSoulLinkItem(5, 1, 61).OnRequestAsObservable<DancerUseSoulLinkItem>().Subscribe(_ => code = -1, e => code = ((NetworkException)e).ErrorCode);
                 Assert.True(EngineHost.RunUntil(() => code != 0, 30f));
                 Assert.Equal(1401, code);
