@@ -162,6 +162,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TeamSelectItemPickedTwiceIsPutBack()
+        {
+            using (var run = LoginTo(Scenes.TeamSelect))
+            {
+                const string Items = "popupAnimatorCustomPrefab(Clone)/popupAnim/itemSelectPopupPrefab(Clone)/";
+                run.Do("click TeamSelect/itemButton");
+                run.Do("click " + Items + "itemContentsParent/itemContent(Clone)");
+                run.Do("click " + Items + "itemContentsParent/itemContent(Clone)");
+                run.Do("click " + Items + "decideButton");
+                Assert.False(Host.Find("TeamSelect/itemIcons0").GetComponent<UnityEngine.UI.Image>().enabled);
+            }
+        }
+
+        [Fact]
         public void MusicSelectWithTooLittleStaminaOpensTheRecoveryPopup()
         {
             using (var run = LoginTo(Scenes.TeamSelect, "{\"data\":{\"rules\":{\"max_action_value\":15},\"player\":{\"action_value\":15}}}"))
