@@ -16,7 +16,7 @@ using UserApi = ValdeNor.User.User;
 namespace Game.Tests
 {
     /// <summary>
-    /// The dance battle (issue 10) on its song "First Step" (NotesSheet/mus_dnc_001: eight notes, hit at
+    /// The dance battle on its song "First Step" (NotesSheet/mus_dnc_001: eight notes, hit at
     /// 3, 4, 5 and 6 s on the lanes Left to Right, a long note on Left from 7 to 8.5 s, a pair at 10 s).
     /// </summary>
     public class BattleTests

@@ -16,7 +16,7 @@ using UserApi = ValdeNor.User.User;
 namespace Game.Tests
 {
     /// <summary>
-    /// The interpolation rules the cutscene tracks rest on (issue 11): bezier curves, division
+    /// The interpolation rules the cutscene tracks rest on: bezier curves, division
     /// sections of an action and the curve types.
     /// </summary>
     public class CutsceneTests

@@ -11,7 +11,7 @@ using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
-    /// <summary>Events, missions and errands (issue 17), from Home on the server stand-in.</summary>
+    /// <summary>Events, missions and errands, from Home on the server stand-in.</summary>
     public class EventTests
     {
         private static string Text(string path) => Host.Find(path).GetComponent<Text>().text;

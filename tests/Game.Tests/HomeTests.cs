@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Home's jobs (issue 8), from the player's start on the server stand-in.</summary>
+    /// <summary>Home's jobs, from the player's start on the server stand-in.</summary>
     public class HomeTests
     {
         private const string Custom = "popupAnimatorCustomPrefab(Clone)/popupAnim/";

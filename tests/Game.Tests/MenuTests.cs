@@ -17,7 +17,7 @@ using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
-    /// <summary>The menu shell's jobs (issue 7), from the player's start on the server stand-in.</summary>
+    /// <summary>The menu shell's jobs, from the player's start on the server stand-in.</summary>
     public class MenuTests
     {
         private const string Side = "click Menu/commonActionsControl/sideMenuButton", Entry = "click Menu/content/buttonBase/";

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The shop's jobs (issue 14), from a login on the server stand-in (GachaTests.Open).</summary>
+    /// <summary>The shop's jobs, from a login on the server stand-in (GachaTests.Open).</summary>
     public class ShopTests
     {
         private static string Popup(string button)

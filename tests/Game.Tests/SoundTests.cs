@@ -11,7 +11,7 @@ using Status = CriAtomExPlayback.Status;
 namespace Game.Tests
 {
     /// <summary>
-    /// The sound jobs (issue 4) from the player's start: Generator makes SoundManager, Title loads
+    /// The sound jobs from the player's start: Generator makes SoundManager, Title loads
     /// the preload sheets and plays its BGM through BaseScene.PlayBGM.
     /// </summary>
     public class SoundTests

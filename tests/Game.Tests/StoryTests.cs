@@ -14,7 +14,7 @@ using UserApi = ValdeNor.User.User;
 
 namespace Game.Tests
 {
-    /// <summary>Story select and scenario playback (issue 12), from a login on the server stand-in.</summary>
+    /// <summary>Story select and scenario playback, from a login on the server stand-in.</summary>
     public class StoryTests
     {
         /// <summary>
@@ -144,7 +144,7 @@ namespace Game.Tests
                 var battle = (ValdeNor.DanceBattle.StoryDanceBattleData)UnityEngine.Object.FindObjectOfType<ValdeNor.DanceBattle.DanceBattleMain>().SceneData;
                 Assert.Equal(1, battle.ResumeIndex);
                 Assert.Equal("ma001_002", battle.ScenarioId);
-                // The battle returns with the index after its line (DanceBattleMain, issue 10).
+                // The battle returns with the index after its line (DanceBattleMain).
                 SceneLoader.Instance.ChangeScene(Scenes.Story, new StorySceneData(StorySceneData.SelectMode.Resume, Scenes.DanceBattle) { ScenarioId = battle.ScenarioId, ResumeIndex = battle.ResumeIndex + 1 }, null);
                 run.Host.WaitIdle();
                 Assert.True(EngineHost.RunUntil(() => Text("Story/scenarioPlayer/view/messageText") == "We won the battle!", 5f));

@@ -12,7 +12,7 @@ using static Game.Tests.GameRun;
 
 namespace Game.Tests
 {
-    /// <summary>The first play (issue 18) on the server stand-in, from Title.</summary>
+    /// <summary>The first play on the server stand-in, from Title.</summary>
     public class TutorialTests
     {
         private const string Navi = Custom + "firstTransitPopup(Clone)/";
