@@ -166,8 +166,7 @@ namespace DG.Tweening.Core.Easing
             float damp = Math.Clamp(period, -1f, 1f);
             float envelope = damp < 0f ? 1f + damp * progress : 1f;
             float floor = damp > 0f ? damp * progress : 0f;
-            float value = floor + (envelope - floor) * flash;
-            return value;
+            return floor + (envelope - floor) * flash;
         }
     }
 }
