@@ -37,7 +37,7 @@ namespace ValdeNor.UI
 			receiptDateText.text = receiptDate;
 
 			// カード対応
-			if (itemType == 10)
+			if (itemType == (int)Item.ItemType.Card)
 			{
 				itemTextObj.SetActive(false);
 				cardTextObj.SetActive(true);
