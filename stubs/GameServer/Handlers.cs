@@ -19,10 +19,10 @@ namespace GameServer
 
         private object GateOpen(JsonObject r, Player p)
         {
-            var need = (string)Srv["min_client_version"];
+            var need = (string)ServerSettings["min_client_version"];
             if (Version.TryParse(need, out var v) && !(Version.TryParse((string)r["api"]?["cver"], out var c) && c >= v))
             {
-                throw new Refusal(400000, "A new version is out.", new JsonObject { ["url_update"] = (string)Srv["update_url"] });
+                throw new Refusal(400000, "A new version is out.", new JsonObject { ["url_update"] = (string)ServerSettings["update_url"] });
             }
             return null;
         }
@@ -50,12 +50,12 @@ namespace GameServer
             p.user_name, p.rank, next_exp = p.exp, next_max_exp = p.rank * Rule("rank_exp"), p.title_id, p.free_star_value, p.paid_star_value,
             action_value = Stamina(p),
             card_list = p.cards.Keys.Select(id => CardData(p, id)),
-            character_list = A("characters").Select(c => CharacterData(p, c)),
+            character_list = Table("characters").Select(c => CharacterData(p, c)),
             team_list = p.teams, p.favorite_team_id,
             item_list = p.items.Where(x => x.Value > 0).Select(x => ItemData(x.Key, x.Value)),
         };
 
-        private object TutorialUpdateProgress(JsonObject r, Player p) => p.tutorial_progress = I(r, "progress");
+        private object TutorialUpdateProgress(JsonObject r, Player p) => p.tutorial_progress = Int(r, "progress");
 
         private object TutorialNameEntry(JsonObject r, Player p)
         {
@@ -84,7 +84,7 @@ namespace GameServer
         private object TutorialGetReward(JsonObject r, Player p)
         {
             // The client sends the chosen dancer's character id (TutorialRewardItem): the reward card of that dancer.
-            var id = Ints(data["tutorial"]["reward_cards"]).FirstOrDefault(c => (int)Find("cards", "card_id", c)["character_id"] == I(r, "card_id"));
+            var id = Ints(data["tutorial"]["reward_cards"]).FirstOrDefault(c => (int)Find("cards", "card_id", c)["character_id"] == Int(r, "card_id"));
             if (id == 0) throw Fail(3, 4, "Not a reward card.");
             var reward = Grant(p, id, 1);
             p.tutorial_progress = 11;
@@ -98,7 +98,7 @@ namespace GameServer
         /// <summary>Links the code to the user; another user that had it loses it (the overwrite the client confirmed).</summary>
         private object UserTransferRegister(JsonObject r, Player p)
         {
-            var (type, code) = (I(r, "transfer_type"), (string)r["transfer_code"]);
+            var (type, code) = (Int(r, "transfer_type"), (string)r["transfer_code"]);
             if (string.IsNullOrEmpty(code)) throw Fail(3, 204, "No transfer code.");
             foreach (var u in Users.Values.Where(u => Code(u, type) == code)) Code(u, type) = null;
             return Code(p, type) = code;
@@ -111,7 +111,7 @@ namespace GameServer
         /// </summary>
         private object UserTransferConfirm(JsonObject r, Player p)
         {
-            var (type, code) = (I(r, "transfer_type"), (string)r["transfer_code"]);
+            var (type, code) = (Int(r, "transfer_type"), (string)r["transfer_code"]);
             var owner = Users.Values.FirstOrDefault(u => !string.IsNullOrEmpty(code) && Code(u, type) == code);
             if (owner == null || owner == p || (p != null && p.tutorial_progress == 0)) return new { registered = owner != null };
             Player = owner;
@@ -127,7 +127,7 @@ namespace GameServer
 
         private object PlayerTitleList(JsonObject r, Player p) => new { title_list = p.titles.Select(t => new { title_id = t }) };
 
-        private object PlayerTitleChange(JsonObject r, Player p) => p.title_id = p.titles.Contains(I(r, "title_id")) ? I(r, "title_id") : throw Fail(3, 4, "The title is not held.");
+        private object PlayerTitleChange(JsonObject r, Player p) => p.title_id = p.titles.Contains(Int(r, "title_id")) ? Int(r, "title_id") : throw Fail(3, 4, "The title is not held.");
 
         private object PlayerActionValueInfo(JsonObject r, Player p) => new { action_value = Stamina(p), recovery_item = ItemData(RecoveryItem, Count(p, RecoveryItem)) };
 
@@ -159,12 +159,12 @@ namespace GameServer
                 story_unread_count = Unread(p).Values.Sum(),
                 is_news_added = first,
                 present_count = p.presents.Count,
-                is_mission_flag = A("missions").Any(m => MissionState(p, m) == 1),
+                is_mission_flag = Table("missions").Any(m => MissionState(p, m) == 1),
                 gacha_notice_text = data["home"]?["gacha_notice_text"],
                 has_normal_login_bonus = first && bonus != null,
                 normal_login_bonus = first && bonus != null ? Bonus(p, bonus.DeepClone().AsObject(), new[] { day.Year, day.Month }) : null,
-                special_login_bonus_list = first ? A("special_login_bonus").Select(b => Bonus(p, b.DeepClone().AsObject(), null)).ToList() : new(),
-                total_bonus_list = first ? A("total_bonus").Where(b => (int)b["total_day"] == p.login_days).Select(b => new { total_day = p.login_days, reward = Present(p, b["reward"]) }).ToList() : new(),
+                special_login_bonus_list = first ? Table("special_login_bonus").Select(b => Bonus(p, b.DeepClone().AsObject(), null)).ToList() : new(),
+                total_bonus_list = first ? Table("total_bonus").Where(b => (int)b["total_day"] == p.login_days).Select(b => new { total_day = p.login_days, reward = Present(p, b["reward"]) }).ToList() : new(),
                 news_list = data["news"],
                 user_data = Stamina(p),
                 banner_list = data["banners"],
@@ -199,7 +199,7 @@ namespace GameServer
 
         private object HomePresentGet(JsonObject r, Player p)
         {
-            var got = Receive(p, I(r, "present_id"));
+            var got = Receive(p, Int(r, "present_id"));
             var card = (int?)got["card_type"] ?? 0;
             return new { card_type = card, receive_message_type = 0, present_info = got, card_info = card > 0 ? CardData(p, (int)got["item_id"]) : null, limit_boost_info = (object)null };
         }
@@ -225,8 +225,8 @@ namespace GameServer
 
         private object TeamMember(JsonObject r, Player p)
         {
-            var list = Team(p, I(r, "team_id"))["dancer_list"].AsArray();
-            int slot = I(r, "position") - 1, id = I(r, "card_id");
+            var list = Team(p, Int(r, "team_id"))["dancer_list"].AsArray();
+            int slot = Int(r, "position") - 1, id = Int(r, "card_id");
             if (!p.cards.ContainsKey(id)) throw Fail(3, 1301, "The card is not held.");
             var other = list.Select(d => Chara((int)d["card_id"])).ToList().IndexOf(Chara(id));
             if (other >= 0 && other != slot)
@@ -241,22 +241,22 @@ namespace GameServer
 
         private object TeamRecommend(JsonObject r, Player p)
         {
-            var list = Team(p, I(r, "team_id"))["dancer_list"].AsArray();
-            var stat = I(r, "recommend_type") switch { 1 => "active", 2 => "stylish", 3 => "elegant", _ => null };
+            var list = Team(p, Int(r, "team_id"))["dancer_list"].AsArray();
+            var stat = Int(r, "recommend_type") switch { 1 => "active", 2 => "stylish", 3 => "elegant", _ => null };
             var best = p.cards.Keys.OrderByDescending(id => { var c = CardData(p, id); return stat == null ? (int)c["active"] + (int)c["stylish"] + (int)c["elegant"] : (int)c[stat]; }).ToList();
-            var charas = I(r, "dancer_change_type") == 1 ? list.Select(d => Chara((int)d["card_id"])).ToList() : best.Select(Chara).Distinct().Take(list.Count).ToList();
+            var charas = Int(r, "dancer_change_type") == 1 ? list.Select(d => Chara((int)d["card_id"])).ToList() : best.Select(Chara).Distinct().Take(list.Count).ToList();
             for (var i = 0; i < list.Count && i < charas.Count; i++) SetCard(p, list[i].AsObject(), best.First(id => Chara(id) == charas[i]));
             return new { dancer_list = list };
         }
 
-        private object TeamFavorite(JsonObject r, Player p) => new { team_id = p.favorite_team_id = (int)Team(p, I(r, "team_id"))["team_id"] };
+        private object TeamFavorite(JsonObject r, Player p) => new { team_id = p.favorite_team_id = (int)Team(p, Int(r, "team_id"))["team_id"] };
 
-        private object TeamName(JsonObject r, Player p) => new { team_name = (string)(Team(p, I(r, "team_id"))["team_name"] = Name(r, "team_name", 1102)) };
+        private object TeamName(JsonObject r, Player p) => new { team_name = (string)(Team(p, Int(r, "team_id"))["team_name"] = Name(r, "team_name", 1102)) };
 
         private object TeamKillerTrick(JsonObject r, Player p)
         {
             var slot = Slot(p, r);
-            var id = I(r, "killer_trick_id");
+            var id = Int(r, "killer_trick_id");
             if (id != 0 && !(p.killer_tricks.Contains(id) && Owned("killer_trick_list", "killer_trick_id", id, Chara((int)slot["card_id"])))) throw Fail(3, 1302, "The killer trick is not held.");
             return new { killer_trick_id = (int)(slot["killer_trick_id"] = id) };
         }
@@ -264,10 +264,10 @@ namespace GameServer
         private object TeamCostume(JsonObject r, Player p)
         {
             var slot = Slot(p, r);
-            var id = I(r, "costume_id");
+            var id = Int(r, "costume_id");
             if (!(p.costumes.Contains(id) && Owned("costume_list", "costume_id", id, Chara((int)slot["card_id"])))) throw Fail(3, 1303, "The costume is not held.");
             slot["costume_id"] = id;
-            return new { team_id = I(r, "team_id"), position = I(r, "position"), costume_id = id };
+            return new { team_id = Int(r, "team_id"), position = Int(r, "position"), costume_id = id };
         }
 
         private object TeamIllustChange(JsonObject r, Player p)
@@ -280,7 +280,7 @@ namespace GameServer
 
         private object CardTrainingInfo(JsonObject r, Player p)
         {
-            var (m, c) = HeldCard(p, I(r, "card_id"));
+            var (m, c) = HeldCard(p, Int(r, "card_id"));
             return new
             {
                 training_item_list = TrainingItems(p),
@@ -291,7 +291,7 @@ namespace GameServer
 
         private object CardTraining(JsonObject r, Player p)
         {
-            var id = I(r, "card_id");
+            var id = Int(r, "card_id");
             var (m, c) = HeldCard(p, id);
             if (c.level >= MaxLevel(m, c)) throw Fail(3, 1304, "The card is at its highest level.");
             var use = JsonNode.Parse((string)r["use_item_list"] ?? "{}")["useItem"]?.AsArray() ?? new JsonArray();
@@ -303,13 +303,13 @@ namespace GameServer
 
         private object CardSkillTreeInfo(JsonObject r, Player p)
         {
-            var (m, c) = HeldCard(p, I(r, "card_id"));
+            var (m, c) = HeldCard(p, Int(r, "card_id"));
             return new { is_event_card = false, skill_tree_list = Tree(m).Select(o => { o["open_type"] = OpenType(c, o, c.panels); return o; }), stardust_list = Stardust(p) };
         }
 
         private object CardSkillTreeOpen(JsonObject r, Player p)
         {
-            var (opened, rewards, kt, costume, c, m) = OpenPanels(p, r, new List<int> { I(r, "panel_id") });
+            var (opened, rewards, kt, costume, c, m) = OpenPanels(p, r, new List<int> { Int(r, "panel_id") });
             return new
             {
                 panel_id = opened[0], open_type = 2, next_panel_list = NextPanels(c, m, opened), panel_open_reward = rewards[0], card_result = CardResult(p, m),
@@ -320,9 +320,9 @@ namespace GameServer
         /// <summary>Opens the chosen panel and the unopened panels on the path before it.</summary>
         private object CardSkillTreeBulkOpen(JsonObject r, Player p)
         {
-            var (m, c) = HeldCard(p, I(r, "card_id"));
+            var (m, c) = HeldCard(p, Int(r, "card_id"));
             var path = new List<int>();
-            for (var id = I(r, "panel_id"); id != 0 && !c.panels.Contains(id); id = (int)Tree(m).Find(t => (int)t["panel_id"] == id)["skill_tree_panel"]["prev_panel_id"]) path.Insert(0, id);
+            for (var id = Int(r, "panel_id"); id != 0 && !c.panels.Contains(id); id = (int)Tree(m).Find(t => (int)t["panel_id"] == id)["skill_tree_panel"]["prev_panel_id"]) path.Insert(0, id);
             var (opened, rewards, kt, costume, _, _) = OpenPanels(p, r, path);
             return new
             {
@@ -338,7 +338,7 @@ namespace GameServer
         /// </summary>
         private (List<int>, List<JsonObject>, object, object, Card, JsonObject) OpenPanels(Player p, JsonObject r, List<int> path)
         {
-            var (m, c) = HeldCard(p, I(r, "card_id"));
+            var (m, c) = HeldCard(p, Int(r, "card_id"));
             var done = new List<int>(c.panels);
             var panels = path.Select(id => Tree(m).Find(t => (int)t["panel_id"] == id) ?? throw Fail(3, 1305, "No such panel.")).ToList();
             foreach (var t in panels)
@@ -408,7 +408,7 @@ namespace GameServer
         /// </summary>
         private List<JsonObject> Tree(JsonObject m)
         {
-            var tree = A("skill_tree").Select(t => Panel(m, t)).ToList();
+            var tree = Table("skill_tree").Select(t => Panel(m, t)).ToList();
             foreach (var gone in tree.Where(t => (int)t["skill_tree_panel"]["reward_type"] == 6 && (int)t["skill_tree_panel"]["reward_value"] == 0).OrderByDescending(t => (int)t["panel_id"]).ToList())
             {
                 tree.Remove(gone);
@@ -423,23 +423,23 @@ namespace GameServer
             return tree;
         }
 
-        private object TrainingItems(Player p) => A("items").Where(i => (int)i["item_effect_type"] == 10).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"])));
+        private object TrainingItems(Player p) => Table("items").Where(i => (int)i["item_effect_type"] == 10).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"])));
 
-        private object Stardust(Player p) => A("items").Where(i => (int)i["item_type"] == 6).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"])));
+        private object Stardust(Player p) => Table("items").Where(i => (int)i["item_type"] == 6).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"])));
 
         // ---- dancers, soul link
 
-        private object DancerVoiceList(JsonObject r, Player p) => new { dancer_voice_list = Find("characters", "character_id", I(r, "character_id"))?["voices"] };
+        private object DancerVoiceList(JsonObject r, Player p) => new { dancer_voice_list = Find("characters", "character_id", Int(r, "character_id"))?["voices"] };
 
         private object DancerCostume(JsonObject r, Player p)
         {
-            var id = I(r, "character_id");
+            var id = Int(r, "character_id");
             return new
             {
                 character_id = id,
                 dancer_costume_list = Find("characters", "character_id", id)["costume_list"].AsArray().Select(x => new
                 {
-                    card_id = (int?)A("cards").FirstOrDefault(c => (int)c["costume_id"] == (int)x["costume_id"])?["card_id"] ?? 0,
+                    card_id = (int?)Table("cards").FirstOrDefault(c => (int)c["costume_id"] == (int)x["costume_id"])?["card_id"] ?? 0,
                     dancer_costume = x,
                     is_open_costume = p.costumes.Contains((int)x["costume_id"]),
                 }),
@@ -448,7 +448,7 @@ namespace GameServer
 
         private object DancerUseSoulLinkItem(JsonObject r, Player p)
         {
-            int a = I(r, "character_id"), b = I(r, "target_id"), id = I(r, "item_id");
+            int a = Int(r, "character_id"), b = Int(r, "target_id"), id = Int(r, "item_id");
             var item = Item(id);
             if ((int)item["item_type"] != 7) throw Fail(3, 4, "Not a present.");
             Take(p, id, 1);
@@ -457,7 +457,7 @@ namespace GameServer
             {
                 soul_link_reward_list = AddSoulLink(p, a, b, value),
                 pleasure_rating = value >= 100 ? 3 : value >= 50 ? 2 : 1,
-                soul_link_item_list = A("items").Where(i => (int)i["item_type"] == 7).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"]))),
+                soul_link_item_list = Table("items").Where(i => (int)i["item_type"] == 7).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"]))),
                 character_soul_link = TargetSoulLink(p, a, b, value),
                 killer_trick_result_list = new object[0],
             };
@@ -467,7 +467,7 @@ namespace GameServer
         {
             var ids = Ints(r["character_ids"]);
             var level = ids.Length < 2 ? 0 : SoulLevel(p, ids[0], ids[1]);
-            return new { reward_list = A("soul_link_rewards").Select(x => new { level = (int)x["level"], is_received_reward = (int)x["level"] <= level, reward = Reward(x) }) };
+            return new { reward_list = Table("soul_link_rewards").Select(x => new { level = (int)x["level"], is_received_reward = (int)x["level"] <= level, reward = Reward(x) }) };
         }
 
         // ---- dance
@@ -481,17 +481,17 @@ namespace GameServer
             return new { dance_music_list = list, boost_info = boost };
         }
 
-        private object DanceItemInfo(JsonObject r, Player p) => new { dance_item_list = A("items").Where(i => (int)i["item_type"] == 4).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"]))) };
+        private object DanceItemInfo(JsonObject r, Player p) => new { dance_item_list = Table("items").Where(i => (int)i["item_type"] == 4).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"]))) };
 
         private object DancePlay(JsonObject r, Player p)
         {
-            var (music, level) = Level(I(r, "music_master_id"));
-            var team = Team(p, I(r, "team_id"));
+            var (music, level) = Level(Int(r, "music_master_id"));
+            var team = Team(p, Int(r, "team_id"));
             var characters = team["dancer_list"].AsArray().Select(d => (int)Find("cards", "card_id", (int)d["card_id"])["character_id"]).ToList();
             foreach (var id in Ints(r["use_item_ids"])) if (Count(p, id) < 1) throw Fail(3, 1401, "The item is not held.");
             SpendStamina(p, (int)level["behavior_cost"]);
             foreach (var id in Ints(r["use_item_ids"])) Take(p, id, 1);
-            p.playing = I(r, "music_master_id");
+            p.playing = Int(r, "music_master_id");
             if ((bool?)r["is_boost"] == true) p.boosts++;
             return new
             {
@@ -511,16 +511,16 @@ namespace GameServer
         /// </summary>
         private object DanceResult(JsonObject r, Player p)
         {
-            var master = I(r, "music_master_id");
+            var master = Int(r, "music_master_id");
             if (p.playing != master) throw Fail(3, 1505, "No dance to record.");
             p.playing = 0;
             var (music, level) = Level(master);
-            int score = I(r, "score"), rankExp = (int)level["rank_exp"];
-            var win = score >= I(r, "rival_score");
+            int score = Int(r, "score"), rankExp = (int)level["rank_exp"];
+            var win = score >= Int(r, "rival_score");
             var first = !p.high_scores.ContainsKey(master);
             p.high_scores[master] = Math.Max(score, p.high_scores.GetValueOrDefault(master));
             for (p.exp += rankExp; p.exp >= p.rank * Rule("rank_exp"); p.rank++) p.exp -= p.rank * Rule("rank_exp");
-            var team = Team(p, I(r, "team_id"))["dancer_list"].AsArray().Select(d => (int)d["card_id"]).ToList();
+            var team = Team(p, Int(r, "team_id"))["dancer_list"].AsArray().Select(d => (int)d["card_id"]).ToList();
             var cards = team.Select(id =>
             {
                 var (m, c) = HeldCard(p, id);
@@ -534,14 +534,14 @@ namespace GameServer
             var items = (win ? level["rewards"]?.AsArray().Select(x => Grant(p, x)).ToList() : null) ?? new List<JsonObject>();
             var before = p.event_point;
             if (EventOn) p.event_point += score / Math.Max(1, Rule("event_point_divisor"));
-            items.AddRange(A("event_point_rewards").Where(x => before < (int)x["required_point"] && (int)x["required_point"] <= p.event_point).SelectMany(x => x["reward_list"].AsArray()).Select(x => Grant(p, x)).ToList());
-            foreach (var m in A("missions").Where(m => (string)m["count"] == "dance")) p.missions[(int)m["mission_id"]] = p.missions.GetValueOrDefault((int)m["mission_id"]) + 1;
+            items.AddRange(Table("event_point_rewards").Where(x => before < (int)x["required_point"] && (int)x["required_point"] <= p.event_point).SelectMany(x => x["reward_list"].AsArray()).Select(x => Grant(p, x)).ToList());
+            foreach (var m in Table("missions").Where(m => (string)m["count"] == "dance")) p.missions[(int)m["mission_id"]] = p.missions.GetValueOrDefault((int)m["mission_id"]) + 1;
             var ranks = Ints(level["rank_scores"]);
             return new
             {
                 score_rank = ranks.TakeWhile(t => score < t).Count() + 1,
                 winning_or_losing = win,
-                is_full_combo = I(r, "miss") == 0 && I(r, "ok") == 0,
+                is_full_combo = Int(r, "miss") == 0 && Int(r, "ok") == 0,
                 limit_boost_rate = 0,
                 get_rank_exp = rankExp, after_rank = p.rank, after_rank_exp = p.exp,
                 rank_exp_list = Enumerable.Range(1, p.rank + 1).Select(n => new { rank = n, need_exp = n * Rule("rank_exp") }),
@@ -561,7 +561,7 @@ namespace GameServer
 
         private object GachaList(JsonObject r, Player p) => new
         {
-            gacha_list = A("gachas").Select(g => g.DeepClone().AsObject().With("card_info_list", Ints(g["pool"]).Select(id => new
+            gacha_list = Table("gachas").Select(g => g.DeepClone().AsObject().With("card_info_list", Ints(g["pool"]).Select(id => new
             {
                 card_info = CardData(p, id),
                 has_costume = (int?)Find("cards", "card_id", id)["costume_id"] > 0,
@@ -596,11 +596,11 @@ namespace GameServer
         private object GachaPlay(JsonObject r, Player p)
         {
             var g = Gacha(r);
-            var cost = g["cost_list"].AsArray().FirstOrDefault(x => (int)x["gacha_count_type"] == I(r, "gacha_count_type") && (int)x["cost_type"] == I(r, "cost_type")) ?? throw Fail(3, 1705, "No such way to draw.");
+            var cost = g["cost_list"].AsArray().FirstOrDefault(x => (int)x["gacha_count_type"] == Int(r, "gacha_count_type") && (int)x["cost_type"] == Int(r, "cost_type")) ?? throw Fail(3, 1705, "No such way to draw.");
             if ((int)cost["cost_type"] == 2) Take(p, (int)cost["ticket_id"], (int)cost["cost_value"]);
             else SpendStars(p, (int)cost["cost_value"], (int)g["gacha_type"] == 4);
             var rates = Rates(g);
-            var drawn = Enumerable.Range(0, I(r, "gacha_count_type") == 2 ? 10 : 1).Select(_ =>
+            var drawn = Enumerable.Range(0, Int(r, "gacha_count_type") == 2 ? 10 : 1).Select(_ =>
             {
                 var roll = rng.NextDouble() * rates.Sum(x => x.rate);
                 var pick = rates.SkipWhile(x => (roll -= x.rate) >= 0).DefaultIfEmpty(rates.Last()).First();
@@ -617,7 +617,7 @@ namespace GameServer
 
         private object GachaHistory(JsonObject r, Player p) => new { gacha_history_list = p.gacha_history };
 
-        private JsonNode Gacha(JsonObject r) => Find("gachas", "gacha_id", I(r, "gacha_id")) ?? throw Fail(3, 1703, "The gacha is closed.");
+        private JsonNode Gacha(JsonObject r) => Find("gachas", "gacha_id", Int(r, "gacha_id")) ?? throw Fail(3, 1703, "The gacha is closed.");
 
         /// <summary>The gacha's rarities that its pool holds, each with its weight and cards.</summary>
         private List<(int rarity, double rate, List<int> cards)> Rates(JsonNode g) => g["rates"].AsArray()
@@ -631,7 +631,7 @@ namespace GameServer
         /// <summary>1 go to the store, 2 ask the age first, 3 over the month's limit for the age.</summary>
         private object ShopPurchaseCheck(JsonObject r, Player p)
         {
-            if (I(r, "age_type") > 0) p.age_type = I(r, "age_type");
+            if (Int(r, "age_type") > 0) p.age_type = Int(r, "age_type");
             var limit = (int?)data["purchase_limits"]?[p.age_type] ?? 0;
             var check = p.age_type == 0 ? 2 : limit > 0 && p.month_paid + (double?)r["price"] > limit ? 3 : 1;
             return new { check_type = check, nonce = Guid.NewGuid().ToString("N") };
@@ -662,7 +662,7 @@ namespace GameServer
         /// <summary>Takes the price in stars (free ones first) and adds the product (or its pack) within its exchange limit (1902).</summary>
         private object ShopItemExchange(JsonObject r, Player p)
         {
-            var id = I(r, "shop_product_id");
+            var id = Int(r, "shop_product_id");
             var x = Find("shop_items", "shop_product_id", id) ?? throw Fail(3, 4, "No such product.");
             var limit = (int?)x["exchange_limit"] ?? 0;
             if (limit > 0 && p.exchanged.GetValueOrDefault(id) >= limit) throw Fail(3, 1902, "The exchange limit is reached.");
@@ -699,20 +699,20 @@ namespace GameServer
 
         private object MissionCoachList(JsonObject r, Player p) => new { receive_mission = ReceiveFlags(p), coach_mission_list = Missions(p, 4, 0) };
 
-        private object MissionReceive(JsonObject r, Player p) => new { receive_date = Date(), mission_reward = ReceiveMission(p, I(r, "mission_id")), receive_mission = ReceiveFlags(p) };
+        private object MissionReceive(JsonObject r, Player p) => new { receive_date = Date(), mission_reward = ReceiveMission(p, Int(r, "mission_id")), receive_mission = ReceiveFlags(p) };
 
         private object MissionBulkReceive(JsonObject r, Player p)
         {
-            int type = I(r, "mission_type"), chara = I(r, "character_id");
-            var ids = A("missions").Where(m => (int)m["mission_type"] == type && (chara == 0 || (int?)m["character_id"] == chara) && MissionState(p, m) == 1).Select(m => (int)m["mission_id"]).ToList();
+            int type = Int(r, "mission_type"), chara = Int(r, "character_id");
+            var ids = Table("missions").Where(m => (int)m["mission_type"] == type && (chara == 0 || (int?)m["character_id"] == chara) && MissionState(p, m) == 1).Select(m => (int)m["mission_id"]).ToList();
             return new { receive_date = Date(), mission_reward_list = ids.Select(id => ReceiveMission(p, id)).ToList(), receive_mission = ReceiveFlags(p) };
         }
 
-        private object EventMissionList(JsonObject r, Player p) => new { duration = data["event"]["duration"], mission_list = Missions(p, 0, I(r, "event_id")) };
+        private object EventMissionList(JsonObject r, Player p) => new { duration = data["event"]["duration"], mission_list = Missions(p, 0, Int(r, "event_id")) };
 
         private object EventMissionReceive(JsonObject r, Player p)
         {
-            var reward = ReceiveMission(p, I(r, "mission_id"));
+            var reward = ReceiveMission(p, Int(r, "mission_id"));
             return new { receive_date = Date(), mission_reward = reward };
         }
 
@@ -725,7 +725,7 @@ namespace GameServer
         private object EventInfo(JsonObject r, Player p)
         {
             var e = data["event"];
-            var next = A("event_point_rewards").FirstOrDefault(x => (int)x["required_point"] > p.event_point);
+            var next = Table("event_point_rewards").FirstOrDefault(x => (int)x["required_point"] > p.event_point);
             return new
             {
                 event_id = e["event_id"], event_type = e["event_type"], event_status = e["event_status"], story_id = p.read.Contains((int)e["story_id"]) ? 0 : (int)e["story_id"], duration = e["duration"],
@@ -738,23 +738,23 @@ namespace GameServer
         private object EventPointRewardList(JsonObject r, Player p) => new
         {
             p.event_point,
-            point_reward_list = A("event_point_rewards").Select(x => new { required_point = (int)x["required_point"], is_received_reward = p.event_point >= (int)x["required_point"], reward_list = x["reward_list"].AsArray().Select(Reward) }),
+            point_reward_list = Table("event_point_rewards").Select(x => new { required_point = (int)x["required_point"], is_received_reward = p.event_point >= (int)x["required_point"], reward_list = x["reward_list"].AsArray().Select(Reward) }),
         };
 
         private object EventRankingRewardList(JsonObject r, Player p) => new
         {
             p.event_point, rank_order = RankOrder(p),
-            ranking_reward_list = A("event_ranking_rewards").Select(x => new { reward_order = (string)x["reward_order"], reward_list = x["reward_list"].AsArray().Select(Reward) }),
+            ranking_reward_list = Table("event_ranking_rewards").Select(x => new { reward_order = (string)x["reward_order"], reward_list = x["reward_list"].AsArray().Select(Reward) }),
         };
 
         /// <summary>The place among the data's rivals' event points.</summary>
-        private int RankOrder(Player p) => 1 + A("event_rival_points").Count(x => (int)x > p.event_point);
+        private int RankOrder(Player p) => 1 + Table("event_rival_points").Count(x => (int)x > p.event_point);
 
         /// <summary>Sends two characters on an errand: it takes its cost in stamina and ends time_required minutes later on the server's clock.</summary>
         private object ErrandExecution(JsonObject r, Player p)
         {
             if (p.errand_id != 0) throw Fail(3, 2001, "An errand is still out.");
-            var e = Find("errands", "errand_id", I(r, "errand_id")) ?? throw Fail(3, 2004, "No such errand.");
+            var e = Find("errands", "errand_id", Int(r, "errand_id")) ?? throw Fail(3, 2004, "No such errand.");
             var charas = Ints(r["character_ids"]);
             if (charas.Length != 2 || charas[0] == charas[1]) throw Fail(3, 4, "Two dancers go on an errand.");
             SpendStamina(p, (int)e["cost"]);
@@ -803,11 +803,11 @@ namespace GameServer
             return new { unread_story = new { main_story_unread = u["main"], card_story_unread = u["card"], killer_trick_story_unread = u["killer_trick"], soul_link_story_unread = u["soul_link"], event_story_unread = u["event"] } };
         }
 
-        private object StoryCardPlay(JsonObject r, Player p) => new { story_card_reward = ReadStory(p, "card", I(r, "character_id"), s => (int)s["story_number"] == I(r, "story_number"), 1203) };
+        private object StoryCardPlay(JsonObject r, Player p) => new { story_card_reward = ReadStory(p, "card", Int(r, "character_id"), s => (int)s["story_number"] == Int(r, "story_number"), 1203) };
 
-        private object StoryKillerTrickPlay(JsonObject r, Player p) => new { story_killer_trick_reward = ReadStory(p, "killer_trick", I(r, "character_id"), s => (int)s["story_number"] == I(r, "story_number"), 1205) };
+        private object StoryKillerTrickPlay(JsonObject r, Player p) => new { story_killer_trick_reward = ReadStory(p, "killer_trick", Int(r, "character_id"), s => (int)s["story_number"] == Int(r, "story_number"), 1205) };
 
-        private object StoryEventPlay(JsonObject r, Player p) => new { story_reward = ReadStory(p, "event", 0, s => (int)s["story_id"] == I(r, "story_id"), 1203) };
+        private object StoryEventPlay(JsonObject r, Player p) => new { story_reward = ReadStory(p, "event", 0, s => (int)s["story_id"] == Int(r, "story_id"), 1203) };
 
         /// <summary>
         /// A story list of the data with each story's open_type (1 open, 2 read, 3 locked): an entry

@@ -11,15 +11,15 @@ namespace GameServer
     {
         // ---- the request and the data
 
-        private static int I(JsonObject r, string key) => (int?)r[key] ?? 0;
+        private static int Int(JsonObject r, string key) => (int?)r[key] ?? 0;
 
         private static int[] Ints(JsonNode n) => n?.AsArray().Select(x => (int)x).ToArray() ?? new int[0];
 
         private int Rule(string key) => (int?)data["rules"]?[key] ?? 0;
 
-        private JsonArray A(string key) => data[key]?.AsArray() ?? new JsonArray();
+        private JsonArray Table(string key) => data[key]?.AsArray() ?? new JsonArray();
 
-        private JsonObject Find(string list, string key, object value) => A(list).FirstOrDefault(x => x?[key]?.ToString() == value.ToString())?.AsObject();
+        private JsonObject Find(string list, string key, object value) => Table(list).FirstOrDefault(x => x?[key]?.ToString() == value.ToString())?.AsObject();
 
         private JsonObject Item(int id) => Find("items", "item_id", id) ?? throw Fail(3, 4, "No such item: " + id);
 
@@ -35,7 +35,7 @@ namespace GameServer
 
         private bool EventOn => (int?)data["event"]?["event_id"] > 0;
 
-        private int RecoveryItem => (int)A("items").First(i => (int)i["item_effect_type"] == 1)["item_id"];
+        private int RecoveryItem => (int)Table("items").First(i => (int)i["item_effect_type"] == 1)["item_id"];
 
         /// <summary>A name of 1 to rules.name_length characters, else the refusal code.</summary>
         private string Name(JsonObject r, string key, int code)
@@ -103,7 +103,7 @@ namespace GameServer
             p.paid_star_value -= n - free;
         }
 
-        private object Tickets(Player p) => A("items").Where(i => (int)i["item_type"] == 2).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"])));
+        private object Tickets(Player p) => Table("items").Where(i => (int)i["item_type"] == 2).Select(i => ItemData((int)i["item_id"], Count(p, (int)i["item_id"])));
 
         /// <summary>Brings the stamina up to the clock (one point each per_recovery_second, up to the maximum) and gives UserActionValueData.</summary>
         private object Stamina(Player p)
@@ -172,14 +172,14 @@ namespace GameServer
             {
                 character_id = id,
                 killer_trick_list = c["killer_trick_list"].AsArray().Where(k => p.killer_tricks.Contains((int)k["killer_trick_id"])),
-                soul_link_list = A("characters").Select(o => (int)o["character_id"]).Where(o => o != id)
+                soul_link_list = Table("characters").Select(o => (int)o["character_id"]).Where(o => o != id)
                     .Select(o => new { character_id = o, soul_link = SoulLevel(p, id, o), current_exp = SoulExp(p, id, o), next_max_exp = Ints(data["soul_link_table"]).ElementAtOrDefault(SoulLevel(p, id, o) - 1) }),
                 costume_list = c["costume_list"].AsArray().Where(k => p.costumes.Contains((int)k["costume_id"])),
             };
         }
 
         /// <summary>A killer trick or costume of the characters, by its id.</summary>
-        private JsonNode Named(string list, string key, int id) => A("characters").SelectMany(c => c[list].AsArray()).First(x => (int)x[key] == id);
+        private JsonNode Named(string list, string key, int id) => Table("characters").SelectMany(c => c[list].AsArray()).First(x => (int)x[key] == id);
 
         private bool Owned(string list, string key, int id, int chara) => Find("characters", "character_id", chara)[list].AsArray().Any(x => (int)x[key] == id);
 
@@ -187,8 +187,8 @@ namespace GameServer
 
         private static JsonObject Slot(Player p, JsonObject r)
         {
-            var list = Team(p, I(r, "team_id"))["dancer_list"].AsArray();
-            var i = I(r, "position") - 1;
+            var list = Team(p, Int(r, "team_id"))["dancer_list"].AsArray();
+            var i = Int(r, "position") - 1;
             return i >= 0 && i < list.Count ? list[i].AsObject() : throw Fail(3, 4, "No such position.");
         }
 
@@ -205,7 +205,7 @@ namespace GameServer
             slot["is_illust_changed"] = p.cards[id].illust;
         }
 
-        private (JsonNode, JsonNode) Level(int masterId) => A("musics").SelectMany(m => m["music_level_list"].AsArray().Select(l => (m, l))).FirstOrDefault(x => (int)x.l["master_id"] == masterId) is var (m, l) && l != null
+        private (JsonNode, JsonNode) Level(int masterId) => Table("musics").SelectMany(m => m["music_level_list"].AsArray().Select(l => (m, l))).FirstOrDefault(x => (int)x.l["master_id"] == masterId) is var (m, l) && l != null
             ? (m, l) : throw Fail(3, 4, "No such music.");
 
         // ---- soul link
@@ -222,7 +222,7 @@ namespace GameServer
         {
             var before = SoulLevel(p, a, b);
             p.soul_links[SoulKey(a, b)] = SoulExp(p, a, b) + exp;
-            return A("soul_link_rewards").Where(x => before < (int)x["level"] && (int)x["level"] <= SoulLevel(p, a, b)).Select(x => Grant(p, x)).ToList();
+            return Table("soul_link_rewards").Where(x => before < (int)x["level"] && (int)x["level"] <= SoulLevel(p, a, b)).Select(x => Grant(p, x)).ToList();
         }
 
         /// <summary>A pair's link after a gain, with the need of each level from the one before the gain to the one after (0 past the last).</summary>
@@ -246,7 +246,7 @@ namespace GameServer
             mission_reward = ItemData((int)m["mission_reward"]["item_id"], (int)m["mission_reward"]["count"]),
         };
 
-        private IEnumerable<JsonNode> MissionsOf(int type, int eventId) => A("missions").Where(m => (int)m["mission_type"] == type && ((int?)m["event_id"] ?? 0) == eventId);
+        private IEnumerable<JsonNode> MissionsOf(int type, int eventId) => Table("missions").Where(m => (int)m["mission_type"] == type && ((int?)m["event_id"] ?? 0) == eventId);
 
         private object Missions(Player p, int type, int eventId) => MissionsOf(type, eventId).Select(m => MissionData(p, m)).ToList();
 

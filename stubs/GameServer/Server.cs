@@ -134,14 +134,14 @@ namespace GameServer
         private void Reset()
         {
             data = JsonNode.Parse(File.ReadAllText(dataFile)).AsObject();
-            var seed = (int?)Srv["random_seed"];
+            var seed = (int?)ServerSettings["random_seed"];
             rng = seed.HasValue ? new Random(seed.Value) : new Random();
             Users.Clear();
             Player = null;
             clockOffset = 0;
         }
 
-        private JsonObject Srv => data["server"]?.AsObject() ?? new JsonObject();
+        private JsonObject ServerSettings => data["server"]?.AsObject() ?? new JsonObject();
 
         private async Task Loop()
         {
@@ -180,7 +180,7 @@ namespace GameServer
                 }
                 else
                 {
-                    var delay = (int?)Srv["delay_ms"] ?? 0;
+                    var delay = (int?)ServerSettings["delay_ms"] ?? 0;
                     if (delay > 0) Thread.Sleep(delay);
                     answer = Encoding.UTF8.GetBytes(Api(path, ctx.Request.HttpMethod == "POST" ? body : null));
                 }
@@ -220,8 +220,8 @@ namespace GameServer
                 try
                 {
                     var r = (body == null ? null : JsonNode.Parse(body) as JsonObject) ?? throw Fail(2, 4, "A bad request.");
-                    if ((bool?)Srv["maintenance"] == true) throw new Refusal(500000, (string)Srv["maintenance_message"] ?? "Under maintenance.");
-                    if (Srv["errors"]?[api] is JsonNode set) throw new Refusal((int)set, "An error set for the test.");
+                    if ((bool?)ServerSettings["maintenance"] == true) throw new Refusal(500000, (string)ServerSettings["maintenance_message"] ?? "Under maintenance.");
+                    if (ServerSettings["errors"]?[api] is JsonNode set) throw new Refusal((int)set, "An error set for the test.");
                     var hasHandler = handlers.TryGetValue(api, out var handler);
                     var fixedAnswer = data["static"]?[api];
                     if (!hasHandler && fixedAnswer == null) throw Fail(2, 0, "Unknown API: " + api);
@@ -253,7 +253,7 @@ namespace GameServer
         private byte[] Resource(string path)
         {
             var at = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile)), "resource");
-            lock (gate) if (Srv["errors"]?["resource/" + path.ToLowerInvariant()] != null) throw new IOException("An error set for the test.");
+            lock (gate) if (ServerSettings["errors"]?["resource/" + path.ToLowerInvariant()] != null) throw new IOException("An error set for the test.");
             foreach (var part in path.Split('/', StringSplitOptions.RemoveEmptyEntries))
             {
                 at = Directory.Exists(at) ? Directory.EnumerateFileSystemEntries(at).FirstOrDefault(e => string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase)) : null;
