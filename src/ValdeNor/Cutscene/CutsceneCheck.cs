@@ -110,6 +110,12 @@ namespace ValdeNor.Cutscene
 				return;
 			}
 
+			// OnEnded also runs when the player is destroyed by Stop, so the canvas comes back
+			// either way.
+			player = CutscenePlayer.Create(null, kCutsceneNames[dropdown.value], OnEnded);
+			if (!player) {
+				return;
+			}
 			player.Play();
 			canvas.						enabled = false;
 			buttonLabel.text		= kStop;
