@@ -134,7 +134,7 @@ namespace ValdeNor
                     base.Init(initEndEvent);
 
                     // Rotation needs at least two reward cells to swap between.
-                    if (eventData.PointEvent.NextAvailableRewardList.Length > 1)
+                    if (rewardCellList.Count > 1)
                     {
                         // 次の報酬の表示の切り替え開始
                         NextRewardRotation();
@@ -456,7 +456,8 @@ namespace ValdeNor
                 }
 
                 // exchangeItemIcons and exchangeItemCountTexts must have at least as many entries
-                // as ExchangeItemList.
+                // as ExchangeItemList. With no items there are no icons to wait for.
+                isLoadedItemIcon = eventData.ExchangeEvent.ExchangeItemList.Length == 0;
                 for (int i = 0; i < eventData.ExchangeEvent.ExchangeItemList.Length; i++)
                 {
                     exchangeItemCountTexts[i].text = eventData.ExchangeEvent.ExchangeItemList[i].ItemCount.ToString();

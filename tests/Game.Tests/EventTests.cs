@@ -113,6 +113,27 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>An ended point event whose next rewards are several builds no reward cells, and an exchange event without items has no icons to wait for.</summary>
+        [Fact]
+        public void EventTopFinishesForAnEndedEventWithSeveralNextRewardsAndForAnExchangeWithoutItems()
+        {
+            var errors = new System.Collections.Generic.List<System.Exception>();
+            using (var run = MenuTests.ToHome(",\"read\":[9001]"))
+            {
+                run.Server.Admin("{\"data\":{\"event\":{\"event_status\":3},\"event_point_rewards\":[{\"required_point\":100,\"reward_list\":[{\"item_id\":1,\"count\":50},{\"item_id\":70,\"count\":5}]}]}}");
+                EngineHost.ExceptionLogged += errors.Add;
+                run.Do("click Home/eventButton");
+                EngineHost.RunFor(10f);
+                EngineHost.ExceptionLogged -= errors.Add;
+                Assert.Empty(errors);
+                run.Server.Admin("{\"data\":{\"event\":{\"event_type\":3,\"event_status\":2,\"exchange_item_list\":[]}}}");
+                SceneManage.SceneLoader.Instance.ChangeScene(Scenes.Menu, null, new[] { Scenes.Home });
+                run.Host.WaitIdle();
+                run.Do("click Home/eventButton");
+                Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<ValdeNor.Menu.EventTop>().IsInitEnd, 10f), "the exchange event did not finish");
+            }
+        }
+
         [Fact]
         public void MissionsListEachTabAndReceiveOneThenAll()
         {
