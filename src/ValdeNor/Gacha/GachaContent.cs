@@ -86,9 +86,8 @@ namespace ValdeNor.Gacha
         public Transform LoadingParent { get { return loadingMovieParent; } }
 
         /// <summary>
-        /// Rebuilds the whole view from one server entry. Calling it again replaces the buttons and
-        /// card list, but gachaMovieIDList is not cleared here, so IDs from a previous call stay in
-        /// the rotation.
+        /// Rebuilds the whole view from one server entry. Calling it again replaces the buttons, the
+        /// card list and the preview movies.
         /// </summary>
         public void Set(GachaList.ResponseBody.BasicData.GachaData data)
         {
@@ -416,6 +415,8 @@ namespace ValdeNor.Gacha
 
             gachaButtonList.Clear();
             cardInfoDataList.Clear();
+            gachaMovieIDList.Clear();
+            movieIndex = 0;
         }
 
         private void Start()
