@@ -230,5 +230,16 @@ namespace Game.Tests
                 Assert.Equal(new[] { true, true, false }, new[] { 500.9f, 600f, 499.9f }.Select(score => { player.ScoreData.Score = score; return manager.GetResultData().IsWinner; }));
             }
         }
+
+        /// <summary>A rival's team data dropped and finalized leaves the dancers of the server's rival, which music select wraps twice.</summary>
+        [Fact]
+        public void ARivalTeamDataDroppedLeavesTheRivalsDancers()
+        {
+            var rival = JsonUtility.FromJson<VELBEVEX.Network.DancePlay.ResponseBody.BasicData.RivalTeamInfoData>("{\"dancer_list\":[{},{}]}");
+            new System.Action(() => new ValdeNor.Menu.RivalTeamData(rival))();
+            System.GC.Collect();
+            System.GC.WaitForPendingFinalizers();
+            Assert.All(rival.DancerList, Assert.NotNull);
+        }
     }
 }

@@ -21,20 +21,19 @@ namespace ValdeNor.Menu
         private bool useKillerTrick = true;
 
         /// <summary>
-        /// The rival's fields are copied straight from the network data. The arrays are shared, not
-        /// copied.
+        /// The rival's fields are copied straight from the network data. The dancer array is copied,
+        /// since the finalizer clears it; the other arrays are shared.
         /// </summary>
         public RivalTeamData(RivalTeamInfoData rivalTeam)
         {
-            this.dancerData = rivalTeam.DancerList;
+            this.dancerData = (VELBEVEX.Network.Common.RivalTeamData.DancerData[])rivalTeam.DancerList?.Clone();
             this.killerTrickData = rivalTeam.RivalKillerTrick;
             this.evaluateProbabilities = rivalTeam.EvaluateProbabilities;
             this.useKillerTrick = rivalTeam.IsUse;
         }
 
         /// <summary>
-        /// The finalizer clears each dancer entry in the shared array, and so also clears it in the
-        /// RivalTeamInfoData it came from, if that still exists.
+        /// The finalizer clears each dancer entry in this object's own copy of the array.
         /// </summary>
         ~RivalTeamData()
         {
