@@ -552,12 +552,13 @@ namespace ValdeNor.Scene.Title
         /// </summary>
         void ClearCache()
         {
-            // Caching.ClearCache returns false while cached bundles are in use. This loop spins
-            // until the clear succeeds and blocks the frame until then.
-            while (!Caching.ClearCache()) { }
             // Passing true also unloads objects already loaded from the bundles, so nothing on
             // screen may still refer to bundle assets after this point.
             AssetBundle.UnloadAllAssetBundles(true);
+            // Caching.ClearCache returns false while cached bundles are in use, so the bundles are
+            // unloaded first. This loop spins until the clear succeeds and blocks the frame until
+            // then.
+            while (!Caching.ClearCache()) { }
             AssetLoader.Release();    //assetbundleの使用情報もリフレッシュ
 
             //movieはclearCacheの対象外なので別でクリア
