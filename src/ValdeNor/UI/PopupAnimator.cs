@@ -81,13 +81,16 @@ namespace ValdeNor.UI
                     if (isOpen)
                     {
                         this.onOpen.OnNext(UniRx.Unit.Default);
-                        // Once completed, OnOpen never fires again for this component.
+                        // The completed subject is replaced, so a reused popup notifies again on
+                        // its next open.
                         this.onOpen.OnCompleted();
+                        this.onOpen = new UniRx.Subject<UniRx.Unit>();
                     }
                     else
                     {
                         this.onClose.OnNext(UniRx.Unit.Default);
                         this.onClose.OnCompleted();
+                        this.onClose = new UniRx.Subject<UniRx.Unit>();
                     }
                 })
                 .Publish();
