@@ -156,11 +156,26 @@ namespace Game.Tests
                 SoundManager.LoadCueSheet("SE_PRELOAD", s => preload = s);
                 SoundManager.LoadCueSheet("SE_NOT_THERE", s => missing = s);
                 Assert.True(EngineHost.RunUntil(() => preload != null && missing != null, 5f));
-                // SoundManager.LoadFinish reports None whatever the loader met: the missing sheet
-                // ends the load without an error status and stays unregistered.
+                // The missing sheet, having no cpk, is left out of the bind: it ends the load
+                // without an error status and stays unregistered.
                 Assert.Equal(SoundLoader.ErrorStatus.None, preload);
                 Assert.Equal(SoundLoader.ErrorStatus.None, missing);
                 Assert.Null(CriAtom.GetCueSheet("SE_NOT_THERE"));
+            }
+        }
+
+        /// <summary>A sheet bound without a saved cpk reports the bind error, not success.</summary>
+        [Fact]
+        public void BindOfASheetWithoutItsFileReportsTheBindError()
+        {
+            using (var run = new GameRun(withServer: true))
+            {
+                Title(run);
+                var loader = Object.FindObjectOfType<SoundLoader>();
+                SoundLoader.ErrorStatus? status = null;
+                loader.StartCoroutine(loader.Bind("SE_NOT_THERE", null, s => status = s));
+                Assert.True(EngineHost.RunUntil(() => status != null, 5f));
+                Assert.Equal(SoundLoader.ErrorStatus.Bind, status);
             }
         }
 

@@ -141,10 +141,11 @@ namespace CRI.Adx2
 				m_isLoading = false;
 				yield break;
 			}
+			ErrorStatus status = ErrorStatus.None;
 			if (0 < bindingList.Count)
 			{
 				 // A given originalBinder is used in place of the loader's own binder.
-				 yield return ExecBind(bindingList[0], null, originalBinder);
+				 yield return ExecBind(bindingList[0], error => status = error, originalBinder);
 			}
 
 			bindingList.Clear();
@@ -153,7 +154,7 @@ namespace CRI.Adx2
 
 			if (endEvent != null)
 			{
-				endEvent(ErrorStatus.None);
+				endEvent(status);
 			}
 		}
 
@@ -222,11 +223,12 @@ namespace CRI.Adx2
 			if (0 < bindingList.Count)
 			{
 				// Sheets bind one at a time, last to first, and endEvent fires once after the last
-				// one.
+				// one, with the error of any bind that failed.
+				ErrorStatus status = ErrorStatus.None;
 				for (int i = bindingList.Count - 1; i >= 0; i--)
 				{
 					string sheetName = bindingList[i];
-					yield return ExecBind(sheetName, null);
+					yield return ExecBind(sheetName, error => status = error);
 					yield return null;
 					yield return new WaitWhile(() => isBinding);
 
@@ -237,7 +239,7 @@ namespace CRI.Adx2
 						m_isLoading = false;
 						if (endEvent != null)
 						{
-							endEvent(ErrorStatus.None);
+							endEvent(status);
 						}
 					}
 				}
@@ -287,6 +289,10 @@ namespace CRI.Adx2
 			else
 			{
 				Log(request.error);
+				if (endEvent != null)
+				{
+					endEvent(ErrorStatus.Bind);
+				}
 			}
 
 			yield return new WaitWhile(CriAtom.CueSheetsAreLoading);

@@ -2292,9 +2292,11 @@ Debug.Log("error");
 			Instance.m_loadQueList.AddRange(_cueSheetList);
 
 			// The completion callback is invoked only after the loader finishes binding and
-			// IsLoading then turns false. It always receives ErrorStatus.None.
+			// IsLoading then turns false. It receives the loader's status.
+			SoundLoader.ErrorStatus bindStatus = SoundLoader.ErrorStatus.None;
 			Instance.StartCoroutine(Instance.m_loader.Bind(_cueSheetList.ToArray(), () => {
-				Instance.StartCoroutine(LoadFinish(endEvent, _cueSheetList[0]));}, null));
+				Instance.StartCoroutine(LoadFinish(endEvent == null ? null : (Action<SoundLoader.ErrorStatus>)(_ => endEvent(bindStatus)), _cueSheetList[0]));},
+				status => bindStatus = status));
 		}
 		
 		private static IEnumerator LoadFinish(Action<SoundLoader.ErrorStatus> endEvent, string sheetName)
