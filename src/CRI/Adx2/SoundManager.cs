@@ -2295,7 +2295,7 @@ Debug.Log("error");
 			// IsLoading then turns false. It receives the loader's status.
 			SoundLoader.ErrorStatus bindStatus = SoundLoader.ErrorStatus.None;
 			Instance.StartCoroutine(Instance.m_loader.Bind(_cueSheetList.ToArray(), () => {
-				Instance.StartCoroutine(LoadFinish(endEvent == null ? null : (Action<SoundLoader.ErrorStatus>)(_ => endEvent(bindStatus)), _cueSheetList[0]));},
+				Instance.StartCoroutine(LoadFinish(_ => endEvent?.Invoke(bindStatus), _cueSheetList[0]));},
 				status => bindStatus = status));
 		}
 		
